@@ -1,0 +1,1132 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.IO;
+using USB;
+using UCIIP;
+
+public class CDBLornerex : CDevice.IDatabase
+{
+    private CDbLornerexInternal m_db;
+    private DLNB m_dlnb;
+    public CDBLornerex(byte[] db, DLNB dlnb)
+    {
+        m_db = new CDbLornerexInternal();
+        // On a failed load the stored setup is dropped and the getters return null or 0, but
+        // configure and the export methods still use it.
+        if (m_db.load(db) != 0)
+        {
+            m_db = null;
+        }
+        m_dlnb = new DLNB(dlnb);
+    }
+    public CDBLornerex(byte[] db)
+    {
+        m_db = new CDbLornerexInternal();
+        if (m_db.load(db) != 0)
+        {
+            m_db = null; ;
+        }
+    }
+    public static int Size { get {
+            return CDbLornerexInternal.SIZE;
+        } }
+    public string Name
+    {
+        get {
+            if (m_db == null)
+            {
+                return null;
+            }
+            int num, count;
+            sbyte val;
+            char[] crtName_char;
+
+            sbyte[] name = m_db.odu_name;
+
+            count = name.Length;
+            crtName_char = new char[count];
+
+            // The name is a zero-padded array of signed bytes and ends at the first zero.
+            // Characters after it are still copied but are cut off by the count.
+            for (num = 0; num < count; num++)
+            {
+                val = name[num];
+                if (val == 0)
+                {
+                    count = num;
+                }
+                crtName_char[num] = (char)val;
+            }
+
+            return new string(crtName_char, 0, count);
+        }
+        set
+        {
+            // Names longer than 12 characters or null are ignored without any error. Each
+            // character is cut to one signed byte, and the rest of the 12 bytes stay zero.
+            if (!(value == null) && value.Length <= 12)
+            {
+                int num;
+                sbyte[] name = new sbyte[12];
+
+                for (num = 0; num < value.Length; num++)
+                {
+                    sbyte val = (sbyte)value[num];
+                    name[num] = val;
+                }
+                m_db.odu_name = name;
+            }
+        }
+    }
+    public uint Version { get { if (m_db == null)
+            {
+                return 0;
+            }
+            return m_db.odu_ver; } }
+    public DevInput Input
+    {
+        get {
+            if (m_db == null)
+            {
+                return null;
+            }
+            return new DevInput(m_db.get_odu_inlo(POSITION.A), m_db.get_odu_inlo(POSITION.B));
+        }
+    }
+    /// <summary>
+    /// Builds one port entry per bit set in the low 4 bits of the output mask. Higher bits are
+    /// counted for the array size but never filled, so those trailing entries stay null.
+    /// </summary>
+    public DevOutput[] Output
+    {
+        get {
+            if (m_db == null)
+            {
+                return null;
+            }
+            int num, n;
+            uint j;
+            int outputs = m_db.odu_boot_output_mask;
+            uint num2 = (uint)outputs;
+            for (num = 0; num2 != 0; num2 >>= 1)
+            {
+                num += (int)(num2 & 1);
+            }
+
+            int num4 = num;
+            int num6, num7, num8;
+            DevOutput[] dout;
+            // Apart from runtime versions matching 0x021B18xx, a setup with a single output and
+            // exactly two DiSEqC bits uses the DiSEqC mask for the ports. For example, output mask
+            // 1 and DiSEqC mask 5 give two ports, 1 and 4.
+            if (0x021B1800 != (m_db.odu_ver & 0xffffff00))
+            {
+                uint num3 = (uint)DiseqcMask;
+                for (num6 = 0; num3 != 0; num3 >>= 1)
+                {
+                    num6 += (int)(num3 & 1);
+                }
+                if (((num6 == 2) && (num == 1)))
+                {
+                    outputs = DiseqcMask;
+                    j = (uint)DiseqcMask;
+                    n = 0;
+                    for (; j != 0; j >>= 1)
+                    {
+                        n += (int)(j & 1);
+                    }
+                    num4 = n;
+                }
+            }
+            dout = new DevOutput[num4];
+            num8 = num7 = 0;
+            do
+            {
+                if ((outputs & 1) != 0)
+                {
+                    dout[num8] = new DevOutput(1 << num7, false);
+                    num8++;
+                }
+                outputs = outputs >> 1;
+                num7++;
+            } while (num7 < 4); 
+            return dout;
+        }
+    }
+    public int DiseqcMask
+    {
+        get {
+            if (m_db == null)
+            {
+                return 0;
+            }
+            return m_db.odu_boot_diseqc_mask;
+        }
+    }
+    public int OutputMask
+    {
+        get {
+            if (m_db == null)
+            {
+                return 0;
+            }
+            return m_db.odu_boot_output_mask;
+        }
+    }
+    public uint CRC32
+    {
+        get {
+            if (m_db == null)
+            {
+                return 0;
+            }
+            return m_db.CRC32;
+        }
+    }
+    /// <summary>
+    /// Fills the four channel tables from the stored setup. Index i of every table reads slot i of
+    /// the stored arrays, so alignment, dynamic, fixed and SatCR views all share one set of slots.
+    /// </summary>
+    private void configure(CRange range, CDevChannel channel)
+    {
+        int num, num2, num3;
+        int num8, num9;
+        decimal num11;
+        bool flag;
+        int id = 300;
+        int num13 = 0;
+        DB_DEV_Config[] ptr2 = channel.Align.cfg;
+        if (0 < ptr2.Length)
+        {
+            do
+            {
+                int num17;
+                DB_DEV_Config config2 = ptr2[num13];
+                config2.Range = range;
+                // An alignment band counts as available only when the low 21 bits of its align
+                // word are nonzero and it has a fixed frequency entry.
+                if ((((m_db.get_odu_align(num13) & 0x1fffff) != 0) && (m_db.get_odu_freqx(num13) != 0)))
+                {
+                    num8 = 1;
+                }
+                else
+                {
+                    num8 = 0;
+                }
+                config2.Available = num8 != 0;
+                config2.Group = m_db.odu_boot_diseqc_mask;
+                decimal num15 = m_db.get_odu_align_freq(num13);
+                config2.Frequency = num15;
+                config2.Bandwidth = m_db.get_odu_align_bandwidth(num13);
+
+                num17 = m_db.get_odu_align_agc_gain(num13);
+                // A nonzero gain that is not marked valid is loaded as a fixed gain; every other
+                // case loads automatic AGC.
+                if (((num17 != 0)
+                    && !m_db.get_odu_align_agc_valid(num13)))
+                {
+                    config2.setRawAgc(num17, m_db.get_odu_align_agc_variable(num13), false);
+                }
+                else
+                {
+                    config2.setRawAgc(0, false, false);
+                }
+
+                config2.Position = m_db.get_odu_freqx_pos(num13);
+                decimal num19 = m_db[num13];
+                config2.Transponder = num19;
+                config2.Polarization = m_db.get_odu_freqx_polarity(num13);
+                num13++;
+            } while (num13 < ptr2.Length);
+        }
+        channel.Dynamic.map = (uint)m_db.odu_css_mask;
+        bool flag2 = false;
+        num = 0;
+        DB_DEV_Config[] ptr3 = channel.Dynamic.cfg;
+        if (0 < ptr3.Length)
+        {
+            do
+            {
+                decimal num16;
+                DB_DEV_Config config3 = ptr3[num];
+                config3.Range = range;
+                flag2 = m_db.get_odu_css_50494(num);
+                flag = m_db.get_odu_css_50607(num);
+                if ((flag2 || flag))
+                {
+                    num9 = 1;
+                }
+                else
+                {
+                    num9 = 0;
+                }
+                config3.Available = num9 != 0;
+                // Both standard bits set reads as EN50XXX, and 50494 alone as EN50494. With
+                // neither bit set the band is unavailable but still reads as EN50607.
+                if (flag2)
+                {
+                    config3._Standard = flag ? STANDARD.EN50XXX : STANDARD.EN50494;
+                }
+                else
+                {
+                    config3._Standard = STANDARD.EN50607;
+                }
+
+                num16 = m_db.get_odu_ubx_freq(num);
+                config3.Frequency = num16;
+                config3.Group = m_db.get_odu_ubx_group(num);
+                config3.Bandwidth = m_db.get_odu_ubx_bandwidth(num);
+                config3.Pin = m_db.get_odu_ubx_pin(num);
+
+                if (m_db.get_odu_align_agc_valid(num))
+                {
+                    config3.setRawAgc(m_db.get_odu_align_agc_gain(num), m_db.get_odu_align_agc_variable(num), true);
+                }
+                else
+                {
+                    config3.setRawAgc(0, false, false);
+                }
+                num++;
+            } while (num < ptr3.Length);
+        }
+        num2 = 0;
+        DB_DEV_Config[] ptr4 = channel.Fixed.cfg;
+        if (0 < ptr4.Length)
+        {
+            do
+            {
+                decimal num18, num20;
+                DB_DEV_Config config4 = ptr4[num2];
+                config4.Range = range;
+                // A fixed band is available only when its default bit is set and the setup boots
+                // in fixed stacking.
+                if ((m_db.get_odu_css_default(num2) && m_db.odu_boot_fixed_css))
+                {
+                    num9 = 1;
+                }
+                else
+                {
+                    num9 = 0;
+                }
+                config4.Available = num9 != 0;
+
+                num18 = m_db.get_odu_ubx_freq(num2);
+                config4.Frequency = num18;
+                config4.Group = m_db.get_odu_ubx_group(num2);
+                config4.Bandwidth = m_db.get_odu_ubx_bandwidth(num2);
+                config4.Pin = m_db.get_odu_ubx_pin(num2);
+                if (m_db.get_odu_align_agc_valid(num2))
+                {
+                    config4.setRawAgc(m_db.get_odu_align_agc_gain(num2), m_db.get_odu_align_agc_variable(num2), true);
+                }
+                else
+                {
+                    config4.setRawAgc(0, false, false);
+                }           
+
+                config4.Position = m_db.get_odu_freqx_pos(num2);
+                num20 = m_db[num2];
+                config4.Transponder = num20;
+                config4.Polarization = m_db.get_odu_freqx_polarity(num2);
+                num2++;
+            } while (num2 < ptr4.Length);
+        }
+        num3 = 0;
+        DB_DEV_Config[] ptr5 = channel.SatCR.cfg;
+        if (0 < ptr5.Length)
+        {
+            do
+            {
+                decimal num22;
+                DB_DEV_Config config5 = ptr5[num3];
+                config5.Range = range;
+                config5.Group = m_db.get_odu_ubx_group(num3);
+                num11 = (decimal)id;
+                // A SatCR band is available when its align frequency is above 300 and it has no
+                // fixed frequency entry, which keeps it apart from alignment bands that do have
+                // one.
+                if (((m_db.get_odu_align_freq(num3) > num11) && (m_db.get_odu_freqx(num3) == 0)))
+                {
+                    num9 = 1;
+                }
+                else
+                {
+                    num9 = 0;
+                }
+                config5.Available = num9 != 0;
+                num22 = m_db.get_odu_align_freq(num3);
+                config5.Frequency = num22;
+                config5.Bandwidth = m_db.get_odu_align_bandwidth(num3);
+                num3++;
+            } while (num3 < ptr5.Length);
+        }
+    }
+    
+    /// <summary>
+    /// Applies the stored setup to the device. configure(range, channel) must run after dev.Range
+    /// is set, because every channel config takes that range.
+    /// </summary>
+    public virtual void configure(CDevice dev)
+    {
+        if (m_db != null)
+        {
+            dev.RuntimeCfg = Version;
+            dev.DiseqcMask = DiseqcMask;
+            dev.OutputMask = OutputMask;
+            dev.Range = new CRange(CBand.Ku(), m_db.odu_stblo);
+            dev.Port = Output;
+
+            if (dev.DacAttenuation != null)
+            {
+                dev.DacAttenuation.set(m_db.odu_boot_dac_atten);
+            }
+
+            if (dev.PowerThreshold != null)
+            {
+                int num = m_db.power_threshold;
+                dev.PowerThreshold.set(num);
+                dev.PowerThreshold.Enabled = ((num != 0) ? 1 : 0) != 0;
+            }
+ 
+            configure(dev.Range, dev.Channel);
+            CDevChannel.Config config;
+
+            // Dynamic mode is chosen only when 494/607 commands are not ignored and at least one
+            // of their masks is set; otherwise the fixed boot flag picks fixed or alignment mode.
+            if ((m_db.odu_boot_ignore_494_607)
+                || ((m_db.odu_css_50494 == 0)
+                    && (m_db.odu_css_50607 == 0)))
+            {
+                if (m_db.odu_boot_fixed_css)
+                {
+                    dev.Config.Mode = CDevChannel.MODE.FIXED;
+                    config = dev.Channel.Fixed;
+                }
+                else
+                {
+                    dev.Config.Mode = CDevChannel.MODE.ALIGN;
+                    config = dev.Channel.Align;
+                }
+            }
+            else
+            {
+                dev.Config.Mode = CDevChannel.MODE.DYNAMIC;
+                config = dev.Channel.Dynamic;
+            }
+
+            // In a static-only build, dynamic mode is turned into fixed mode.
+            if (Module1.STATIC_ONLY)
+            {
+                CDevConfig config2 = dev.Config;
+                if (config2.Mode == CDevChannel.MODE.DYNAMIC)
+                {
+                    config2.Mode = CDevChannel.MODE.FIXED;
+                    config = dev.Channel.Fixed;
+                }
+            }
+
+            int num4 = (config.map == 0) ? 0 : 1;
+
+
+            dev.Config.Remap = num4 != 0;
+            dev.Config.Dlnb = m_db.dlnb_db_up_allowed;
+            dev.Config.DlnbStatus.VersionID = m_db.dlnb_versionid;
+            dev.Config.DlnbStatus.UpdatedOnce = m_db.dlnb_updated_once;
+            dev.Config.DlnbStatus.HWID = m_db.dlnb_hwid;
+
+            bool flag2;
+            bool flag = false;
+            bool legacy = m_db.odu_boot_legacy_mode;
+            int outputs = m_db.odu_boot_output_mask;
+
+            int count = 0;
+            for (uint num11 = (uint)outputs; num11 != 0; num11 = num11 >> 1)
+            {
+                count += (int)(num11 & 1);
+            }
+
+            // Outputs count as independent when there is more than one output and some band has a
+            // nonzero group that differs from the whole output mask.
+            if (count > 1)
+            {
+                DB_DEV_Config[] ptr = config.cfg;
+                for (int num2 = 0; num2 < ptr.Length; num2++)
+                {
+                    int num6 = ptr[num2].Group;
+                    if (((num6 != 0) && (num6 != outputs)))
+                    {
+                        flag = true;
+                    }
+                }
+            }
+
+            CDevConfig ptr2 = dev.Config;
+            if (ptr2.Mode == CDevChannel.MODE.DYNAMIC)
+            {
+                ptr2.SupportLegacy = true;
+                dev.Config.Legacy = legacy;
+                dev.Config.EnableRemap = true;
+                dev.Config.Chained = true;
+                dev.Config.EnableDlnb = false;
+                if (flag)
+                {
+                    dev.Config.Output = CDevConfig.OUTPUT.INDEPENDENT;
+                }
+                else
+                {
+                    dev.Config.Output = CDevConfig.OUTPUT.SHARED;
+                }
+            }
+            else
+            {
+                ptr2.Output = ((!flag && !legacy) ? CDevConfig.OUTPUT.SHARED : CDevConfig.OUTPUT.INDEPENDENT);
+                dev.Config.SupportLegacy = (dev.supportLegacyAtStartup());
+                // Outside dynamic mode, legacy mode applies only with more than one output.
+                flag2 = legacy && count > 1;
+                dev.Config.Legacy = flag2;
+                dev.Config.EnableRemap = false;
+                dev.Config.Chained = false;
+                dev.Config.EnableDlnb = true;
+            }
+
+            dev.Config.Input = getInput();
+            dev.Config.InputMap = m_db.odu_ports;
+            dev.Config.SupportSky = m_db.allow_satcr;
+        }
+    }
+
+    public virtual void ToTxtFile(CDevice device, string filename)
+    {
+        prepare(device);
+        StreamWriter llfb = new StreamWriter(filename);
+
+        llfb.WriteLine("[ODU_VER]");
+        llfb.WriteLine("version={0,-20}; {1}", CStringConverter.firmware(m_db.odu_ver, ','), (object)CVersion.Description(m_db.odu_ver));
+        llfb.WriteLine();
+
+        llfb.WriteLine("[ODU_NAME]");
+        llfb.WriteLine("name={0,-23}; symbolic name, can be obtained from BF 04 5A 1D, or when accessing memory", "\"" + CStringConverter.ToName(m_db.odu_name) + "\"");
+        llfb.WriteLine();
+
+        llfb.WriteLine("[ODU_LO]");
+        llfb.WriteLine("stb={0, 5},{1, -5}             ; values to enter for Set Top Box low and high LO", m_db.odu_stblo[BAND.LOW], m_db.odu_stblo[BAND.HIGH]);
+        llfb.WriteLine("input_a={0 ,5},{1, -5}         ; values for option input A - can be 0 for switches ", m_db.get_odu_inlo(POSITION.A)[BAND.LOW], m_db.get_odu_inlo(POSITION.A)[BAND.HIGH]);
+        llfb.WriteLine("input_b={0, 5},{1, -5}         ; values for option input B - can be 0 for switches ", m_db.get_odu_inlo(POSITION.B)[BAND.LOW], m_db.get_odu_inlo(POSITION.B)[BAND.HIGH]);
+        llfb.WriteLine();
+
+        llfb.WriteLine("[ODU_BOOT]");
+        llfb.WriteLine("fixed_css={0,-3}               ; yes\\no, if not, then device starts in dish alignment mode, if yes, fixed channel stacking", m_db.odu_boot_fixed_css ? "yes" : "no");
+        llfb.WriteLine("persistent_css={0,-3}          ; yes\\no, when yes, fixed channels stacking or alignment stacking is restored everytime channels are freed.", m_db.odu_boot_persistent_css ? "yes" : "no");
+        llfb.WriteLine("ignore_494_607={0,-3}          ; yes\\no  when yes, the device will ignore all 494\\607 command, and will stay in fixed channel stacking (it is a security)", m_db.odu_boot_ignore_494_607 ? "yes" : "no");
+        llfb.WriteLine("legacy_mode={0,-3}             ; if no fixed band, option might be to allow legacy mode starting", m_db.odu_boot_legacy_mode ? "yes" : "no");
+        llfb.WriteLine("diseqc_mask={0,-3}             ; indicates which Diseqc should be enabled from 1 to 15 generally ", m_db.odu_boot_diseqc_mask);
+        llfb.WriteLine("output_mask={0,-3}             ; indicates whether all outputs should be stacked on same or different output 0-1-2", m_db.odu_boot_output_mask);
+        // Optional keys are written for Broadcom devices, or on other devices only when the value
+        // is set, so files from other chips leave out unused fields.
+        if (device.Os == OS.BROADCOM || (m_db.odu_boot_hsamp_input || m_db.odu_boot_hsamp_output))
+        {
+            llfb.WriteLine("hsamp_input={0,-3}             ; indicate whether high sampling clock is used for ADC input", m_db.odu_boot_hsamp_input ? "yes" : "no");
+            llfb.WriteLine("hsamp_output={0,-3}            ; indicates whether high sampling clock is used for DAC output", m_db.odu_boot_hsamp_output ? "yes" : "no");
+        }
+        llfb.WriteLine("agc_freeze_universal={0,-3}    ; indicates whether the AGC should be frozen when in universal mode or not", m_db.odu_boot_agc_freeze_universal ? "yes" : "no");
+        llfb.WriteLine("agc_freeze_css={0,-3}          ; indicates whether the AGC should be frozen when in CSS mode", m_db.odu_boot_agc_freeze_css ? "yes" : "no");
+        llfb.WriteLine("dac_atten={0,-3}               ; median value =15 - from 0 to 31", m_db.odu_boot_dac_atten);
+
+        if (device.Os == OS.BROADCOM || (m_db.odu_boot_bs_not_cs))
+        {
+            llfb.WriteLine("bs_not_cs={0,-3}               ; when in universal, indicates whether band stacking or channel stacking should be used", m_db.odu_boot_bs_not_cs ? "yes" : "no");
+        }
+
+
+        int num = m_db.odu_agc;
+        // The AGC is printed as at least 5 hex digits.
+        llfb.WriteLine("agc_input=0x{0,-12        }    ; AGC used when using frozen AGC - 16 MSB significant bits only", num.ToString("X5"));
+
+        if (device.Os == OS.BROADCOM || m_db.power_threshold != 0)
+        {
+            num = m_db.power_threshold;
+            llfb.WriteLine("power_threshold=0x{0,-5  }     ; output gain amplification, 0x6A7D6 - +1.5dB, 0x8E01A - +4.0dB, 0xB2C69 - +6.0dB",  num.ToString("X5"));
+        }
+
+
+        llfb.WriteLine("sat_cd={0,-3}                  ; if no, device answers to A and B command. If yes, device answers to C and D commands.", m_db.odu_boot_sat_cd ? "yes" : "no");
+        llfb.WriteLine("dlnb_db_up_allowed={0,-3}      ; when set does allow DB Updates over DLNB, otherwise DB updates prohibited this way", m_db.dlnb_db_up_allowed ? "yes" : "no");
+        if (device.Os == OS.BROADCOM || m_db.bypass_out_filter)
+        {
+            llfb.WriteLine("bypass_out_filter={0,-3}       ; when set does activate bypassing of output filter in order to reduce power consumption", m_db.bypass_out_filter ? "yes" : "no");
+        }
+        llfb.WriteLine("sat_group={0,-3}               ; satellite group from 0 to 3 to address up to 16 satellites", m_db.odu_boot_sat_group);
+        llfb.WriteLine("sat_single_band={0,-3}         ; if no=>standard quattro or wide band LNB, if yes, 4 independant satellites", m_db.odu_boot_sat_single_band ? "yes" : "no");
+        llfb.WriteLine("allow_satcr={0,-3}             ; this indicates whether SatCR commands should be processed or not", m_db.allow_satcr ? "yes" : "no");
+        llfb.WriteLine("disable_power_savings={0,-3}   ; disabling of power savings reduces potential tuning time, even after long inactivity", m_db.disable_power_savings ? "yes" : "no");
+        llfb.WriteLine("lock_db_update={0,-3}          ; the database is locked so no way to upgrade it", m_db.lock_db_update ? "yes" : "no");
+        if (m_db.dlnb_db_up_allowed)
+        {
+            llfb.WriteLine("disable_dlnb_cwtone={0,-3}     ; disable the CW tone notification. Only DiSEqC 1.0 upgrade.", m_db.disable_dlnb_cwtone ? "yes" : "no");
+        }
+
+        llfb.WriteLine("dlnb_versionid={0,-3}          ; tells the current version of DLNB update file received", m_db.dlnb_versionid);
+        llfb.WriteLine("dlnb_updated_once={0,-3}       ; indicates whether DLNB update was received once or not ( factory defaults).", m_db.dlnb_updated_once ? "yes" : "no");
+        llfb.WriteLine("dlnb_hwid={0,-3}               ; a value between 0 and 7 indicating a mask to which update applies. If 0, verification is disabled", m_db.dlnb_hwid);
+
+        if (m_db.dlnb_tlf_hwid)
+        {
+            llfb.WriteLine("dlnb_tlf_hwid={0,-3}\t          ; indicates DLNB hwid compare method.", m_db.dlnb_tlf_hwid ? "yes" : "no");
+        }
+
+        if (m_db.reserved0 != 0)
+        {
+            // The shift by 13 places the 19 reserved bits at the top of a 32-bit word to match the
+            // text of the comment; for example 1 prints as 0x00002000.
+            num = m_db.reserved0 << 13;
+            llfb.WriteLine("reserved0=0x{0,-12}    ; reserved0 (19 bits from left) for future use", num.ToString("X8"));
+        }
+        if (m_db.reserved1 != 0)
+        {
+            num = m_db.reserved1;
+            llfb.WriteLine("reserved1=0x{0,-12}    ; 32-bits reserved1 for future use", num.ToString("X8"));
+        }
+        llfb.WriteLine();    
+
+        llfb.WriteLine("[ODU_MASK]");
+        llfb.WriteLine("default={0,-16            }    ; give a range or explicit values for alignment, fixed channel stacking mode", Module1.vy((uint)m_db.odu_css_default));
+        llfb.WriteLine("50494={0,-16            }      ; give a range of user bands to be accessible for the 494 standard", Module1.vy((uint)m_db.odu_css_50494));
+        llfb.WriteLine("50607={0,-16            }      ; provide a range of user bands to be accessible for the 607 standard", Module1.vy((uint)m_db.odu_css_50607));
+        if (m_db.odu_css_mask != 0)
+        {
+            llfb.WriteLine("css_map_607={0,-16            }; provide a mapping for the channels", Module1.vy((uint)m_db.odu_css_mask));
+        }
+        llfb.WriteLine();
+
+        llfb.WriteLine("[ODU_BAND]");
+        // Writes all 8 port entries; odu_ports must hold at least 8 values.
+        llfb.Write("map={0}", m_db.odu_ports[0]);
+        for (int i = 1; i < 8; i++)
+        {
+            llfb.Write(",{0}", m_db.odu_ports[i]);
+        }
+        llfb.WriteLine("         ; map all the inputs to each of the ports");
+        llfb.WriteLine();
+        llfb.WriteLine("[ODU_UB_CSS]                ; provide the list of user bands for fixed stacking, 50494, 50607 stacking mode");
+        for (int i = 0; i < 32; i++)
+        {
+            if (m_db.get_odu_ubx(i) != 0)
+            {
+                llfb.Write("UB{0,-2}={1,-20}   ; freq(MHz)", i + 1, Module1.vz(m_db, i));                
+                if (device.Os == OS.ENTROPIC)
+                {
+                    llfb.Write(", group(2 to 6)");
+                }
+
+                if(device.Os == OS.BROADCOM)
+                { 
+                    llfb.Write(", group(1 to 15)");                   
+                }
+                if(device.Os == OS.MXLLORNEREX)
+                {
+                    llfb.Write(", group(1)");
+                }
+
+
+                llfb.Write(", bw(" + device.Range.BandwidthMin + " to " + device.Range.BandwidthMax + " MHz), pin(dec)");
+                if (device.Os == OS.ENTROPIC)
+                {
+                    llfb.Write(", agc boost(-8192=-4dB, 0=0dB, 8192=+4dB)");
+                }
+                llfb.WriteLine();
+            }
+        }
+        llfb.WriteLine();
+
+        llfb.WriteLine("[ODU_UB_ALIGN]              ; provide the list of user bands for alignment");
+        for (int i = 0; i < 32; i++)
+        {
+            // Uses the same 21-bit test as the alignment availability check.
+            if ((m_db.get_odu_align(i) & 0x1fffff) != 0)
+            {
+                llfb.WriteLine("UB{0,-2}={1,-16}       ; frequency(MHz) , AGC(0-automatic, >0 : fixed gain), bandwidth(MHz)", i + 1, Module1.wa(m_db, i));    
+            }
+        }
+        llfb.WriteLine();
+
+        llfb.WriteLine("[ODU_FIXED_FREQ]");
+        for (int i = 0; i < 32; i++)
+        {
+            if (m_db.get_odu_css_default(i) || m_db.get_odu_freqx(i) != 0)
+            {
+                llfb.WriteLine("FREQ{0,-2}={1,-16}     ; satellite option, frequency, polarity : from option, polarity and bands are derived the IF", i + 1, Module1.wb(m_db, i));
+            }
+        }
+        llfb.WriteLine();
+
+        llfb.Close();
+    }
+
+    public virtual void ToBinFile(CDevice device, string filename)
+    {
+        if (device != null)
+        {
+            prepare(device);
+        }
+        // The file is created or truncated before serialize runs, so a failure there leaves an
+        // empty file. With a null device the stored setup is written unchanged.
+        BinaryWriter writer = new BinaryWriter(File.Open(filename, FileMode.Create));
+        writer.Write(m_db.serialize());
+        writer.Close();
+    }
+    public virtual void ToDsqFile(CDevice device, string filename)
+    {
+        prepare(device);
+        // Each filter in the request chain becomes one line of the script, in chain order.
+        CRequest request = CDeviceWriter.Config(COMPRESSION.CWAES, m_db.serialize());
+        if (request != null)
+        {
+            CFilter filter = request.Filter;
+            StreamWriter writer = new StreamWriter(filename);
+            if (filter != null)
+            {
+                do
+                {
+                    writer.WriteLine(filter.SendBuffer);
+                    filter = filter.Next;
+                } while (filter != null);
+            }
+            writer.Close();
+        }
+    }
+
+    /// <summary>
+    /// The text file is written to a temporary name only to go with the update, and it is deleted
+    /// afterwards. Nothing happens if no name is returned or the dialog is cancelled.
+    /// </summary>
+    public virtual void ToLnbFile(CDevice device, string filename)
+    {
+        string ns_name = Module1.vw();
+        if (!(ns_name == null))
+        {
+            CfgFileData v = new CfgFileData();
+            if (m_dlnb == null)
+            {
+                m_dlnb = new DLNB();
+            }
+            if (UCIIP.DLNBDlg.ShowModalDialog(m_dlnb))
+            {
+                ToTxtFile(device, ns_name);
+                v.data = m_db.serialize();
+                m_dlnb.os = device.Os;
+                m_dlnb.signalLevel = device.signalLevel();
+                ParseLib.genDlnbFile(filename, m_dlnb, v.data);
+                if (ns_name != null)
+                {
+                    File.Delete(ns_name);
+                }
+            }
+
+        }
+    }
+    public virtual CRequest ToDsq(CDevice device, string name)
+    {
+        prepare(device);
+        if (name != null)
+        {
+            // The name is set after prepare, so it is what gets serialized; a null name keeps the
+            // stored one.
+            Name = name;
+        }
+        return CDeviceWriter.Config(COMPRESSION.CWAES, m_db.serialize());
+    }
+    /// <summary>
+    /// Works out the input type from the 8 port entries: slots 0-3 are the first band, 4-7 the
+    /// second, and values 15 and above count as unused. It counts the distinct inputs in each half.
+    /// Four distinct inputs in both halves means quattro. When both halves have two distinct inputs
+    /// and are identical slot by slot, it means wideband. sat_cd selects the C/D names instead of
+    /// A/B.
+    /// </summary>
+    public CDevConfig.INPUT getInput()
+    {
+        int i;
+        Dictionary<int, int> dictionary;
+        Dictionary<int, int> dictionary2;
+        int[] odu_ports = m_db.odu_ports;
+        bool flag = true;
+        dictionary = new Dictionary<int, int>();
+        dictionary2 = new Dictionary<int, int>();
+        if ((odu_ports != null)
+            && (odu_ports.Length == 8))
+        {
+            int index;
+            for (i = 0; i < 4; i = index + 1)
+            {
+                int num4;
+                int num3 = odu_ports[i];
+                if (num3 < 15)
+                {
+                    dictionary[num3] = 1;
+                }
+
+                num4 = odu_ports[i + 4];
+                if (num4 < 15)
+                {
+                    dictionary2[num4] = 1;
+                }
+                flag = (odu_ports[i] == odu_ports[i + 4]) ? flag : false;
+                index = i;
+            }
+
+            // The order of these checks matters: 4+4 must be tested before a single 4, and 2+2
+            // before a single 2.
+            if (((dictionary.Count == dictionary2.Count)
+                && (dictionary.Count == 4)))
+            {
+                return CDevConfig.INPUT.QUATTRO_ABCD;
+            }
+
+            if (dictionary.Count == 4)
+            {
+                CDevConfig.INPUT input;
+                if (!m_db.odu_boot_sat_cd)
+                {
+                    input = CDevConfig.INPUT.MONOGIC_A;
+                }
+                else
+                {
+                    input = CDevConfig.INPUT.MONOGIC_C;
+                }
+                return input;
+            }
+
+            if (dictionary2.Count == 4)
+            {
+                CDevConfig.INPUT input;
+                if (!m_db.odu_boot_sat_cd)
+                {
+                    input = CDevConfig.INPUT.MONOGIC_B;
+                }
+                else
+                {
+                    input = CDevConfig.INPUT.MONOGIC_D;
+                }
+                return input;
+            }
+
+            if (((dictionary.Count == dictionary2.Count)
+                && (dictionary.Count == 2)))
+            {
+                if (flag)
+                {
+                    return CDevConfig.INPUT.WIDEBAND_ABCD;
+                }
+                CDevConfig.INPUT input;
+                if (!m_db.odu_boot_sat_cd)
+                {
+                    input = CDevConfig.INPUT.MONOGIC_AB;
+                }
+                else
+                {
+                    input = CDevConfig.INPUT.MONOGIC_CD;
+                }
+                return input;
+            }
+
+            if (dictionary.Count == 2)
+            {
+                CDevConfig.INPUT input;
+                if (!m_db.odu_boot_sat_cd)
+                {
+                    input = CDevConfig.INPUT.QUAD_A;
+                }
+                else
+                {
+                    input = CDevConfig.INPUT.QUAD_C;
+                }
+                return input;
+            }
+
+            if (dictionary2.Count == 2)
+            {
+                CDevConfig.INPUT input;
+                if (!m_db.odu_boot_sat_cd)
+                {
+                    input = CDevConfig.INPUT.QUAD_B;
+                }
+                else
+                {
+                    input = CDevConfig.INPUT.QUAD_D;
+                }
+                return input;
+            }
+        }
+        return CDevConfig.INPUT.UNKNOWN;
+    }
+    public virtual int[] ToArray()
+    {
+        return (int[])m_db;
+    }
+    /// <summary>
+    /// prepare writes the device state into the stored setup before the comparison, so a compare
+    /// changes what will be exported later.
+    /// </summary>
+    public virtual bool compare(CDevice device, int[] refDB)
+    {
+        prepare(device);
+        return q.Compare(refDB, (int[])m_db);
+    }
+
+    /// <summary>
+    /// Copies the live device settings back into the stored setup before any export or compare. It
+    /// clears the mode masks and per-band tables first and then rewrites only the available bands,
+    /// so a band that is no longer available leaves no stale entry behind.
+    /// </summary>
+    private void prepare(CDevice dev)
+    {
+        int id = 300;
+        CDevChannel ptr = dev.Channel;
+        m_db.odu_ver = dev.RuntimeCfg;
+        m_db.odu_boot_legacy_mode = dev.Config.Legacy;
+        m_db.odu_boot_diseqc_mask = dev.DiseqcMask;
+        m_db.odu_boot_output_mask = dev.OutputMask;
+        m_db.odu_stblo = dev.Range.Lo;
+        CDevChannel.Config ptr2 = dev.CurrentChannelConfig;
+
+        byte flag;
+        // With no current channel config this stays 0, so the 494/607 commands are not ignored;
+        // only a non-dynamic mode sets the ignore flag.
+        if (((ptr2 != null) && (ptr2.mode != CDevChannel.MODE.DYNAMIC)))
+        {
+            flag = 1;
+        }
+        else
+        {
+            flag = 0;
+        }
+        m_db.odu_boot_ignore_494_607 = flag != 0;
+        // The channel map is cleared here and written back only when remap is enabled and a
+        // current config exists.
+        m_db.odu_css_mask = 0;
+
+        m_db.dlnb_db_up_allowed = dev.Config.Dlnb;
+        m_db.dlnb_versionid = dev.Config.DlnbStatus.VersionID;
+        m_db.dlnb_updated_once = dev.Config.DlnbStatus.UpdatedOnce;
+        m_db.dlnb_hwid = dev.Config.DlnbStatus.HWID;
+
+
+        int num;
+        if (dev.DacAttenuation != null)
+        {
+            num = dev.DacAttenuation.get();
+        }
+        else
+        {
+            num = 0;
+        }
+        m_db.odu_boot_dac_atten = num;
+
+        if (dev.PowerThreshold != null)
+        {
+            num = dev.PowerThreshold.get();
+        }
+        else
+        {
+            num = 0;
+        }
+
+        m_db.power_threshold = num;
+
+
+        if ((dev.Config.Remap && (ptr2 != null)))
+        {
+            m_db.odu_css_mask = (int)ptr2.map;
+        }
+        if (dev.Config.Input != CDevConfig.INPUT.UNKNOWN)
+        {
+            Module1.vx(m_db, dev.Config, dev.LOFs);
+        }
+        // The three masks are zeroed so the per-band setters below can set bits one band at a
+        // time; a band that is not available keeps its bit cleared.
+        m_db.odu_css_default = 0;
+        m_db.odu_css_50494 = 0;
+        m_db.odu_css_50607 = 0;
+
+        // The align, ubx and freqx entries are cleared for as many slots as each channel table
+        // holds, and these loops must run before the refill loops below.
+        int index = 0;
+        if (0 < ptr.Align.cfg.Length)
+        {
+            do
+            {
+                m_db.set_odu_align(index, 0);
+                index++;
+            } while (index < ptr.Align.cfg.Length);
+        }
+
+        int num6 = 0;
+        if (0 < ptr.Dynamic.cfg.Length)
+        {
+            do
+            {
+                m_db.set_odu_ubx(num6, 0);
+                num6++;
+            } while (num6 < ptr.Dynamic.cfg.Length);
+        }
+
+        int num7 = 0;
+        if (0 < ptr.Fixed.cfg.Length)
+        {
+            do
+            {
+                m_db.set_odu_freqx(num7, 0);
+                num7++;
+            } while (num7 < ptr.Fixed.cfg.Length);
+        }
+        bool flag2 = false;
+        int num2 = 0;
+        DB_DEV_Config[] cfg = ptr.Align.cfg;
+        if (0 < cfg.Length)
+        {
+            DB_DEV_Config config;
+            decimal num8;
+            BAND range;
+            decimal num10;
+            do
+            {
+                config = cfg[num2];
+                if (config.Available)
+                {
+                    flag2 = true;
+                    // In alignment mode the default bit follows the persistent flag, so alignment
+                    // bands are kept as defaults only when persistent stacking is on.
+                    m_db.set_odu_css_default(num2, m_db.odu_boot_persistent_css);
+                    decimal frequency = config.Frequency;
+                    m_db.set_odu_align_freq(num2, frequency);
+
+                    // The fixed gain is written only when the AGC is not marked valid, with the
+                    // variable bit cleared; otherwise the align AGC fields keep whatever earlier
+                    // code left there.
+                    if (!config.AgcValid())
+                    {
+                        m_db.set_odu_align_agc_gain(num2, config.rawAGC());
+                        m_db.set_odu_align_agc_variable(num2, false);
+                    }
+
+                    m_db.set_odu_align_bandwidth(num2, config.Bandwidth);
+                    num8 = config.Transponder;
+                    // The transponder value is truncated to an int to select the band from the
+                    // device range before the position, polarity and band are stored together.
+                    range = dev.Range[decimal.ToInt32(num8)];
+                    num10 = config.Transponder;
+                    m_db.set_odu_freqx(num2, config.Position, config.Polarization, range, num10);
+
+                }
+                num2++;
+            } while (num2 < cfg.Length);
+        }
+
+        // SatCR frequencies share the same align frequency and bandwidth slots as the alignment
+        // bands and are written after them, so for the same index a SatCR band overwrites the
+        // alignment values.
+        if (dev.Config.SupportSky)
+        {
+            int num3 = 0;
+            DB_DEV_Config[] ptr4 = ptr.SatCR.cfg;
+            if (0 < ptr4.Length)
+            {
+                decimal num11;
+                do
+                {
+                    DB_DEV_Config config3 = ptr4[num3];
+                    if (config3.Available)
+                    {
+                        num11 = config3.Frequency;
+                        m_db.set_odu_align_freq(num3, num11);
+                        m_db.set_odu_align_bandwidth(num3, config3.Bandwidth);
+                    }
+                    num3++;
+                } while (num3 < ptr4.Length);
+            }
+        }
+
+        int num4 = 0;
+        DB_DEV_Config[] ptr5 = ptr.Dynamic.cfg;
+        if (0 < ptr5.Length)
+        {
+            DB_DEV_Config config4;
+            do
+            {
+                
+                config4 = ptr5[num4];
+                // Dynamic bands are stored only in dynamic mode. Bit 1 of the standard value sets
+                // the 50494 mask and bit 0 sets the 50607 mask; for example 3 sets both.
+                if ((config4.Available && dev.Config.Mode == CDevChannel.MODE.DYNAMIC))
+                {
+                    bool flag5 = ((((byte)config4._Standard & 2) >> 1) != 0);
+                    m_db.set_odu_css_50494(num4, flag5);
+                    bool flag3 = (((byte)config4._Standard & 1) != 0);
+                    m_db.set_odu_css_50607(num4, flag3);
+                    decimal num13 = config4.Frequency;
+                    m_db.set_odu_ubx_freq(num4, num13);
+                    m_db.set_odu_ubx_group(num4, config4.Group);
+                    m_db.set_odu_ubx_bandwidth(num4, config4.Bandwidth);
+                    m_db.set_odu_ubx_pin(num4, config4.Pin);
+
+                    if (config4.AgcValid())
+                    {
+                        m_db.set_odu_align_agc_value(num4, config4.rawAGC());
+                        // The AGC variable bit is kept only when bit 20 is set and the align
+                        // frequency of that slot is not 300.
+                        bool variable = config4.AgcBit20() && m_db.get_odu_align_freq(num4) != (decimal)id;
+                        m_db.set_odu_align_agc_variable(num4, variable);
+                    }
+                }
+                num4++;
+            } while (num4 < ptr5.Length);
+        }
+        bool flag4 = false;
+        int num5 = 0;
+        DB_DEV_Config[] ptr6 = ptr.Fixed.cfg;
+        if (0 < ptr6.Length)
+        {
+            DB_DEV_Config config5;
+            decimal num14;
+            decimal num16;
+            BAND range3;
+            decimal num18;
+            do
+            {
+                config5 = ptr6[num5];
+                if (config5.Available)
+                {
+
+                    flag4 = true;
+                    m_db.set_odu_css_default(num5, true);
+                    num16 = config5.Frequency;
+                    m_db.set_odu_ubx_freq(num5, num16);
+                    m_db.set_odu_ubx_group(num5, config5.Group);
+                    m_db.set_odu_ubx_bandwidth(num5, config5.Bandwidth);
+                    // The PIN is always stored as 0 for fixed bands.
+                    m_db.set_odu_ubx_pin(num5, 0);
+
+                    // Fixed-band AGC is skipped in dynamic mode so it cannot overwrite the AGC
+                    // that the dynamic loop above stored for the same slot.
+                    if (((config5.AgcValid())
+                        && (dev.Config.Mode != CDevChannel.MODE.DYNAMIC)))
+                    {
+                        m_db.set_odu_align_agc_value(num5, config5.rawAGC());
+                        bool variable = config5.AgcBit20() && m_db.get_odu_align_freq(num5) != (decimal)id;
+                        m_db.set_odu_align_agc_variable(num5, variable);
+                    }
+
+                    num14 = config5.Transponder;
+                    range3 = dev.Range[decimal.ToInt32(num14)];
+                    num18 = config5.Transponder;
+                    m_db.set_odu_freqx(num5, config5.Position, config5.Polarization, range3, num18);
+                }
+                num5++;
+            } while (num5 < ptr6.Length);
+        }
+        // Fixed-stacking boot is set only when some fixed band is available and no alignment band
+        // is; any available alignment band forces alignment-mode boot even if fixed bands exist.
+        m_db.odu_boot_fixed_css = flag4 && !flag2;
+    }
+
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Maps a packed key to a database description read from lines like "a,b = \"text\"".
+/// </summary>
+public class CDbMapFile : CTxtFile
+{
+    protected Dictionary<uint, string> m_map;
+
+    public CDbMapFile(string fileName) : base(fileName)
+    {
+        bool flag = false;
+        try
+        {
+            if (m_sr == null)
+            {
+                flag = true;
+            }
+            else
+            {
+                m_map = new Dictionary<uint, string>();
+                if (!m_sr.EndOfStream)
+                {
+                    do
+                    {
+                        string[] strArray = CStringConverter.splitAssign(m_sr.ReadLine());
+                        // Reading stops at the first line that splitAssign rejects, not only at
+                        // end of file.
+                        if (strArray == null)
+                            break;
+                        else
+                        {
+                            int index1 = 0;
+                            if (0 < strArray.Length)
+                            {
+                                do
+                                {
+                                    strArray[index1] = strArray[index1].Trim();
+                                    ++index1;
+                                }
+                                while (index1 < strArray.Length);
+                            }
+                            if (strArray.Length == 2)
+                            {
+                                string[] source = strArray[0].Split(',');
+                                uint num1 = 0U;
+                                ushort result1;
+                                ushort result2;
+                                if (source.Length == 2 && ushort.TryParse(source[0], out result1) && ushort.TryParse(source[1], out result2))
+                                    num1 = (uint)result1 << 8 | result2;
+                                // A left side that doesn't parse stores under key 0. A repeated
+                                // key keeps the last line's text, with surrounding quotes removed.
+                                m_map[num1] = strArray[1].Trim('"');
+                            }
+                        }
+                    }
+                    while (!m_sr.EndOfStream);
+                }
+                // The map is fully loaded here, so the text reader is closed and never reused.
+                m_sr.Close();
+                flag = true;
+            }
+        }
+        finally
+        {
+            if (!flag)
+                base.Dispose(true);
+        }
+    }
+
+    public bool getDescForDbCrc(uint crc, ref string desc)
+    {
+        // desc is overwritten with null when no entry matches.
+        return m_map.TryGetValue(crc, out desc);
+    }
+}

@@ -1,0 +1,705 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+public class CPlot : IDisposable
+{
+    public delegate void PaintEventHandler(Graphics g, RectangleF area);
+
+    public delegate int ZoomEventHandler(int index, int step);
+
+    public class ScaleInfo
+    {
+        public int min;
+
+        public int max;
+
+        public int graduation;
+
+        public int step;
+
+        public ScaleInfo(int min, int graduation, int step, int max)
+        {
+            this.min = min;
+            this.max = max;
+            this.graduation = graduation;
+            this.step = step;
+        }
+
+        
+        public ScaleInfo()
+        {
+            min = 0;
+            max = 1;
+            graduation = 0;
+            step = 1;
+        }
+    }
+
+    protected class MouseHandler
+    {
+        public MouseEventHandler Move;
+
+        public MouseEventHandler Down;
+
+        public MouseEventHandler Up;
+
+        public EventHandler Leave;
+
+        public MouseHandler(MouseEventHandler move, MouseEventHandler down, MouseEventHandler up, EventHandler leave)
+        {
+            Move = move;
+            Down = down;
+            Up = up;
+            Leave = leave;
+        }
+    }
+
+    protected class Legend
+    {
+        public enum Shape
+        {
+            Line,
+            Rectangle,
+            Symbol
+        }
+
+        public Shape shape;
+
+        public Color color;
+
+        public string name;
+
+        public Legend(Shape shape, Color color, string name)
+        {
+            this.shape = shape;
+            this.color = color;
+            this.name = name;
+        }
+    }
+
+    protected enum GRID
+    {
+        BOTTOM,
+        CENTER
+    }
+
+    private PaintEventHandler m_paint;
+
+    private GRID m_layout;
+
+    private Panel m_view;
+
+    private Button m_zoomIn;
+
+    private Button m_zoomOut;
+
+    private HScrollBar m_hScrollBar;
+
+    private BufferedGraphicsContext m_bufGfxMgr;
+
+    private BufferedGraphics m_bufGfx;
+
+    private int m_width;
+
+    private int m_height;
+
+    private RectangleF m_rect;
+
+    private int m_scale;
+
+    private float m_scrollX;
+
+    private float m_translateX;
+
+    private ScaleInfo m_scaleInfo_x;
+
+    private ScaleInfo m_scaleInfo_y;
+
+    protected Pen m_pen;
+
+    protected Font m_font;
+
+    protected Font m_bold;
+
+    protected StringFormat m_format;
+
+    protected event PaintEventHandler Paint
+    {
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+        add
+        {
+            m_paint = (PaintEventHandler)System.Delegate.Combine(m_paint, value);
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+        remove
+        {
+            m_paint = (PaintEventHandler)System.Delegate.Remove(m_paint, value);
+        }
+    }
+
+    protected GRID Layout
+    {
+        get
+        {
+            return m_layout;
+        }
+        set
+        {
+            m_layout = value;
+        }
+    }
+
+    protected PointF GridOrigin
+    {
+        get
+        {
+            // In BOTTOM layout the horizontal axis runs along the bottom edge; in CENTER layout it
+            // sits halfway between top and bottom.
+            float x = m_rect.Left;
+            float y = m_rect.Bottom;
+            if (m_layout == GRID.CENTER)
+            {
+                double bottom = m_rect.Bottom;
+                double num = (bottom - m_rect.Top) * 0.5;
+                y = (float)(m_rect.Top + num);
+            }
+
+            PointF result = new PointF(x, y);
+            return result;
+        }
+    }
+
+    
+    protected float PixelX(float value)
+    {
+        double left = m_rect.Left;
+        ScaleInfo scaleInfoX = m_scaleInfo_x;
+        // Maps a value on the x scale to a pixel column, without scroll offset: (value - min) *
+        // graduation / step + left. With min 900, graduation 40, step 100 and left 0, the value
+        // 1150 lands at 100 px.
+        return (float)((double)((float)value - scaleInfoX.min) * (double)scaleInfoX.graduation / scaleInfoX.step + left);
+    }
+
+    
+    protected float PixelY(float value)
+    {
+        double bottom = m_rect.Bottom;
+        ScaleInfo scaleInfoY = m_scaleInfo_y;
+        // Y grows downward on screen, so the offset is subtracted from the bottom edge; the value
+        // equal to min sits on the bottom line.
+        return (float)(bottom - ((double)value - (double)scaleInfoY.min) * scaleInfoY.graduation / (double)scaleInfoY.step);
+    }
+
+    [System.Runtime.CompilerServices.IndexerName("CoordinateX")]
+    protected int this[float index]
+    {
+        get
+        {
+            double num = index - (double)m_rect.Left;
+            ScaleInfo scaleInfoX = m_scaleInfo_x;
+            // Inverse of PixelX that also removes the scroll offset. The cast to int happens
+            // before the multiply, so the pixel distance is truncated first; graduation must be
+            // non-zero or this divides by zero.
+            return (int)(num - (double)m_translateX) * scaleInfoX.step / scaleInfoX.graduation + scaleInfoX.min;
+        }
+    }
+
+    protected float TranslateX => m_translateX;
+
+    protected ScaleInfo ScaleInfoX => m_scaleInfo_x;
+
+    protected ScaleInfo ScaleInfoY => m_scaleInfo_y;
+
+    protected RectangleF Rectangle => m_rect;
+
+    protected MouseHandler Mouse
+    {
+        // Handlers are only ever added, never removed, so assigning twice subscribes the same
+        // events twice.
+        set
+        {
+            if (value.Move != null)
+            {
+                m_view.MouseMove += value.Move;
+            }
+
+            if (value.Down != null)
+            {
+                m_view.MouseDown += value.Down;
+            }
+
+            if (value.Up != null)
+            {
+                m_view.MouseUp += value.Up;
+            }
+
+            if (value.Leave != null)
+            {
+                m_view.MouseLeave += value.Leave;
+            }
+        }
+    }
+
+    protected Cursor Cursor
+    {
+        set
+        {
+            m_view.Cursor = value;
+        }
+    }
+
+    public CPlot(CResource resource, Panel panel, ScaleInfo x, ScaleInfo y)
+    {
+        m_scale = 0;
+        m_scaleInfo_x = x;
+        m_scaleInfo_y = y;
+        m_bufGfxMgr = BufferedGraphicsManager.Current;
+        m_zoomIn = new Button();
+        m_zoomOut = new Button();
+        m_hScrollBar = new HScrollBar();
+        m_view = new CDoubleBufferedPanel();
+        panel.Controls.Add(m_zoomIn);
+        panel.Controls.Add(m_zoomOut);
+        panel.Controls.Add(m_hScrollBar);
+        panel.Controls.Add(m_view);
+        // The bottom 25 px of the host panel hold the zoom buttons and scroll bar; the plot view
+        // gets the rest of the height.
+        int num = panel.Height - 25;
+        m_zoomIn.Location = new Point(5, num);
+        m_zoomIn.Size = new Size(25, 23);
+        m_zoomIn.UseVisualStyleBackColor = true;
+        m_zoomIn.Image = resource[CResource.ICON.ZOOM_IN];
+        m_zoomIn.Text = null;
+        m_zoomIn.Click += button_zoom_in_Click;
+        m_zoomOut.Location = new Point(35, num);
+        m_zoomOut.Size = new Size(25, 23);
+        m_zoomOut.UseVisualStyleBackColor = true;
+        m_zoomOut.Image = resource[CResource.ICON.ZOOM_OUT];
+        m_zoomOut.Text = null;
+        m_zoomOut.Click += button_zoom_out_Click;
+        m_hScrollBar.Anchor = (AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+        m_hScrollBar.Location = new Point(65, num);
+        m_hScrollBar.Size = new Size(panel.Width - 65, 23);
+        m_hScrollBar.Scroll += hScrollBar_Scroll;
+        m_view.Anchor = (AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
+        m_view.Location = new Point(0, 0);
+        m_view.Size = new Size(panel.Width, num);
+        // -1 never equals a real size, so the first paint always allocates the back buffer.
+        m_width = -1;
+        m_height = -1;
+        Color black = Color.Black;
+        m_pen = new Pen(black);
+        m_font = new Font("arial", 8f, FontStyle.Regular);
+        m_bold = new Font("arial", 8f, FontStyle.Bold);
+        m_format = new StringFormat();
+        m_view.Paint += onPaint;
+    }
+
+    private void clean()
+    {
+        BufferedGraphics bufGfx = m_bufGfx;
+        if (bufGfx != null)
+        {
+            bufGfx.Dispose();
+        }
+    }
+
+    public void Invalidate()
+    {
+        m_view.Invalidate();
+    }
+
+    
+    protected void autoscaleX(int graduationX, int stepX, int min, int max)
+    {
+        // Fallback scale: min is rounded down to a multiple of graduationX and the caller's
+        // graduation and step are kept if no candidate below fits. graduationX must be non-zero.
+        m_scaleInfo_x.min = min / graduationX * graduationX;
+        m_scaleInfo_x.graduation = graduationX;
+        m_scaleInfo_x.step = stepX;
+        if (max == min)
+        {
+            // Widens an empty range to one unit so the division below never divides by zero.
+            max = min + 1;
+        }
+
+        int i = 1;
+        if (1 <= stepX)
+        {
+            do
+            {
+                // Tries step sizes 1..stepX and takes the first whose pixel spacing reaches
+                // graduationX. The spacing is computed from the view height, even on the x axis.
+                int num = (int)(double)m_rect.Height * i / ((max - min) * stepX) * stepX;
+                if (num >= graduationX && num != 0)
+                {
+                    m_scaleInfo_x.min = min;
+                    m_scaleInfo_x.graduation = num;
+                    m_scaleInfo_x.step = i;
+                    break;
+                }
+
+                i++;
+            }
+            while (i <= stepX);
+        }
+    }
+
+    
+    public void autoscaleX()
+    {
+        // Resets the zoom level to its start value; a subclass sets the step for that level as a
+        // side effect.
+        m_scale = zoom(0, 0);
+        System.Drawing.Rectangle rectangle = m_view.ClientRectangle;
+        ScaleInfo scaleInfo = m_scaleInfo_x;
+        int max = scaleInfo.max;
+        int min = scaleInfo.min;
+        if (max > min)
+        {
+            // Pixels per step if the whole min..max range filled the view width. For example, 600
+            // px * 100 / 1450 gives 41 after integer division. Graduation is only raised, never
+            // lowered, so the range fills at least the visible width.
+            int num = rectangle.Width * scaleInfo.step / (max - min);
+            scaleInfo = m_scaleInfo_x;
+            if (scaleInfo.graduation < num)
+            {
+                scaleInfo.graduation = num;
+            }
+        }
+    }
+
+    private void hScrollBar_Scroll(object sender, ScrollEventArgs e)
+    {
+        if (e.OldValue != e.NewValue)
+        {
+            // Normalises the scroll position to about 0..1, which assumes the scroll bar keeps its
+            // default maximum, where the greatest reachable value is 91.
+            m_scrollX = e.NewValue / 91f;
+            m_view.Invalidate();
+        }
+    }
+
+    private void button_zoom_in_Click(object sender, EventArgs e)
+    {
+        m_scale = zoom(m_scale, -1);
+    }
+
+    private void button_zoom_out_Click(object sender, EventArgs e)
+    {
+        m_scale = zoom(m_scale, 1);
+    }
+
+    private void onPaint(object sender, PaintEventArgs e)
+    {
+        Size size = m_view.Size;
+        bool reallocate = true;
+        // The buffer is reused only when the width is unchanged and the height is non-zero. The
+        // flag written into m_height here is overwritten when the buffer is reallocated.
+        if (m_width == size.Width)
+        {
+            Size size2 = m_view.Size;
+            int width = (size2.Height == 0 ? 1 : 0);
+            m_height = width;
+            reallocate = width != 0;
+        }
+
+        BufferedGraphics bufGfx;
+        if (reallocate)
+        {
+            Size size3 = m_view.Size;
+            m_width = size3.Width;
+            Size size4 = m_view.Size;
+            m_height = size4.Height;
+            m_rect = m_view.ClientRectangle;
+            bufGfx = m_bufGfx;
+            if (bufGfx != null)
+            {
+                bufGfx.Dispose();
+            }
+
+            System.Drawing.Rectangle targetRectangle = new System.Drawing.Rectangle(0, 0, m_width, m_height);
+            // Allocates a back buffer matching the view; the previous buffer is disposed first so
+            // only one is held at a time.
+            BufferedGraphics bufGfx2 = m_bufGfxMgr.Allocate(m_view.CreateGraphics(), targetRectangle);
+            m_bufGfx = bufGfx2;
+            bufGfx2.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+        }
+
+        // Scrolling is enabled only when the scale's max lies past the right edge. The translation
+        // is negative, between 0 and (width - maxPixel), scaled by the scroll fraction.
+        float num = PixelX(m_scaleInfo_x.max);
+        if (num > m_rect.Right)
+        {
+            m_hScrollBar.Enabled = true;
+            double num2 = (int)(m_rect.Width - (double)num);
+            m_translateX = (float)(m_scrollX * num2);
+        }
+        else
+        {
+            m_hScrollBar.Enabled = false;
+            m_translateX = 0f;
+        }
+
+        bufGfx = m_bufGfx;
+        paint(bufGfx.Graphics, m_rect);
+        bufGfx = m_bufGfx;
+        bufGfx.Render(e.Graphics);
+    }
+
+    protected
+    void paint_pixel(float x, float y)
+    {
+        m_bufGfx.Graphics.DrawLine(m_pen, x - 3f, y, x + 3f, y);
+        m_bufGfx.Graphics.DrawLine(m_pen, x, y - 3f, x, y + 3f);
+    }
+
+    protected
+    void paint_coordinates(string coordinates)
+    {
+        m_format.Alignment = StringAlignment.Near;
+        m_format.LineAlignment = StringAlignment.Near;
+        m_bufGfx.Graphics.DrawString(coordinates, m_font, Brushes.Black, 0f, 0f, m_format);
+    }
+
+    protected
+    void paint_grid(bool axisX, bool axisY)
+    {
+        PointF gridOrigin = GridOrigin;
+        Pen pen = m_pen;
+        Color black = Color.Black;
+        pen.Color = black;
+        // The axes are drawn 3 px wide and the pen goes back to 1 px for ticks; later drawing
+        // inherits whatever width and colour the shared pen has.
+        m_pen.Width = 3f;
+        m_bufGfx.Graphics.DrawLine(m_pen, m_rect.Left, gridOrigin.Y, m_rect.Right, gridOrigin.Y);
+        m_bufGfx.Graphics.DrawLine(m_pen, m_rect.Left, m_rect.Top, m_rect.Left, m_rect.Bottom);
+        m_pen.Width = 1f;
+        if (m_scaleInfo_x.graduation != 0)
+        {
+            m_format.Alignment = StringAlignment.Center;
+            m_format.LineAlignment = StringAlignment.Near;
+            ScaleInfo scaleInfoX = m_scaleInfo_x;
+            int num = scaleInfoX.min;
+            // Labels run from min up to the first tick at or past max. Ticks scrolled left of the
+            // plot edge are skipped.
+            if (num < scaleInfoX.max + scaleInfoX.step)
+            {
+                do
+                {
+                    double num2 = PixelX(num);
+                    float num3 = (float)(m_translateX + num2);
+                    if ((double)num3 >= (double)m_rect.Left)
+                    {
+                        m_bufGfx.Graphics.DrawLine(m_pen, num3, gridOrigin.Y, num3, gridOrigin.Y + 4f);
+                        int value = num;
+                        string s = value.ToString();
+                        m_bufGfx.Graphics.DrawString(s, m_font, Brushes.Gray, num3, gridOrigin.Y + 4f, m_format);
+                        if (axisX)
+                        {
+                            m_bufGfx.Graphics.DrawLine(m_pen, num3, m_rect.Bottom, num3, m_rect.Top);
+                        }
+                    }
+
+                    scaleInfoX = m_scaleInfo_x;
+                    int step = scaleInfoX.step;
+                    num += step;
+                }
+                while (num < scaleInfoX.max + scaleInfoX.step);
+            }
+        }
+
+        if (m_scaleInfo_y.graduation != 0)
+        {
+            m_format.Alignment = StringAlignment.Far;
+            m_format.LineAlignment = StringAlignment.Center;
+            float num4 = m_rect.Bottom;
+            if ((double)num4 >= (double)m_rect.Top)
+            {
+                do
+                {
+                    m_bufGfx.Graphics.DrawLine(m_pen, m_rect.Left - 4f, num4, m_rect.Left, num4);
+                    double num5 = (double)m_rect.Bottom - (double)num4;
+                    ScaleInfo scaleInfoY = m_scaleInfo_y;
+                    // Converts the pixel height back to a scale value. Labels whose text contains
+                    // a '.' are not drawn, so only whole values get a label and a grid line.
+                    float label = (float)((float)scaleInfoY.step * num5 / (float)scaleInfoY.graduation + (float)scaleInfoY.min);
+                    string text = label.ToString();
+                    int num6 = text.IndexOf('.');
+                    if (num6 < 0)
+                    {
+                        m_bufGfx.Graphics.DrawString(text, m_font, Brushes.Gray, m_rect.Left - 4f, num4, m_format);
+                        if (axisY)
+                        {
+                            m_bufGfx.Graphics.DrawLine(m_pen, m_rect.Left, num4, m_rect.Right, num4);
+                        }
+                    }
+
+                    // Steps upward by one graduation per tick; graduation must be positive or this
+                    // loop never ends.
+                    num4 = (float)((double)num4 - (double)m_scaleInfo_y.graduation);
+                }
+                while ((double)num4 >= (double)m_rect.Top);
+            }
+        }
+    }
+
+    protected
+    void paint_legend(Legend[] legend)
+    {
+        // The legend sits 22 px below the plot area, inside the strip that holds the buttons.
+        PointF point = new PointF(m_rect.X, m_rect.Bottom + 22f);
+        m_format.Alignment = StringAlignment.Near;
+        m_format.LineAlignment = StringAlignment.Center;
+        int num = 0;
+        if (0 < legend.Length)
+        {
+            do
+            {
+                RectangleF rectangleF = new RectangleF(point.X, point.Y - 5f, 20f, 10f);
+                Legend legend2 = legend[num];
+                switch (legend2.shape)
+                {
+                    case Legend.Shape.Line:
+                        {
+                            m_pen.Width = 3f;
+                            Pen pen = m_pen;
+                            Color color = legend[num].color;
+                            pen.Color = color;
+                            double num2 = rectangleF.Height * 0.5;
+                            double num3 = rectangleF.Height * 0.5;
+                            m_bufGfx.Graphics.DrawLine(m_pen, rectangleF.Left, (float)((float)rectangleF.Top + (float)num3), rectangleF.Right, (float)((float)rectangleF.Top + (float)num2));
+                            break;
+                        }
+                    case Legend.Shape.Rectangle:
+                        {
+                            m_pen.Width = 1f;
+                            Pen pen2 = m_pen;
+                            Color color = Color.Black;
+                            pen2.Color = color;
+                            // A new brush is created on every call and not disposed.
+                            m_bufGfx.Graphics.FillRectangle(new SolidBrush(legend[num].color), rectangleF);
+                            m_bufGfx.Graphics.DrawRectangle(m_pen, rectangleF.X, rectangleF.Y, rectangleF.Width, rectangleF.Height);
+                            break;
+                        }
+                    case Legend.Shape.Symbol:
+                        m_bufGfx.Graphics.DrawString("XX", m_font, new SolidBrush(legend2.color), point, m_format);
+                        break;
+                }
+
+                double width = rectangleF.Width;
+                // The name starts just after the 20 px swatch; each entry then advances by the
+                // text width plus a 20 px gap.
+                point.X = (float)((float)point.X + (float)width);
+                m_bufGfx.Graphics.DrawString(legend[num].name, m_font, Brushes.Black, point, m_format);
+                SizeF sizeF = m_bufGfx.Graphics.MeasureString(legend[num].name, m_font, point, m_format);
+                double num4 = sizeF.Width + 20.0;
+                point.X = (float)((float)point.X + (float)num4);
+                num++;
+            }
+            while (num < legend.Length);
+        }
+    }
+
+    
+    protected void autoscaleY(int graduationY, int stepY, int min, int max)
+    {
+        // Same search as autoscaleX, applied to the y scale; graduationY must be non-zero.
+        m_scaleInfo_y.min = min / graduationY * graduationY;
+        m_scaleInfo_y.graduation = graduationY;
+        m_scaleInfo_y.step = stepY;
+        if (max == min)
+        {
+            max = min + 1;
+        }
+
+        int i = 1;
+        if (1 <= stepY)
+        {
+            do
+            {
+                int num = (int)(double)m_rect.Height * i / ((max - min) * stepY) * stepY;
+                if (num >= graduationY && num != 0)
+                {
+                    m_scaleInfo_y.min = min;
+                    m_scaleInfo_y.graduation = num;
+                    m_scaleInfo_y.step = i;
+                    break;
+                }
+
+                i++;
+            }
+            while (i <= stepY);
+        }
+    }
+
+    /// <summary>
+    /// Hook for subclasses: it receives the current zoom level and a delta of -1, 0 or 1 and
+    /// returns the level to store. The base class keeps the level unchanged.
+    /// </summary>
+    protected virtual int zoom(int index, int step)
+    {
+        return index;
+    }
+
+    protected virtual void paint(Graphics g, RectangleF area)
+    {
+    }
+
+    protected
+    PointF[] Trapezoid(float center, int top, int bottom, bool up)
+    {
+        PointF gridOrigin = GridOrigin;
+        float num;
+        if (up)
+        {
+            float y = gridOrigin.Y;
+            // The apex height is half way between the axis and the top. The else branch adds Top
+            // to a midpoint that already includes it.
+            num = (float)((y - m_rect.Top) * 0.5);
+        }
+        else
+        {
+            float bottom2 = m_rect.Bottom;
+            float y2 = gridOrigin.Y;
+            double num2 = (y2 + (double)bottom2) * 0.5;
+            num = (float)(m_rect.Top + num2);
+        }
+
+        PointF[] array = new PointF[4];
+        float num3 = m_translateX;
+        // Points 0 and 3 form the base, `bottom` units wide on the axis; points 1 and 2 form the
+        // top edge, `top` units wide. All four points are shifted by the current scroll offset.
+        // Intersection relies on this point order.
+        double num4 = (float)bottom * 0.5;
+        PointF pointF = new PointF((float)((double)PixelX((float)(center - num4)) + (double)num3), gridOrigin.Y);
+        array[0] = pointF;
+        float num5 = m_translateX;
+        double num6 = (float)top * 0.5;
+        PointF pointF2 = new PointF((float)((double)PixelX((float)(center - num6)) + (double)num5), num);
+        array[1] = pointF2;
+        float num7 = m_translateX;
+        PointF pointF3 = new PointF((float)((double)PixelX((float)(center + num6)) + (double)num7), num);
+        array[2] = pointF3;
+        float num8 = m_translateX;
+        PointF pointF4 = new PointF((float)((double)PixelX((float)(center + num4)) + (double)num8), gridOrigin.Y);
+        array[3] = pointF4;
+        return array;
+    }
+
+    protected virtual void Dispose(bool disposing)
+    {
+        if (disposing)
+        {
+            clean();
+        }
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
