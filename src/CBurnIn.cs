@@ -1,3 +1,4 @@
+using ArrayHelper = CByteArray;
 using System.Runtime.CompilerServices;
 
 public class CBurnIn

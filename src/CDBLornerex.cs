@@ -870,7 +870,7 @@ public class CDBLornerex : CDevice.IDatabase
     public virtual bool compare(CDevice device, int[] refDB)
     {
         prepare(device);
-        return q.Compare(refDB, (int[])m_db);
+        return System.Linq.Enumerable.SequenceEqual(refDB, (int[])m_db);
     }
 
     /// <summary>

@@ -64,6 +64,13 @@ public class CByteArray
     return index;
   }
 
+  public int PushBack(byte[] obj, int offset, int count) {
+    int index = m_data.Length;
+    Array.Resize(ref m_data, count + index);
+    Array.Copy(obj, offset, m_data, index, count);
+    return index;
+  }
+
   public int PushBack(byte obj) {
     int index = m_data.Length;
     Array.Resize(ref m_data, 1 + index);
@@ -179,7 +186,7 @@ class CFramePowerOffIIPin : CFramePowerOffII
     // 4. Only the low 8 bits of pin are kept.
     Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
     m_frame.send[0] += 1;
-    aer += " (PIN)";
+    m_name += " (PIN)";
     m_frame.send[4] = (byte)pin;
   }
 
@@ -217,7 +224,7 @@ class CFrameSwitchOnCwCenterIIPin : CFrameSwitchOnCwCenterII
   {
     Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
     m_frame.send[0] += 1;
-    aer += " (PIN)";
+    m_name += " (PIN)";
     m_frame.send[4] = (byte)pin;
   }
 
@@ -252,7 +259,7 @@ class CFrameSwitchOnCwCenter20MHZIIPin : CFrameSwitchOnCwCenter20MHZII
   {
     Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
     m_frame.send[0] += 1;
-    aer += " (PIN)";
+    m_name += " (PIN)";
     m_frame.send[4] = (byte)pin;
   }
 
@@ -287,7 +294,7 @@ class CFrameSwitchAllOnIIPin : CFrameSwitchAllOnII
   {
     Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
     m_frame.send[0] += 1;
-    aer += " (PIN)";
+    m_name += " (PIN)";
     m_frame.send[4] = (byte)pin;
   }
 
@@ -322,7 +329,7 @@ class CFrameChannelChangeIIPin : CFrameChannelChangeII
   {
     Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
     m_frame.send[0] += 1;
-    aer += " (PIN)";
+    m_name += " (PIN)";
     m_frame.send[4] = (byte)pin;
   }
 
@@ -357,7 +364,7 @@ class CFramePowerOffIPin : CFramePowerOffI
   {
     Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
     m_frame.send[2] += 2;
-    aer += " (PIN)";
+    m_name += " (PIN)";
     m_frame.send[5] = (byte)pin;
   }
 
@@ -393,7 +400,7 @@ class CFrameChannelChangeIPin : CFrameChannelChangeI
   {
     Array.Resize(ref m_frame.send, m_frame.send.Length + 1);
     m_frame.send[2] += 2;
-    aer += " (PIN)";
+    m_name += " (PIN)";
     m_frame.send[5] = (byte)pin;
   }
 

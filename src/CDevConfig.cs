@@ -22,11 +22,21 @@ public class CDevConfig
         WIDEBAND_C = (1 << 4) | (1 << 5),
         WIDEBAND_D = (1 << 6),
         WIDEBAND_ABCD = (1 << 6) | (1 << 5) | (1 << 4),
+
+        // Names of the same inputs by the satellites on each half of the port map: four inputs
+        // on one half are one quattro satellite, two per half a wideband pair.
+        MONOGIC_A = QUATTRO_A, MONOGIC_B = QUATTRO_B, MONOGIC_C = QUATTRO_C, MONOGIC_D = QUATTRO_D,
+        MONOGIC_AB = WIDEBAND_AB, MONOGIC_CD = WIDEBAND_CD,
+        QUAD_A = WIDEBAND_A, QUAD_B = WIDEBAND_B, QUAD_C = WIDEBAND_C, QUAD_D = WIDEBAND_D,
     }
 
     public enum OUTPUT
     {
-        INDEPENDENT, SHARED
+        INDEPENDENT, SHARED,
+        /// <summary>One group per port; a single port is stored as SHARED.</summary>
+        INDEPENDENT_ALL,
+        /// <summary>Outputs shown one by one: an output without user bands shows its label.</summary>
+        SINGLE = INDEPENDENT
     }
 
     public INPUT Input;

@@ -898,10 +898,10 @@ public class CDevice
 			{
 				// Standard bit 2 marks EN50494 bands. A new EN50494 band gets an error when 8 or
 				// more earlier ones share its group.
-				if ((db_DEV_Config._Standard & 2) != 0)
+				if (((int)db_DEV_Config._Standard & 2) != 0)
 				{
 					num++;
-					if ((db_DEV_Config2._Standard & 2) != 0 && num >= 8)
+					if (((int)db_DEV_Config2._Standard & 2) != 0 && num >= 8)
 					{
 						cfg[index].Errors = "Too many User Band configured in EN50494";
 						return;

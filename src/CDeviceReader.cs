@@ -1,3 +1,4 @@
+using z = CByteArray;
 using System;
 
 	public class CDeviceReader
@@ -68,7 +69,7 @@ using System;
                         cNvramRead.Count = num2 <= num ? num2 : num;
                         // The loop stops on a failed answer or when Copy reports nothing copied,
                         // which prevents an endless loop on empty replies.
-                        if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) != 0 || z.Copy(cNvramRead.Data, numArray, length) == 0)
+                        if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || z.Copy(cNvramRead.Data, numArray, length) == 0)
                         {
                             break;
                         }
@@ -126,7 +127,7 @@ using System;
                 // The pause after entering read mode comes before the first read request.
                 Module1.Sleep(100U);
                 cNvramRead.Count = 8;
-                if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
                 {
                     // size becomes the body length after the header, e.g. 1024 total with an
                     // 8-byte header leaves 1016. The final progress update uses this reduced size.
@@ -144,7 +145,7 @@ using System;
                                 cNvramRead.Count = size - num;
                                 // The loop stops on a failed answer or when BurnIn.add rejects a
                                 // chunk.
-                                if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) != 0 || !@params.BurnIn.add(cNvramRead.Data))
+                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || !@params.BurnIn.add(cNvramRead.Data))
                                 {
                                     break;
                                 }
@@ -193,7 +194,7 @@ using System;
                 CNvramRead cNvramRead = new CNvramRead();
                 Module1.Sleep(100U);
                 cNvramRead.Count = 8;
-                if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
                 {
                     size = size - cNvramRead.Data.Length;
                     if (cLongTermLog.setHeader(cNvramRead.Data, size))
@@ -204,7 +205,7 @@ using System;
                             do
                             {
                                 cNvramRead.Count = size - num;
-                                if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) != 0 || !cLongTermLog.add(cNvramRead.Data))
+                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || !cLongTermLog.add(cNvramRead.Data))
                                 {
                                     break;
                                 }
@@ -259,7 +260,7 @@ using System;
 				// The first read of 10 bytes covers the 4-byte prefix plus the start of the
 				// payload.
 				cNvramRead.Count = 10;
-                if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
                 {
                     buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
                     if (4 <= ((byte[])buffer).Length)
@@ -274,7 +275,7 @@ using System;
                             do
                             {
                                 cNvramRead.Count = num1 - length;
-                                if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) != 0)
+                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0)
                                 {
                                     break;
                                 }
@@ -332,7 +333,7 @@ using System;
             int count = @params.Spectrum.Size;
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Count = count;
-            if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0)
+            if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
             {
                 do
                 {
@@ -353,7 +354,7 @@ using System;
                     // The short pause between chunk requests is kept before each further read.
                     Module1.Sleep(20U);
                 }
-                while (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0);
+                while (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0);
             }
             pic.burst_term();
         }
@@ -376,7 +377,7 @@ using System;
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Count = 4;
             cNvramRead.Sleep = 1U;
-            if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0)
+            if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
             {
                 buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
                 int byteIdx1 = (int)((byte[])buffer)[0] << 8;
@@ -385,7 +386,7 @@ using System;
                 // bytes are requested next.
                 cNvramRead.Count = num1;
                 Module1.Sleep(20U);
-                if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
                 {
                     do
                     {
@@ -404,7 +405,7 @@ using System;
                         cNvramRead.Count = num1 - num;
                         Module1.Sleep(20U);
                     }
-                    while (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0);
+                    while (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0);
                 }
             }
             pic.burst_term();
@@ -434,7 +435,7 @@ using System;
             z buffer = new z(0);
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Sleep = 1U;
-            if (acquisitionRestart.onAnswer((CRequest)pic.send_frame((CSpectrumAcquisitionRestart)acquisitionRestart)) == 0)
+            if (acquisitionRestart.onAnswer(pic.send_frame((CSpectrumAcquisitionRestart)acquisitionRestart)) == 0)
             {
                 Module1.Sleep(20U);
                 // The restart answer may already carry the prefix and some payload; only if it has
@@ -446,7 +447,7 @@ using System;
                 else
                 {
                     cNvramRead.Count = 4;
-                    if (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                    if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
                         buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
                     Module1.Sleep(20U);
                 }
@@ -460,7 +461,7 @@ using System;
                     cNvramRead.Count = num1 - length;
                     if (cNvramRead.Count > 0)
                     {
-                        while (cNvramRead.onAnswer((CRequest)pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                        while (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
                         {
                             int num2 = cNvramRead.Data.Length;
                             length = num2 + length;

@@ -15,6 +15,7 @@
 					next = (CFilter)new CNvramEnterPersoWo(0);
 					numArray = db;
 					break;
+				case COMPRESSION.CWAES:
 				case COMPRESSION.RLE:
 					// If RLE encoding yields null, the raw data is written with the plain enter
 					// frame instead.

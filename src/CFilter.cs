@@ -87,6 +87,13 @@ public class CFilter
     }
 
     [Browsable(false)]
+    public String Name
+    {
+        get { return m_name; }
+        set { m_name = value; }
+    }
+
+    [Browsable(false)]
     public UInt32 Sleep
     {
         get { return m_frame.sleep; }

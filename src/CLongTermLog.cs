@@ -1,3 +1,4 @@
+using ArrayHelper = CByteArray;
 using System;
 using System.Runtime.CompilerServices;
 

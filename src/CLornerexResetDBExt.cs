@@ -7,7 +7,7 @@ public class CLornerexResetDBExt : CLornerexResetDB
         : base(2)
     {
         // Marks the name so this frame can be told apart from the base reset frame.
-        aer += " Ext";
+        m_name += " Ext";
     }
 
     public static CLornerexResetDBExt fromArray(byte[] data)

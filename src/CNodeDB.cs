@@ -160,7 +160,7 @@ public class CNodeDB : CNode
                                 // taken.
                                 if ((global.Probe.Group & local2.Group) != 0)
                                 {
-                                    if ((local2._Standard & CDevChannel.STANDARD.EN50494) != CDevChannel.STANDARD.INVALID)
+                                    if ((local2._Standard & STANDARD.EN50494) != STANDARD.INVALID)
                                     {
                                         // EN50494 slots are filled densely in the order met.
                                         m_global.EN50494[channel] = local2;
@@ -168,7 +168,7 @@ public class CNodeDB : CNode
                                     }
 
                                     config3 = local1.cfg[k];
-                                    if (((config3._Standard & CDevChannel.STANDARD.EN50607) != CDevChannel.STANDARD.INVALID) && j != 0)
+                                    if (((config3._Standard & STANDARD.EN50607) != STANDARD.INVALID) && j != 0)
                                     {
                                         // EN50607 configs go to the lowest still-free bit of the
                                         // map; that bit is then cleared. With map 0b1010 the first

@@ -150,11 +150,11 @@ public class CNodePic : CNode
                     break;
                 case GET.VOLTAGES:
                     double[] voltages = m_global.Pic.read_voltages();
-                    sValue = (voltages != null) ? CStringConverter.ToVoltageString(voltages, voltages.Length) : "";
+                    sValue = (voltages != null) ? CStringConverter.JoinDoubles(voltages, voltages.Length) : "";
                     break;
                 case GET.TIMINGS:
                     timings = m_global.Pic.read_timings();
-                    sValue = (timings != null) ? CStringConverter.ToTimingString(timings, timings.Length) : "";
+                    sValue = (timings != null) ? CStringConverter.JoinUInts(timings, timings.Length) : "";
                     break;
                 case GET.POWER:
                     // 1 when powered, else 0; both are stored in "$pic".
@@ -200,7 +200,7 @@ public class CNodePic : CNode
             }
             while (true);
 
-            str4 = (timings != null) ? CStringConverter.ToTimingString(timings, timings.Length) : "";
+            str4 = (timings != null) ? CStringConverter.JoinUInts(timings, timings.Length) : "";
             output("NODE PROG Set Timings   " + str4);
             m_global.Pic.send_timings(timings);
         }

@@ -1,3 +1,4 @@
+using z = CByteArray;
 using System.ComponentModel;
 
 internal class CNvramRead : CNvramFilter

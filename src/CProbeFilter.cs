@@ -1,5 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
+using aa = CFramePowerOffIIPin;
+using ab = CFrameSwitchOnCwCenterIIPin;
+using ac = CFrameSwitchOnCwCenter20MHZIIPin;
+using ad = CFrameSwitchAllOnIIPin;
+using ae = CFrameChannelChangeIIPin;
+using af = CFramePowerOffIPin;
+using ag = CFrameChannelChangeIPin;
 
 	public class CProbeFilter
 	{

@@ -1,3 +1,4 @@
+using z = CByteArray;
 	public class CRequestParser
 	{
 		/// <summary>

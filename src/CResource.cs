@@ -98,6 +98,13 @@ public class CResource {
 		return mStringEntries[id];
 	}
 
+	// The views read the same entries through get and the indexers.
+	public Image get(ICON id) { return Get(id); }
+	public Image get(IMAGE id) { return Get(id); }
+	public string get(STRING id) { return Get(id); }
+	public Image this[ICON id] { get { return Get(id); } }
+	public string this[STRING id] { get { return Get(id); } }
+
 	public Icon Icon {
 		get { return mIcon; }
 		set { mIcon = value; }

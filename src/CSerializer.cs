@@ -1,3 +1,4 @@
+using z = CByteArray;
 public class CSerializer
 {
     private static byte FIELD_UNSIGNED_INT = 0;

@@ -1,3 +1,4 @@
+using z = CByteArray;
 using System.ComponentModel;
 using System.Drawing.Design;
 

@@ -214,10 +214,10 @@ public partial class CUbEditor : CPlot
             Brush result = null;
             switch (polarization)
             {
-                case POLARIZATION.RHCP:
+                case POLARIZATION.VERTICAL:
                     result = new SolidBrush(Color.FromArgb(224, 247, 172, 0));
                     break;
-                case POLARIZATION.LHCP:
+                case POLARIZATION.HORIZONTAL:
                     result = new SolidBrush(Color.FromArgb(224, 60, 218, 236));
                     break;
             }
@@ -234,13 +234,13 @@ public partial class CUbEditor : CPlot
             Brush result = null;
             switch (standard)
             {
-                case STANDARD.DVB_S:
+                case STANDARD.EN50607:
                     result = new SolidBrush(Color.FromArgb(224, 60, 218, 236));
                     break;
-                case STANDARD.DVB_S2:
+                case STANDARD.EN50494:
                     result = new SolidBrush(Color.FromArgb(224, 247, 172, 0));
                     break;
-                case STANDARD.DVB_S2_X:
+                case STANDARD.EN50XXX:
                     result = new SolidBrush(Color.FromArgb(224, 85, 226, 69));
                     break;
             }
@@ -317,8 +317,8 @@ public partial class CUbEditor : CPlot
             double num2 = array[1].Y - 4.0;
             g.DrawString(cfg.Channelizer, m_bold, new SolidBrush(color), (float)num, (float)((double)(float)num2 - (double)(float)((float)m_font.Height * 2f)), m_format);
             double num3 = array[1].Y - 4.0;
-            g.DrawString(cfg.EN50494, m_font, this[STANDARD.DVB_S2], (float)num, (float)((double)(float)num3 - (double)(float)m_font.Height), m_format);
-            g.DrawString(cfg.EN50607, m_font, this[STANDARD.DVB_S], (float)num, (float)((double)array[1].Y - 4.0 - 0.0), m_format);
+            g.DrawString(cfg.EN50494, m_font, this[STANDARD.EN50494], (float)num, (float)((double)(float)num3 - (double)(float)m_font.Height), m_format);
+            g.DrawString(cfg.EN50607, m_font, this[STANDARD.EN50607], (float)num, (float)((double)array[1].Y - 4.0 - 0.0), m_format);
         }
         else
         {

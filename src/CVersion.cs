@@ -5,7 +5,7 @@ using System.IO;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using nsUtil;
+using CRawData = CByteArray;
 
 public partial class CVersion
 {

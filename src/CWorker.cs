@@ -440,7 +440,7 @@ public class CWorker
         {
             do
             {
-                num = (int)filter.sleep + num + 1;
+                num = (int)filter.Sleep + num + 1;
                 filter = filter.Next;
             }
             while (filter is not null);

@@ -2,7 +2,7 @@ using UCIIP;
 
 public class CDevEntropic : CDevice
 {
-	public CDevEntropic(CDevice.TYPE type, int item, uint fw, uint cfg) : base(CDevice.OS.ENTROPIC, type, item, fw, cfg) {
+	public CDevEntropic(CDevice.TYPE type, int item, uint fw, uint cfg) : base(OS.ENTROPIC, type, item, fw, cfg) {
 		this.m_bwMin = 1; this.m_bwMax = 127;
 		this.m_outFreqMin = 950; this.m_outFreqMax = 2150;
 		this.SupportChain = true;
@@ -60,7 +60,7 @@ public class CDevEntropic : CDevice
 		
 
 
-	public override UCIIP.CRequest ToDsq(string friendlyName) {
+	public override CRequest ToDsq(string friendlyName) {
 		// The current setup is saved so the temporary downgrade below only affects the request
 		// being built and is restored after it.
 		bool Legacy = Config.Legacy;
@@ -69,7 +69,7 @@ public class CDevEntropic : CDevice
 
 		if(Item == 5151 && Config.Mode == CDevChannel.MODE.FIXED) {
 			if(this.RuntimeFw < 10) {
-				UCIIP.Module1.yk ("The setup option \"Static + Legacy\" is not supported by the current firmware of your device.\n"+
+				Module1.yk ("The setup option \"Static + Legacy\" is not supported by the current firmware of your device.\n"+
 					"Only the Static output will work.\nPlease contact Lornerex support for the latest firmware of your device.");
 				Config.Legacy = false;
 				DiseqcMask = 2;
@@ -142,7 +142,7 @@ public class CDevEntropic : CDevice
 }
 public class CDevBroadcom : CDevice
 {
-	public CDevBroadcom(CDevice.TYPE type, int item, uint fw, uint cfg) : base(CDevice.OS.BROADCOM, type, item, fw, cfg) {
+	public CDevBroadcom(CDevice.TYPE type, int item, uint fw, uint cfg) : base(OS.BROADCOM, type, item, fw, cfg) {
 		this.m_bwMin = 1; this.m_bwMax = 64;
 		this.m_outFreqMin = 300; this.m_outFreqMax = 2347;
 		this.SupportChain = true;
@@ -159,7 +159,7 @@ public class CDevBroadcom : CDevice
 }
 public class CDevMxlLornerex : CDevice
 {
-	public CDevMxlLornerex(CDevice.TYPE type, int item, uint fw, uint cfg) : base(CDevice.OS.MXLLORNEREX, type, item, fw, cfg) {
+	public CDevMxlLornerex(CDevice.TYPE type, int item, uint fw, uint cfg) : base(OS.MXLLORNEREX, type, item, fw, cfg) {
 		this.m_bwMin = 1; this.m_bwMax = 80;
 		this.m_outFreqMin = 800; this.m_outFreqMax = 2347;
 		// This item only offers the plain dynamic and fixed modes, none of the independent or

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using SN = System.Runtime.InteropServices;
-using ProgressDelegate = UCIIP_DLL.Module1.ProgressDelegate;
 
 public class CSerialize
 {
@@ -272,7 +271,7 @@ public class CfgFileData
   public DLNB dlnb;
 }
 
-internal class ParseLib
+internal partial class ParseLib
 {
   private CProgress.CAtom m_progress;
   private ProgressDelegate progressDelegate;

@@ -115,7 +115,7 @@ namespace UCIIP
    {
     // In Alignment mode, the checkbox alone decides availability, and a checked channel takes the
     // combined group.
-    if (m_channelConfig.mode == CDevChannel.Mode.Alignment)
+    if (m_channelConfig.mode == CDevChannel.MODE.ALIGN)
     {
      if (m_checkBox[i].Checked)
      {
@@ -254,7 +254,7 @@ namespace UCIIP
     }
     // When no available channel matches, this falls back to the requested group itself.
     if (m_channelsGroup == 0) m_channelsGroup = m_group;
-    if (m_channelConfig.mode == CDevChannel.Mode.Alignment)
+    if (m_channelConfig.mode == CDevChannel.MODE.ALIGN)
      Text = "Alignment Channel Selection";
     
     int ypos;

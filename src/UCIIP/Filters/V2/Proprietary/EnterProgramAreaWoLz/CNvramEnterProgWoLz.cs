@@ -10,6 +10,8 @@ namespace UCIIP.Filters.V2.Proprietary.EnterProgramAreaWoLz
 			return frame.probe(data, 2, 1) ? frame : null;
 		}
 
+		protected const string NAME = "[Proprietary] Enter Program Area (Write LZ)";
+
 		public CNvramEnterProgWoLz(int offset)
 			: base("Enter Program Area (Write LZ)", 5, offset)
 		{

@@ -30,7 +30,7 @@ namespace UCIIP.Filters.V2.Symbolic.ChannelChangeII
 			m_band = CBand.Ku();
 			m_lo = new LO(9750, 10600);
 
-			this.Transponder = m_band[BAND.LOW];
+			this.Transponder = m_band.get_Frequency(BAND.LOW);
 		}
 
 		[Category("Properties")]

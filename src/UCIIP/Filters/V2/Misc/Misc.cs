@@ -1,0 +1,3 @@
+namespace UCIIP.Filters.V2.Misc
+{
+}
