@@ -390,6 +390,8 @@ public partial class CVersion
 
     public CVersion.Probe load(CfgFileData cfgFileData)
     {
+        if (cfgFileData == null)
+            return null;
         var marker = new UInt32[130];
         return load(cfgFileData.data, marker, cfgFileData.dlnb);
     }

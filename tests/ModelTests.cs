@@ -1,0 +1,138 @@
+using UCIIP.Devices;
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+public class ModelTests
+{
+    public static CDevice CatalogueDevice(int item)
+    {
+        CDevice dev = CVersion.Instance().Devices.Single(d => d.Item == item);
+        CVersion.Instance().setDefault(dev);
+        return dev;
+    }
+
+    /// <summary>The device's configuration, as Save to file writes it.</summary>
+    public static CDevice.IDatabase Database(CDevice dev)
+    {
+        return (CDevice.IDatabase)typeof(CDevice).GetField("m_database", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dev);
+    }
+
+    private static byte[] binary(CDevice dev, Scratch s)
+    {
+        string file = s.File(Guid.NewGuid() + ".bin");
+        Database(dev).ToBinFile(dev, file);
+        return File.ReadAllBytes(file);
+    }
+
+    [Fact]
+    public void EditedDefaultConfigurationGoesThroughTextAndBinaryFilesUnchanged()
+    {
+        using (var s = new Scratch())
+        {
+            CDevice dev = CatalogueDevice(5151);
+            DB_DEV_Config[] bands = dev.CurrentChannelConfig.cfg;
+            bands[1].Frequency = 1266.5m;
+            bands[9].Bandwidth = 30;
+            byte[] image = binary(dev, s);
+            Database(dev).ToTxtFile(dev, s.File("edited.txt"));
+            File.WriteAllBytes(s.File("edited.bin"), image);
+
+            foreach (string name in new[] { "edited.txt", "edited.bin" })
+            {
+                CatalogueDevice(5151);
+                CDevice loaded = CVersion.Instance().load(s.File(name)).Devices.Single();
+                Assert.Equal(1266.5m, loaded.CurrentChannelConfig.cfg[1].Frequency);
+                Assert.Equal(30, loaded.CurrentChannelConfig.cfg[9].Bandwidth);
+                Assert.Equal(image, binary(loaded, s));
+            }
+        }
+    }
+
+    [Theory]
+    [InlineData(5151, ".dsq")]
+    [InlineData(5376, ".txt")]
+    [InlineData(5227, ".bin")]
+    public void LoadingAFileFindsItsCatalogueDevice(int item, string kind)
+    {
+        using (var s = new Scratch())
+        {
+            CDevice dev = CatalogueDevice(item);
+            string file = s.File("config" + kind);
+            if (kind == ".dsq") Database(dev).ToDsqFile(dev, file);
+            if (kind == ".txt") Database(dev).ToTxtFile(dev, file);
+            if (kind == ".bin") Database(dev).ToBinFile(dev, file);
+            CVersion.Probe probe = CVersion.Instance().load(file);
+            Assert.Equal(item, probe.Devices.Single().Item);
+            Assert.Equal(dev.ProdCfg, probe.Configuration);
+        }
+    }
+
+    [Fact]
+    public void MalformedTextFileIsRefused()
+    {
+        using (var s = new Scratch())
+        {
+            CDevice dev = CatalogueDevice(5151);
+            Database(dev).ToTxtFile(dev, s.File("good.txt"));
+            string[] lines = File.ReadAllLines(s.File("good.txt"));
+            File.WriteAllLines(s.File("bad.txt"), lines.Select(l => l.StartsWith("UB2 ") ? "UB2 =1258,3,forty,256" : l));
+            Assert.Null(CVersion.Instance().load(s.File("bad.txt")));
+            File.WriteAllLines(s.File("bad.txt"), lines.Select(l => l.StartsWith("50494") ? "50494=1-40" : l));
+            Assert.Null(CVersion.Instance().load(s.File("bad.txt")));
+        }
+    }
+
+    [Fact]
+    public void UpdateFolderHoldsAnImageOfEachTextFileAndTheirIndex()
+    {
+        using (var s = new Scratch())
+        {
+            foreach (int item in new[] { 5151, 5376 })
+            {
+                CDevice dev = CatalogueDevice(item);
+                Database(dev).ToTxtFile(dev, s.File(item + ".txt"));
+            }
+            CVersion.Instance().generatUpdate(s.Folder);
+            string folder = s.File("update");
+            byte[] index = File.ReadAllBytes(Path.Combine(folder, "cfg.bin"));
+            var records = index.Skip(12).ToArray();
+            Assert.Equal(records.Length, BitConverter.ToInt32(index, 8));
+            Assert.Equal(Module1.crc32(records), BitConverter.ToUInt32(index, 2));
+            // Records: CRC32, version, name, file; each field a type, a length and the value.
+            var files = new System.Collections.Generic.List<string>();
+            for (int r = 0; r < records.Length; )
+            {
+                uint crc = BitConverter.ToUInt32(records, r + 2);
+                int name = records[r + 13], file = records[r + 15 + name];
+                string bin = System.Text.Encoding.ASCII.GetString(records, r + 16 + name, file);
+                byte[] image = File.ReadAllBytes(Path.Combine(folder, bin));
+                Assert.Equal(CDBLornerex.Size, image.Length);
+                Assert.Equal(new CDBLornerex(image).CRC32, crc);
+                files.Add(bin);
+                r += 16 + name + file;
+            }
+            Assert.Equal(new[] { "5151.bin", "5376.bin" }, files.OrderBy(f => f));
+        }
+    }
+
+    [Fact]
+    public void DlnbFileOfAStaticConfigurationIsReadBackAsADlnbChain()
+    {
+        using (var s = new Scratch())
+        {
+            CDevice dev = CatalogueDevice(5376);
+            var dlnb = new DLNB { sid = 7, ubid = 3 };
+            ParseLib.genDlnbFile(s.File("update.lnb"), dlnb, binary(dev, s));
+            CRequest chain = CRequestParser.Dlnb(CProbeFilter.load(s.File("update.lnb")));
+            var request = Assert.IsType<CFrameDlnbCfgRequest>(chain.Filter);
+            Assert.Equal(8, request.Packets);
+            var first = Assert.IsType<CFrameDlnbConfig>(request.Next);
+            Assert.Equal(1210, first.OutputFreq);
+            Assert.Equal(11494 - 9750, first.InputFreq);
+            Assert.Equal(POLARIZATION.HORIZONTAL, first.Polarization);
+        }
+    }
+}
