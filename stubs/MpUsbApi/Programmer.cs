@@ -62,8 +62,8 @@ namespace MpUsbApi
             return string.Equals(vidPid, wanted, StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>LNB output: the chosen voltage, limited by what the supply can give.</summary>
-        public double LnbVoltage { get { return Voltage == 0 ? 0.0 : Math.Min(Voltage, Supply - 0.5); } }
+        /// <summary>LNB output: the chosen voltage while the supply is at least 10 V, else what the supply gives.</summary>
+        public double LnbVoltage { get { return Voltage == 0 ? 0.0 : Supply >= 10.0 ? Voltage : Supply - 0.5; } }
 
         /// <summary>A receiver on the bus sends a frame; the sniffer reports it.</summary>
         public void Inject(byte[] frame)
