@@ -81,7 +81,7 @@ public class CNodeFrame : CNode
             while (i < m_params.Length);
         }
 
-        output("NODE Frame send(" + frame.ToString() + "), receive(" + frame.receive + "), toggle(" + frame.toggle + ")");
+        output("NODE Frame send(" + CStringConverter.ToHex(frame.send) + "), receive(" + frame.receive + "), toggle(" + frame.toggle + ")");
         // A null reply is the only failure signal; nothing is stored for the script.
         if (m_global.Pic.send_frame(frame) == null)
         {

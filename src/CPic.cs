@@ -205,6 +205,18 @@ public partial class CPic
     return sent;
   }
 
+  /// <summary>Set once the worker stops the programmer.</summary>
+  public bool Stopped
+  {
+    get { return m_stopped; }
+  }
+
+  /// <summary>Writes a line to the programmer's console.</summary>
+  public void log (string text)
+  {
+    writeLog (text);
+  }
+
   public partial class CEeprom
   {
     private const byte CMD_READ = 0x45;

@@ -30,6 +30,8 @@ namespace MpUsbApi
         public int Temperature = 38;
         public uint InUse;
         public readonly int[] Tuned = new int[32];
+        /// <summary>Bank (position, polarisation, band) each user band was last tuned to.</summary>
+        public readonly byte[] Switches = new byte[32];
         public int Resets;
 
         private enum AREA { NONE, PERSO, PROGRAM, CAPTURE }
@@ -42,7 +44,7 @@ namespace MpUsbApi
         {
             string image = Environment.GetEnvironmentVariable("MPUSB_DEVICE_IMAGE");
             if (string.IsNullOrEmpty(image))
-                image = Path.Combine(Path.GetDirectoryName(typeof(Device).Assembly.Location), "device.bin");
+                image = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Device).Assembly.CodeBase).LocalPath), "device.bin");
             Perso = File.Exists(image) ? File.ReadAllBytes(image) : new byte[0];
             Factory = (byte[])Perso.Clone();
             Firmware = number(Environment.GetEnvironmentVariable("MPUSB_DEVICE_FIRMWARE"), 20);
@@ -167,6 +169,8 @@ namespace MpUsbApi
                     int fr = Frequency(f[1] >> 3) - 100;
                     if (fr < 0) fr = 0;
                     return new byte[] { 0x74, (byte)((f[1] & 0xF8) | ((fr >> 8) & 7)), (byte)fr };
+                case 0x7E:
+                    return f.Length == 2 ? new byte[] { 0x74, (byte)(f[1] & 0xF8), Switches[f[1] >> 3] } : null;
                 case 0x70:
                 case 0x71:
                     return channelChangeII(f);
@@ -189,6 +193,7 @@ namespace MpUsbApi
             if ((Available & (1u << ub)) == 0) return null;
             if (f[0] == 0x71 && f.Length >= 5 && (Perso[0xCC + 2 * ub] | Perso[0xCD + 2 * ub] << 8) != f[4]) return null;
             int t = ((f[1] & 7) << 8) | f[2];
+            Switches[ub] = f[3];
             tune(ub, t == 0 ? 0 : t + 100);
             return null;
         }
@@ -198,6 +203,7 @@ namespace MpUsbApi
         {
             int ub = f[3] >> 5;
             int t = ((f[3] & 7) << 8) | f[4];
+            Switches[ub] = (byte)((f[3] >> 3) & 3);
             if (f[2] == 0x5C && f.Length >= 6 && (Perso[0xCC + 2 * ub] | Perso[0xCD + 2 * ub] << 8) != f[5]) return null;
             tune(ub, t == 0 ? 0 : t);
             return null;
