@@ -240,6 +240,23 @@ public class CDevice
 		}
 	}
 
+	/// <summary>
+	/// Output connectors of the current chip on the picture of a multi-chip item: chips 0 and 2
+	/// on the right, 1 and 3 on the left, one row of two ports per chip pair (5620: one port per
+	/// chip, each on its own row).
+	/// </summary>
+	public void updateOutputOffset(System.Drawing.Point[] pos)
+	{
+		int chip = (int)this.getOutputChipNumber();
+		bool left = (chip & 1) != 0;
+		int row = this.Item == 5620 ? chip : chip >> 1;
+		for (int i = 0; i < 2; i++)
+		{
+			int x = left ? pos[i].X + 40 : pos[i].X + 334;
+			pos[i] = new System.Drawing.Point(x, pos[i].Y + 146 + row * 96 + i * 48);
+		}
+	}
+
 	public uint getOutputChipNumber()
 	{
 		if (this.Os == OS.ENTROPIC)

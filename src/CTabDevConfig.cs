@@ -602,13 +602,13 @@ public class CTabDevConfig : ConfigView
 	}
 	private void onDragEnter(object sender, DragEventArgs e)
 	{
-		string file = Module1.ys(e);
+		string file = Module1.checkDsqFile(e);
 		if ( file != null )
 			e.Effect = DragDropEffects.Copy;
 	}
 	private void onDragDrop(object sender, DragEventArgs e)
 	{
-		String filename = Module1.ys(e);
+		String filename = Module1.checkDsqFile(e);
 		if (filename != null )
 		  raise_LoadFile(filename);
 	}

@@ -39,7 +39,7 @@ public class CTabDevOut
 		const int MIN_ID_F = -26;
 
 
-		bool isAgcVisible = ((dev.AGC != null) && UCI.ADVANCED_MODE);
+		bool isAgcVisible = ((dev.AGC != null) && Module1.ADVANCED_MODE);
 
 		//
 		//- Set Ubands Sat Changers Alignment -
@@ -136,9 +136,9 @@ public class CTabDevOut
 		//- Hover tips Range -
 		/***********************/
 		CRange rangeShv = dev.Range;
-		string tipFreq  = UCI.Range("Intermediate Frequency",rangeShv.OutFreqMin,rangeShv.OutFreqMax);
-		string tipBw    = UCI.Range("Bandwidth",rangeShv.BandwidthMin,rangeShv.BandwidthMax);
-		string tipTrans = UCI.Range("Frequency",rangeShv.TransponderMin,rangeShv.TransponderMax);
+		string tipFreq  = Module1.Range("Intermediate Frequency",rangeShv.OutFreqMin,rangeShv.OutFreqMax);
+		string tipBw    = Module1.Range("Bandwidth",rangeShv.BandwidthMin,rangeShv.BandwidthMax);
+		string tipTrans = Module1.Range("Frequency",rangeShv.TransponderMin,rangeShv.TransponderMax);
 		string tipAgc   = null;
 
 		if (isAgcVisible)

@@ -127,6 +127,12 @@ public static partial class Module1
         return ext == ".dsq" || ext == ".bin" || ext == ".txt" ? files[0] : null;
     }
 
+    /// <summary>Tooltip of a value range, e.g. "Bandwidth (from 1 MHz to 64 MHz)".</summary>
+    public static string Range(string name, int min, int max)
+    {
+        return name + " (from " + min + " MHz to " + max + " MHz)";
+    }
+
     /// <summary>Shows or hides a property in a PropertyGrid by changing its Browsable attribute.</summary>
     public static void Edit_property(System.ComponentModel.BrowsableAttribute attribute, bool browsable)
     {

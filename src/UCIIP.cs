@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
+using CEntryList = RefEntryList;
+using CTransponderList = cp;
 
 #region XML parsing
 
@@ -612,7 +614,7 @@ public class CDbManager
 		}
 		else if (sender == data.del)
 		{
-			if (CGlobal.askYesNo(m_data.panel, "You are about to remove the entry: \"" + m_entry.Description + "\"\nDo you want to continue ?"))
+			if (Module1.yo(m_data.panel, "You are about to remove the entry: \"" + m_entry.Description + "\"\nDo you want to continue ?"))
 			{
 				CEntryList	entries	= new CEntryList(m_entries);
 				int	index	= entries.RemoveElementAt(entries.Find(m_entry));

@@ -197,7 +197,8 @@ namespace UCIIP
 
 			if (this.Parent != null)
 			{
-				this.Parent.Invalidate(this.Region);
+				// Without a region of its own the whole parent is repainted (Mono refuses a null region).
+				this.Parent.Invalidate();
 
 				this.Invalidate();
 			}
