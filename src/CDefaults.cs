@@ -782,7 +782,7 @@ class CSectorInfo
 
 // list of CSectorInfo objects for a specific os
 
-class CSectorInfoList
+partial class CSectorInfoList
 {
   private OS m_sys;
 

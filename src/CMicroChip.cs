@@ -146,10 +146,10 @@ public partial class CPic : IDisposable
     return m_driver.init ();
   }
 
-  public void closeDriver ([SN.MarshalAs (SN.UnmanagedType.U1)] bool del)
+  public void closeDriver ([SN.MarshalAs (SN.UnmanagedType.U1)] bool full)
   {
     m_driver.close ();
-    if (!del)
+    if (!full)
       return;
     m_driver.Dispose ();
   }
@@ -208,7 +208,7 @@ public partial class CPic : IDisposable
   }
 
   [return: SN.MarshalAs (SN.UnmanagedType.U1)]
-  public bool checkLNBPower ([SN.MarshalAs (SN.UnmanagedType.U1)] bool set)
+  public bool checkLNBPower ([SN.MarshalAs (SN.UnmanagedType.U1)] bool warning)
   {
     var numArray = read_voltages ();
     // Supply voltage must be at least 10 V before the LNB rail is checked. A short or missing
@@ -218,7 +218,7 @@ public partial class CPic : IDisposable
       if (numArray[1] >= 10.0)
         return true;
       // The retry passes false, so a rail that stays low is tried only once.
-      if (set && send_cmd (CFG.CFG_SET_13V, true) == 0)
+      if (warning && send_cmd (CFG.CFG_SET_13V, true) == 0)
       {
         // The 3 s wait gives the 13 V rail time to settle before it is measured again.
         Module1.Sleep (3000U);

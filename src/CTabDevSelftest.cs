@@ -68,7 +68,7 @@ using System.Linq;
  *		readAgain Button
  */
 
-public class CTabDevSelftest : CPlot
+public partial class CTabDevSelftest : CPlot
 {
 	private enum REQUEST { NONE, BURN_IN, LTL, SPECTRUM };
 	
@@ -452,12 +452,12 @@ public class CTabDevSelftest : CPlot
 				// negative.
 				for(int index=ScaleInfoX.min; index<samples.Count; index++)
 				{
-					float		X		= (float)(TranslateX+get_PixelX(index+1f));
+					float		X		= (float)(TranslateX+PixelX(index+1f));
 					int			value	= samples[index];
 					// Reboot and error counts are drawn offset from the bottom of the Y scale, so
 					// a value of 0 sits on the lowest gridline and not at temperature 0.
-					float		Yreboot	= get_PixelY(ScaleInfoY.min+value);
-					float		Ytc	= get_PixelY(samples.get_Temperature(index));
+					float		Yreboot	= PixelY(ScaleInfoY.min+value);
+					float		Ytc	= PixelY(samples.Temperature(index));
 	
 					// The first point only seeds the previous position; a segment is drawn only
 					// once the previous X is inside the plot area, which also clips points
@@ -561,12 +561,12 @@ public class CTabDevSelftest : CPlot
 				{
 					// Each log is placed at its own starting hour, so separate logs land side by
 					// side on one time axis.
-					float	X		= (float)(TranslateX+get_PixelX((float)header.Hours+index+1));
-					float	Yc		= get_PixelY(samples.get_Temperature(index));
+					float	X		= (float)(TranslateX+PixelX((float)header.Hours+index+1));
+					float	Yc		= PixelY(samples.Temperature(index));
 					// Channelizer and reboot counts share the temperature axis, offset from its
 					// minimum like the burn-in reboot trace.
-					float	YnumChannelizers	= get_PixelY(ScaleInfoY.min+samples.get_Channelizers(index));
-					float	Yreboot	= get_PixelY(ScaleInfoY.min+samples[index]);
+					float	YnumChannelizers	= PixelY(ScaleInfoY.min+samples.Channelizers(index));
+					float	Yreboot	= PixelY(ScaleInfoY.min+samples[index]);
 	
 					if(Xprev >= area.Left)
 					{
@@ -642,8 +642,8 @@ public class CTabDevSelftest : CPlot
 				// divider 2048, so index 1024 lands at 300+1024 = 1324. The product is computed in
 				// int before the division, so the result is truncated to whole units, and a Size
 				// of 1 would divide by zero.
-				float	X		= (float)(TranslateX+get_PixelX((float)(((fStop - fStart)*index)/divider)+fStart+1));
-				float	Y		= get_PixelY(samples[index]);
+				float	X		= (float)(TranslateX+PixelX((float)(((fStop - fStart)*index)/divider)+fStart+1));
+				float	Y		= PixelY(samples[index]);
 
 				if(Xprev >= area.Left)
 				{
@@ -1123,7 +1123,7 @@ public class CTabDevSelftest : CPlot
 		m_pen.Width			= 3;
 		Color color			= Color.GreenYellow;
 		m_pen.Color			= color;
-		float	X		= (float)(TranslateX+get_PixelX(x));
+		float	X		= (float)(TranslateX+PixelX(x));
 		if(X >= area.Left)
 		{
 			g.DrawLine(m_pen, X, area.Top, X, area.Bottom);

@@ -338,11 +338,11 @@ public class CTabUbCmd
 
 					if (result.Group == 0)
 					{
-						CShell.yl("The device is running a firmware that is not supporting this feature\n");
+						Module1.yk("The device is running a firmware that is not supporting this feature\n");
 					}
 					else if (cfg.mode != CDevChannel.MODE.DYNAMIC)
 					{
-						CShell.yl("The device is configured in Static Mode.\nThe User Band requests will be ignored");
+						Module1.yk("The device is configured in Static Mode.\nThe User Band requests will be ignored");
 					}
 					else
 					{
@@ -400,7 +400,7 @@ public class CTabUbCmd
 					return;
 				}
 			}
-			CShell.yl("Operation failed");
+			Module1.yk("Operation failed");
 		}
 	}
 
@@ -488,8 +488,8 @@ public class CTabUbCmd
 
 	private void setToolTip(CRange range)
 	{
-		string txt1 = CShell.yy("Intermediate Frequency", range.FrequencyMin, range.FrequencyMax);
-		string txt2 = CShell.yy("Frequency", range.TransponderMin, range.TransponderMax);
+		string txt1 = Module1.Range("Intermediate Frequency", range.FrequencyMin, range.FrequencyMax);
+		string txt2 = Module1.Range("Frequency", range.TransponderMin, range.TransponderMax);
 		for (int i = 0; i < m_data.grid.RowCount; i++)
 		{
 			this.m_data.grid[m_data.frequency.Index, i].ToolTipText = txt1;

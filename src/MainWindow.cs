@@ -18,8 +18,16 @@ namespace UCIIP
         private Panel content;
         private HelpProvider helpProvider;
 
+        private CIPC m_ipc;
+        private CWorker m_worker;
+        private readonly System.Collections.Generic.Queue<CRequest> m_queue = new System.Collections.Generic.Queue<CRequest>();
+        private CProgress m_progress;
+        private bool m_progressShown = true;
         private CResource m_res;
         private CMenu m_menu;
+        private PRIRIRO.CTabProgrammer m_prog;
+        private Log m_log;
+        private CRequest m_sniffer;
         private CTabBackground m_background;
         private CTabBackground.Data m_bgData;
         private CTabDevConfig m_cfg;
@@ -29,7 +37,9 @@ namespace UCIIP
 
         public MainWindow()
         {
-            m_res = new CResource();
+            m_ipc = new CIPC();
+            m_worker = new CWorker(m_ipc);
+            m_res = m_worker.Resource;
             InitializeComponent();
             Text = m_res.Get(CResource.STRING.PROGRAM_NAME);
             if (m_res.Icon != null)
@@ -64,10 +74,142 @@ namespace UCIIP
             m_cfg.LoadFile += LoadFile;
             m_cfg.ConfigChange += dev => RefreshDevice();
             m_cfg.GroupChange += onGroupChange;
+            m_cfg.Request += Post;
 
-            m_menu.onProgrammerDetection(false);
-            m_cfg.onProgrammerDetection(false);
+            m_prog = new PRIRIRO.CTabProgrammer { Visible = false };
+            content.Controls.Add(m_prog);
+            m_prog.Request += Post;
+
+            onProgrammerDetection(false);
             Show(visible => m_bgData.panel.Visible = visible, TOPIC.table_of_content);
+
+            m_worker.Detection += onDetection;
+            m_worker.Progress += onProgress;
+            m_worker.Exit += () => ui(Close);
+            m_worker.Start();
+            Post(this, new CRequest(CRequest.TYPE.PROGRAMMER_DETECTION));
+        }
+
+        /// <summary>
+        /// Hands a request to the worker. The worker holds one pending request; the others wait
+        /// here, in order, until the worker finishes a chain. Any thread may post.
+        /// </summary>
+        public void Post(object sender, CRequest req)
+        {
+            if (req.Type == CRequest.TYPE.DEVICE_LOAD && req.Done == null)
+                req.Done = onDeviceLoaded;
+            lock (m_queue)
+            {
+                if (m_queue.Count > 0 || m_ipc.post(req) != 0)
+                    m_queue.Enqueue(req);
+            }
+        }
+
+        /// <summary>Runs an action on the window's thread without waiting for it.</summary>
+        private void ui(Action action)
+        {
+            if (IsHandleCreated && !IsDisposed)
+                BeginInvoke(action);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && m_worker != null && !m_worker.Stopped())
+                m_worker.Stop();
+            base.Dispose(disposing);
+        }
+
+        private void onProgress(CProgress progress)
+        {
+            if (progress == null)
+            {
+                lock (m_queue)
+                    if (m_queue.Count > 0 && m_ipc.post(m_queue.Peek()) == 0)
+                        m_queue.Dequeue();
+            }
+            // One update waits on the window's thread at a time, with the newest progress.
+            m_progress = progress;
+            if (m_progressShown && IsHandleCreated)
+            {
+                m_progressShown = false;
+                ui(showProgress);
+            }
+        }
+
+        private void showProgress()
+        {
+            m_progressShown = true;
+            CProgress progress = m_progress;
+            progressBar.Visible = progress != null;
+            if (progress == null)
+                statusLabel.Text = "Ready";
+            else
+            {
+                progressBar.Value = Math.Max(0, Math.Min(100, progress.Percent));
+                statusLabel.Text = progress.Text;
+            }
+        }
+
+        private void onDetection(ProgrammerInfo info)
+        {
+            bool detected = info != null && info.detected;
+            ui(() =>
+            {
+                onProgrammerDetection(detected);
+                statusLabel.Text = detected ? "Programmer detected, firmware " + CStringConverter.firmware(info.firmware, '.') : "No programmer detected";
+            });
+        }
+
+        private void onProgrammerDetection(bool detected)
+        {
+            m_menu.onProgrammerDetection(detected);
+            m_cfg.onProgrammerDetection(detected);
+            m_prog.onProgrammerDetection(detected);
+        }
+
+        /// <summary>Device or programmer configuration read: it opens in the configuration view.</summary>
+        private void onDeviceLoaded(CRequest req)
+        {
+            ui(() =>
+            {
+                CVersion.Probe probe = req.Probe;
+                if (probe != null && probe.Devices != null && probe.Devices.Length == 1)
+                    SetDevice(probe.Devices[0]);
+                else
+                    Module1.yk("The connected device was not properly recognized");
+            });
+        }
+
+        /// <summary>Opens the console, which then shows what the programmer logs.</summary>
+        private void showConsole()
+        {
+            if (m_log == null)
+            {
+                m_log = new Log();
+                m_log.LogConsoleClosed += onConsoleClosed;
+                m_worker.console_add(m_log);
+                m_log.Show(this);
+            }
+            m_log.Activate();
+        }
+
+        private void onConsoleClosed(CConsole console)
+        {
+            m_worker.console_del(console);
+            m_log = null;
+            if (m_sniffer != null)
+            {
+                m_sniffer.Break();
+                m_sniffer = null;
+            }
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            // A USB device came or went: look for the programmer again.
+            if (m.Msg == 0x219 && m_ipc != null)
+                Post(this, new CRequest(CRequest.TYPE.PROGRAMMER_DETECTION));
+            base.WndProc(ref m);
         }
 
         private void InitializeComponent()
@@ -158,6 +300,16 @@ namespace UCIIP
                     if (name != null)
                         LoadFile(name);
                     break;
+                case CMenu.TASK.EDIT_DEVICE:
+                    Post(this, new CRequest(CRequest.TYPE.DEVICE_LOAD));
+                    break;
+                case CMenu.TASK.EDIT_PROGRAMMER:
+                    Post(this, new CRequest(CRequest.TYPE.PROGRAMMER_LOAD) { Done = onDeviceLoaded });
+                    break;
+                case CMenu.TASK.PROGRAMMER_DEFAULT:
+                    if (Module1.yo(this, "Restore the default settings of the programmer?"))
+                        m_prog.setDefault();
+                    break;
             }
         }
 
@@ -224,6 +376,33 @@ namespace UCIIP
         {
             switch (debug)
             {
+                case CMenu.DEBUG.CONSOLE:
+                    showConsole();
+                    break;
+                case CMenu.DEBUG.SNIFFER:
+                    showConsole();
+                    if (m_sniffer == null)
+                    {
+                        m_sniffer = new CRequest(CRequest.TYPE.SNIFFER_TASK, true);
+                        Post(this, m_sniffer);
+                    }
+                    else
+                    {
+                        m_sniffer.Break();
+                        m_sniffer = null;
+                    }
+                    break;
+                case CMenu.DEBUG.PROGRAMMER:
+                    Show(m_prog.onTabVisibleChanged, TOPIC.installation);
+                    break;
+                case CMenu.DEBUG.SCRIPT_FILE:
+                    string scriptName = new CFileDialog().open("Run script", "Script (*.txt;*.scr)|*.txt;*.scr|All files (*.*)|*.*");
+                    if (scriptName != null)
+                    {
+                        showConsole();
+                        Post(this, new CRequest(CRequest.TYPE.SCRIPT) { Filename = scriptName });
+                    }
+                    break;
                 case CMenu.DEBUG.SCRIPT_SUMMARY:
                     // The configuration being edited, as the DiSEqC script that writes it.
                     if (m_dev == null)
@@ -253,16 +432,21 @@ namespace UCIIP
         {
             if (help == CMenu.HELP.ABOUT)
             {
-                uint dll;
-                using (var driver = new CMicroChip())
-                    dll = driver.version();
-                using (var about = new About(m_res, dll, 0))
-                    about.ShowDialog(this);
+                using (var about = new About(m_res, m_worker.Dll, m_worker.Firmware))
+                    if (about.ShowDialog(this) == DialogResult.OK && m_res.getFwFile() != null)
+                        Post(this, new CFwUpdateRequest(m_res.getFwFile()));
             }
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
+            // The window closes once the worker has stopped and released the programmer.
+            if (!m_worker.Stopped())
+            {
+                e.Cancel = true;
+                m_worker.Stop();
+                return;
+            }
             AppSettings settings = AppSettings.Default;
             if (WindowState == FormWindowState.Normal)
                 settings.ClientSize = ClientSize;

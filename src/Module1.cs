@@ -148,3 +148,16 @@ public static partial class Module1
         return "Connect the programmer to output " + outputs + " and press OK";
     }
 }
+
+/// <summary>
+/// Files dropped on a view.
+/// </summary>
+public static class DragTools
+{
+    /// <summary>The first dropped file, of any kind, else null.</summary>
+    public static string getFirstAttachment(System.Windows.Forms.DragEventArgs e)
+    {
+        string[] files = e.Data.GetData(System.Windows.Forms.DataFormats.FileDrop) as string[];
+        return files != null && files.Length > 0 ? files[0] : null;
+    }
+}

@@ -139,7 +139,8 @@ namespace UCIIP
             // 
             // updateFwBtn
             // 
-            this.updateFwBtn.Enabled = true;
+            // Off until Constructor finds a bundled firmware newer than the programmer's.
+            this.updateFwBtn.Enabled = false;
             this.updateFwBtn.Location = new System.Drawing.Point(322, 84);
             this.updateFwBtn.Name = "updateFwBtn";
             this.updateFwBtn.Size = new System.Drawing.Size(103, 34);
