@@ -26,6 +26,11 @@ namespace UCIIP
         private CResource m_res;
         private CMenu m_menu;
         private PRIRIRO.CTabProgrammer m_prog;
+        private CTabDevStatus m_status;
+        private CTabUbCmd m_ubcmd;
+        private CTabDevSelftest m_selftest;
+        private tab_update m_update;
+        private FrameGenPanel m_frames;
         private Log m_log;
         private CRequest m_sniffer;
         private CTabBackground m_background;
@@ -79,6 +84,25 @@ namespace UCIIP
             m_prog = new PRIRIRO.CTabProgrammer { Visible = false };
             content.Controls.Add(m_prog);
             m_prog.Request += Post;
+
+            CTabDevStatus.Data status = statusData();
+            content.Controls.Add(status.panel);
+            m_status = new CTabDevStatus(m_res, status);
+            m_status.Request += Post;
+            CTabUbCmd.Data ubcmd = ubCmdData();
+            content.Controls.Add(ubcmd.panel);
+            m_ubcmd = new CTabUbCmd(m_res, ubcmd);
+            m_ubcmd.Request += Post;
+            CTabDevSelftest.Data selftest = selftestData();
+            content.Controls.Add(selftest.panel);
+            m_selftest = new CTabDevSelftest(m_res, selftest);
+            m_selftest.Request += Post;
+            m_update = new tab_update { Visible = false };
+            content.Controls.Add(m_update);
+            m_update.onRequest += Post;
+            m_frames = new FrameGenPanel { Visible = false };
+            content.Controls.Add(m_frames);
+            m_frames.Request += Post;
 
             onProgrammerDetection(false);
             Show(visible => m_bgData.panel.Visible = visible, TOPIC.table_of_content);
@@ -306,6 +330,33 @@ namespace UCIIP
                 case CMenu.TASK.EDIT_PROGRAMMER:
                     Post(this, new CRequest(CRequest.TYPE.PROGRAMMER_LOAD) { Done = onDeviceLoaded });
                     break;
+                case CMenu.TASK.TEST_COMMUNICATION:
+                    Post(this, new CRequest(CRequest.TYPE.DEVICE_PROBE) { Done = onCommunication });
+                    break;
+                case CMenu.TASK.TEST_USERBAND:
+                    Show(m_ubcmd.onTabVisibleChanged, TOPIC.ub_testing);
+                    break;
+                case CMenu.TASK.DEVICE_STATUS:
+                    Show(m_status.onTabVisibleChanged, TOPIC.device_status);
+                    break;
+                case CMenu.TASK.DEVICE_DEFAULT:
+                    Post(this, new CRequest(CRequest.TYPE.DEVICE_PROBE) { Done = onRestoreProbed });
+                    break;
+                case CMenu.TASK.DEVICE_UPDATE:
+                    m_update.setGangMode(false);
+                    Show(m_update.onTabVisibleChanged, TOPIC.tasks);
+                    break;
+                case CMenu.TASK.DEVICE_DLNB:
+                    string lnb = new CFileDialog().open("dLNB file", CFileDialog.EXT.LNB);
+                    if (lnb != null)
+                    {
+                        CRequest chain = CRequestParser.Dlnb(CProbeFilter.load(lnb));
+                        if (chain != null)
+                            Post(this, chain);
+                        else
+                            Module1.yk("No dLNB update in " + lnb);
+                    }
+                    break;
                 case CMenu.TASK.PROGRAMMER_DEFAULT:
                     if (Module1.yo(this, "Restore the default settings of the programmer?"))
                         m_prog.setDefault();
@@ -395,6 +446,27 @@ namespace UCIIP
                 case CMenu.DEBUG.PROGRAMMER:
                     Show(m_prog.onTabVisibleChanged, TOPIC.installation);
                     break;
+                case CMenu.DEBUG.DSQ_FILE_SINGLE:
+                    string dsq = new CFileDialog().open("Send DiSEqC file", CFileDialog.EXT.DSQ);
+                    CRequest frames = dsq != null ? CProbeFilter.load(dsq) : null;
+                    if (frames != null)
+                        Post(this, frames);
+                    break;
+                case CMenu.DEBUG.DSQ_FILE_GANG:
+                    m_update.setGangMode(true);
+                    Show(m_update.onTabVisibleChanged, TOPIC.tasks);
+                    break;
+                case CMenu.DEBUG.FRAME_GENERATOR:
+                    Show(m_frames.onTabVisibleChanged, TOPIC.troubleshooting);
+                    break;
+                case CMenu.DEBUG.SELFTEST:
+                    Show(m_selftest.onTabVisibleChanged, TOPIC.troubleshooting);
+                    break;
+                case CMenu.DEBUG.DUMP_CONFIG:
+                    CFileDialog.File dump = new CFileDialog().save("Dump configuration", new[] { CFileDialog.EXT.BIN });
+                    if (dump != null)
+                        Post(this, new CRequest(CRequest.TYPE.DEVICE_DUMP) { Filename = dump.name });
+                    break;
                 case CMenu.DEBUG.SCRIPT_FILE:
                     string scriptName = new CFileDialog().open("Run script", "Script (*.txt;*.scr)|*.txt;*.scr|All files (*.*)|*.*");
                     if (scriptName != null)
@@ -422,6 +494,55 @@ namespace UCIIP
             }
         }
 
+        /// <summary>Task > Test > Communication: what the probe found.</summary>
+        private void onCommunication(CRequest req)
+        {
+            CVersion.Probe p = req.Probe;
+            ui(() => Module1.showMessage(p != null && p.Answer
+                ? "Device answering\nModel: " + (p.Devices != null && p.Devices.Length == 1 ? p.Devices[0].ToString() : "unknown")
+                  + "\nFirmware: " + CStringConverter.firmware(p.Firmware, '.') + "\nConfiguration: " + CStringConverter.firmware(p.Configuration, '.')
+                  + "\nName: " + p.FriendlyName
+                : "No answer from device"));
+        }
+
+        /// <summary>
+        /// Task > Restore: once confirmed, the device restores the factory database of its input
+        /// type and restarts.
+        /// </summary>
+        private void onRestoreProbed(CRequest req)
+        {
+            CVersion.Probe p = req.Probe;
+            ui(() =>
+            {
+                if (p == null || p.Devices == null || p.Devices.Length != 1)
+                {
+                    Module1.yk("The connected device was not properly recognized");
+                    return;
+                }
+                if (!Module1.yo(this, "Restore the factory configuration of the device " + p.Devices[0] + "?"))
+                    return;
+                var reset = new CLornerexResetDB();
+                reset.Input = factoryInput(p.Devices[0].Config.Input);
+                var restore = new CRequest(new CFilter[] { reset, new CFrameReset() });
+                restore.Done = r => ui(() => Module1.showMessage(r.ResultCode == 0 ? "The factory configuration is restored" : "The device did not restore its factory configuration"));
+                Post(this, restore);
+            });
+        }
+
+        private static FactoryResetInput factoryInput(CDevConfig.INPUT input)
+        {
+            switch (input)
+            {
+                case CDevConfig.INPUT.QUATTRO_A: return FactoryResetInput.DB0_Quattro_A;
+                case CDevConfig.INPUT.QUATTRO_B: return FactoryResetInput.DB0_Quattro_B;
+                case CDevConfig.INPUT.QUATTRO_C: return FactoryResetInput.DB0_Quattro_C;
+                case CDevConfig.INPUT.QUATTRO_D: return FactoryResetInput.DB0_Quattro_D;
+                case CDevConfig.INPUT.WIDEBAND_AB: return FactoryResetInput.DB1_Wideband_AB;
+                case CDevConfig.INPUT.WIDEBAND_CD: return FactoryResetInput.DB1_Wideband_CD;
+            }
+            return CDevConfig.isWideBand(input) ? FactoryResetInput.DB1_Wideband_Default : FactoryResetInput.DB0_Quattro_Default;
+        }
+
         private void onViewItemClicked(CMenu.VIEW view)
         {
             if (view == CMenu.VIEW.ADVANCED_MODE && m_dev != null)
@@ -430,7 +551,18 @@ namespace UCIIP
 
         private void onHelpItemClicked(CMenu.HELP help)
         {
-            if (help == CMenu.HELP.ABOUT)
+            if (help == CMenu.HELP.F1)
+                Help.ShowHelp(this, helpProvider.HelpNamespace, HelpNavigator.Topic, m_topic + ".htm");
+            else if (help == CMenu.HELP.REGISTER)
+            {
+                // Registration is done at the manufacturer's site, the link About shows.
+                string url = m_res.Get(CResource.STRING.URL);
+                if (url != null)
+                    System.Diagnostics.Process.Start(url);
+                else
+                    Module1.showMessage("No registration link is configured for this program.");
+            }
+            else if (help == CMenu.HELP.ABOUT)
             {
                 using (var about = new About(m_res, m_worker.Dll, m_worker.Firmware))
                     if (about.ShowDialog(this) == DialogResult.OK && m_res.getFwFile() != null)
