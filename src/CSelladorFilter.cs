@@ -968,6 +968,11 @@ public class CNvramBurnInRun : CCrcFrame
             setDataBuffer(null);
         }
     }
+
+    protected override int check_answer(byte[] answer)
+    {
+        return (check_ack(answer));
+    }
 }
 
 /// <summary> Query Burning status.

@@ -161,8 +161,7 @@ public class CSpectrum
             // The buffer is fixed at 4096 bytes, however many samples the capture asks for.
             m_data = new byte[2048 * 2];
             m_size = 0;
-            m_min = 0;
-            // Both min and max start low; since bytes are never negative, Min stays 0.
+            m_min = 255;
             m_max = 0 - 255;
             m_position = capture.Position;
             m_polarization = capture.Polarization;

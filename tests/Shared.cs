@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using MpUsbApi;
 using System.Windows.Forms;
 using Xunit;
 
@@ -26,5 +28,43 @@ public class Scratch : IDisposable
     public void Dispose()
     {
         Directory.Delete(Folder, true);
+    }
+}
+
+/// <summary>A new programmer box and device on the stand-in, and the program's worker driving them.</summary>
+public class OnStandIn : IDisposable
+{
+    protected readonly Scratch s = new Scratch();
+    protected readonly Programmer box = Programmer.Reset();
+    protected readonly CIPC ipc = new CIPC();
+    protected readonly CWorker worker;
+
+    public OnStandIn()
+    {
+        worker = new CWorker(ipc);
+        worker.Start();
+        Run(ipc, new CRequest(CRequest.TYPE.PROGRAMMER_DETECTION));
+    }
+
+    public void Dispose()
+    {
+        worker.Stop();
+        for (int i = 0; i < 100 && !worker.Stopped(); i++) Thread.Sleep(50);
+        s.Dispose();
+    }
+
+    /// <summary>Posts a request chain and waits for the Done of its last link.</summary>
+    public static CRequest Run(CIPC ipc, CRequest req, CRequest last = null)
+    {
+        var done = new ManualResetEventSlim();
+        (last ?? req).Done = r => done.Set();
+        while (ipc.post(req) != 0) Thread.Sleep(20);
+        Xunit.Assert.True(done.Wait(20000), "request " + req + " not done");
+        return req;
+    }
+
+    protected CRequest Run(CRequest req, CRequest last = null)
+    {
+        return Run(ipc, req, last);
     }
 }

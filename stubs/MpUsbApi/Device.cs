@@ -9,15 +9,22 @@
 // ENTROPIC) and MPUSB_DEVICE_PORT the output port the programmer is plugged into (default 0).
 //
 // Image layout used here (the program's configuration image): version u32 LE at 0, name at 4..15,
-// masks css_default/50494/50607/map at 0x34..0x43, user bands u32 LE at 0x4C (bits 0-13
-// (MHz-300)*8, 14-20 bandwidth, 21-24 group), PINs u16 LE at 0xCC (256 = none).
+// LOs at 0x14/0x18 (low band bits 0-15, high 16-31), boot flags at 0x1C (bit 10 dLNB updates
+// allowed, 17 updated once, 24-31 dLNB version), masks css_default/50494/50607/map at 0x34..0x43,
+// user bands u32 LE at 0x4C (bits 0-13 (MHz-300)*8, 14-20 bandwidth, 21-24 group), PINs u16 LE at
+// 0xCC (256 = none), transponders u32 LE at 0x18C (bits 0-16 MHz*8, 17-18 position, 19
+// horizontal, 20 high band), CRC-32 of the bytes before it at 0x20C.
+//
+// Flash: the chip family's map (firmware block, burn-in sector, long-term log sectors, below).
+// A program write erases the 4 KiB sectors it touches. Once the firmware block has been written,
+// its first word (big-endian) is the firmware version the device reports.
 using System;
 using System.Collections.Generic;
 using System.IO;
 
 namespace MpUsbApi
 {
-    public class Device
+    public partial class Device
     {
         public const int FLASH_SIZE = 0x80000;
 
@@ -38,7 +45,10 @@ namespace MpUsbApi
         private AREA m_area;
         private bool m_write, m_rle, m_lz, m_burst;
         private int m_offset, m_pointer;
+        private byte[] m_source;
         private readonly List<byte> m_written = new List<byte>();
+        private readonly List<byte> m_dlnb = new List<byte>();
+        private int m_dlnbPackets = -1;
 
         public Device()
         {
@@ -51,6 +61,24 @@ namespace MpUsbApi
             Os = Environment.GetEnvironmentVariable("MPUSB_DEVICE_OS") ?? "ENTROPIC";
             Port = (byte)number(Environment.GetEnvironmentVariable("MPUSB_DEVICE_PORT"), 0);
             for (int i = 0; i < Flash.Length; i++) Flash[i] = 0xFF;
+            m_clock.Start();
+        }
+
+        /// <summary>Flash map of the chip family: firmware block, burn-in sector, long-term log sectors.</summary>
+        private int FirmwareBlock { get { return Os == "BROADCOM" ? 0x00000 : Os == "MXLLORNEREX" ? 0x01000 : 0x08000; } }
+        private int BurnInSector { get { return Os == "BROADCOM" ? 0x70000 : Os == "MXLLORNEREX" ? 0x3B000 : 0x01000; } }
+        private int LtlSector { get { return Os == "BROADCOM" ? 0x75000 : Os == "MXLLORNEREX" ? 0x3C000 : 0x30000; } }
+        private int LtlSectors { get { return Os == "MXLLORNEREX" ? 4 : 8; } }
+
+        /// <summary>The version word of a written firmware block, else the setting.</summary>
+        public uint CurrentFirmware
+        {
+            get
+            {
+                int b = FirmwareBlock;
+                uint v = (uint)(Flash[b] << 24 | Flash[b + 1] << 16 | Flash[b + 2] << 8 | Flash[b + 3]);
+                return v == 0xFFFFFFFF ? Firmware : v;
+            }
         }
 
         private static uint number(string s, uint dflt)
@@ -62,6 +90,7 @@ namespace MpUsbApi
 
         public void PowerOff()
         {
+            advance();
             InUse = 0;
             m_area = AREA.NONE;
         }
@@ -70,6 +99,11 @@ namespace MpUsbApi
         {
             if (offset + 4 > Perso.Length) return 0;
             return (uint)(Perso[offset] | Perso[offset + 1] << 8 | Perso[offset + 2] << 16 | Perso[offset + 3] << 24);
+        }
+
+        private void setWord(int offset, uint v)
+        {
+            for (int i = 0; i < 4; i++) Perso[offset + i] = (byte)(v >> 8 * i);
         }
 
         public uint Version { get { return word(0); } }
@@ -125,6 +159,7 @@ namespace MpUsbApi
         public byte[] Process(byte[] f)
         {
             if (f.Length == 0) return null;
+            advance();
             if (m_area != AREA.NONE && m_write && m_burst && (f.Length == 16 || f.Length == 32))
             {
                 m_written.AddRange(f);
@@ -135,7 +170,7 @@ namespace MpUsbApi
                 case 0x7F:
                     return nvram(f);
                 case 0xB0:
-                    return checksummed(f) ? crcReply(be(Firmware)) : null;
+                    return checksummed(f) ? crcReply(be(CurrentFirmware)) : null;
                 case 0xA0:
                     return checksummed(f) ? crcReply(be(Version)) : null;
                 case 0xBF:
@@ -147,8 +182,8 @@ namespace MpUsbApi
                     return f.Length == 3 && f[1] == 0x03 && f[2] == 0xA5 ? new byte[] { 0x74, Port } : null;
                 case 0xAA:
                     if (!checksummed(f) || f.Length != 7 || f[2] != 0xDE || f[3] != 0xAD || f[4] != 0xBE || f[5] != 0xEF) return null;
-                    Resets++;
                     PowerOff();
+                    reboot();
                     return new byte[] { 0xAE };
                 case 0xA3:
                     if (!checksummed(f)) return null;
@@ -174,6 +209,21 @@ namespace MpUsbApi
                 case 0x70:
                 case 0x71:
                     return channelChangeII(f);
+                case 0xA8:
+                    if (!checksummed(f) || f.Length != 4) return null;
+                    byte[] sector = f[2] == 0xFF ? Flash : slice(Flash, f[2] << 12, 0x1000);
+                    return Os == "ENTROPIC" ? crcReply(be(crc32Mpeg2(sector))) : crcReply((byte)(crc16(sector) >> 8), (byte)crc16(sector));
+                case 0xB6:
+                    return checksummed(f) && f.Length == 7 ? burnInRun(f[3], f[4] << 8 | f[5]) : null;
+                case 0xB7:
+                    return checksummed(f) ? burnInStatus() : null;
+                case 0xB8:
+                    return checksummed(f) ? ltlStatus() : null;
+                case 0x40:
+                case 0x41:
+                case 0x42:
+                    dlnb(f);
+                    return null;
             }
             if ((f[0] & 0xF0) == 0xE0 && f.Length >= 5 && (f[2] == 0x5A || f[2] == 0x5C))
                 return channelChangeI(f);
@@ -198,12 +248,12 @@ namespace MpUsbApi
             return null;
         }
 
-        /// <summary>EN50494: E0 10 5A|5C ub<<5|pos<<4|pol<<3|T10..8 T7..0 (+PIN).</summary>
+        /// <summary>EN50494: E0 10 5A|5C ub<<5|pos<<4|pol<<3|band<<2|T9..8 T7..0 (+PIN).</summary>
         private byte[] channelChangeI(byte[] f)
         {
             int ub = f[3] >> 5;
-            int t = ((f[3] & 7) << 8) | f[4];
-            Switches[ub] = (byte)((f[3] >> 3) & 3);
+            int t = ((f[3] & 3) << 8) | f[4];
+            Switches[ub] = (byte)((f[3] >> 2) & 7);
             if (f[2] == 0x5C && f.Length >= 6 && (Perso[0xCC + 2 * ub] | Perso[0xCD + 2 * ub] << 8) != f[5]) return null;
             tune(ub, t == 0 ? 0 : t);
             return null;
@@ -244,8 +294,17 @@ namespace MpUsbApi
                 m_lz = sub == 5 || sub == 6;
                 m_burst = f.Length == 6 && f[5] == 0xAA;
                 m_written.Clear();
+                if (m_area == AREA.PROGRAM && !m_write) writeLogs();
+                m_source = area();
+                if (sub == 6)
+                {
+                    m_source = Lz.Encode(slice(Flash, m_offset, 0x1000));
+                    m_pointer = 0;
+                }
                 return null;
             }
+            if (sub == 0x07)
+                return capture(f);
             switch (sub)
             {
                 case 0x10:
@@ -253,8 +312,8 @@ namespace MpUsbApi
                     for (int i = 2; i < f.Length; i++) m_written.Add(f[i]);
                     return null;
                 case 0x11:
-                    if (f.Length != 3 || m_write || area() == null) return null;
-                    byte[] mem = area();
+                    if (f.Length != 3 || m_write || m_area == AREA.NONE) return null;
+                    byte[] mem = m_source;
                     int n = Math.Min(f[2], Math.Max(0, mem.Length - m_pointer));
                     var r = new byte[n + 1];
                     r[0] = 0x74;
@@ -281,8 +340,112 @@ namespace MpUsbApi
             if (m_area == AREA.PERSO && m_offset == 0 && data.Length > mem.Length)
                 mem = Perso = new byte[data.Length];
             if (m_offset + data.Length > mem.Length) return false;
+            if (m_area == AREA.PROGRAM)
+                for (int i = m_offset & ~0xFFF; i < ((m_offset + data.Length + 0xFFF) & ~0xFFF); i++) mem[i] = 0xFF;
             Array.Copy(data, 0, mem, m_offset, data.Length);
             return true;
+        }
+
+        private static byte[] slice(byte[] d, int offset, int count)
+        {
+            var r = new byte[Math.Max(0, Math.Min(count, d.Length - offset))];
+            Array.Copy(d, offset, r, 0, r.Length);
+            return r;
+        }
+
+        /// <summary>Sector CRC of the Entropic family: CRC-32, polynomial 04C11DB7, MSB first, from FFFFFFFF.</summary>
+        private static uint crc32Mpeg2(byte[] d)
+        {
+            uint c = 0xFFFFFFFF;
+            foreach (byte b in d)
+            {
+                c ^= (uint)b << 24;
+                for (int k = 0; k < 8; k++) c = (c & 0x80000000) != 0 ? c << 1 ^ 0x04C11DB7 : c << 1;
+            }
+            return c;
+        }
+
+        /// <summary>Sector CRC of the other families: CRC-16, polynomial 1021, MSB first, from FFFF.</summary>
+        private static ushort crc16(byte[] d)
+        {
+            ushort c = 0xFFFF;
+            foreach (byte b in d)
+            {
+                c ^= (ushort)(b << 8);
+                for (int k = 0; k < 8; k++) c = (ushort)((c & 0x8000) != 0 ? c << 1 ^ 0x1021 : c << 1);
+            }
+            return c;
+        }
+
+        /// <summary>CRC-32 of the configuration image (reflected, polynomial EDB88320).</summary>
+        private static uint crc32(byte[] d, int count)
+        {
+            uint c = 0xFFFFFFFF;
+            for (int i = 0; i < count; i++)
+            {
+                c ^= d[i];
+                for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? c >> 1 ^ 0xEDB88320 : c >> 1;
+            }
+            return ~c;
+        }
+
+        private static byte crc8(List<byte> d, int count)
+        {
+            int c = 0;
+            for (int i = 0; i < count; i++)
+            {
+                c ^= d[i] << 8;
+                for (int k = 0; k < 8; k++)
+                {
+                    if ((c & 0x8000) != 0) c ^= 0x8380;
+                    c = (c << 1) & 0xFFFF;
+                }
+            }
+            return (byte)(c >> 8);
+        }
+
+        /// <summary>
+        /// dLNB update: 40 id version packets crc starts it, 41 ub… crc configures a user band, 42 id crc
+        /// version crc commits when the packets arrived, their CRC-8 is right and the image allows dLNB
+        /// updates; the bands get the new output frequency, bandwidth and transponder.
+        /// </summary>
+        private void dlnb(byte[] f)
+        {
+            var frame = new List<byte>(f);
+            if (crc8(frame, f.Length - 1) != f[f.Length - 1]) return;
+            if (f[0] == 0x40 && f.Length == 5)
+            {
+                m_dlnb.Clear();
+                m_dlnbPackets = f[3];
+                return;
+            }
+            if (m_dlnbPackets < 0) return;
+            if (f[0] == 0x41)
+            {
+                m_dlnb.AddRange(f);
+                return;
+            }
+            int packets = m_dlnbPackets;
+            m_dlnbPackets = -1;
+            m_dlnb.Add(0);
+            uint boot = word(0x1C);
+            if (f.Length != 5 || crc8(m_dlnb, m_dlnb.Count - 1) != f[2] || m_dlnb.Count != 8 * packets + 1 || (boot & (1u << 10)) == 0 || Perso.Length < 0x210)
+                return;
+            for (int p = 0; p < packets; p++)
+            {
+                int i = 8 * p, ub = m_dlnb[i + 1] >> 3;
+                int input = ((m_dlnb[i + 1] & 7) << 8 | m_dlnb[i + 2]) + 300;
+                int output = ((m_dlnb[i + 4] & 7) << 8 | m_dlnb[i + 5]) + 300;
+                int sw = m_dlnb[i + 3] & 3;
+                bool high = sw == 0 || sw == 1, horizontal = sw == 1 || sw == 2;
+                uint freqx = word(0x18C + 4 * ub);
+                uint lo = word((freqx >> 17 & 1) != 0 ? 0x18 : 0x14);
+                int transponder = input + (int)(high ? lo >> 16 : lo & 0xFFFF);
+                setWord(0x18C + 4 * ub, (freqx & 0x60000) | (uint)(transponder * 8) | (horizontal ? 1u << 19 : 0) | (high ? 1u << 20 : 0));
+                setWord(0x4C + 4 * ub, (word(0x4C + 4 * ub) & 0xFFE00000) | (uint)((output - 300) * 8) | (uint)(m_dlnb[i + 6] & 0x7F) << 14);
+            }
+            setWord(0x1C, (boot & 0x00FFFFFF) | 1u << 17 | (uint)f[3] << 24);
+            setWord(0x20C, crc32(Perso, 0x20C));
         }
     }
 }
