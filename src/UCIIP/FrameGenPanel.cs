@@ -370,7 +370,7 @@ namespace UCIIP
 				{
 					m_textBox[i].Text = frame.send[i].ToString("X2");
 				}
-				propertyGrid.SelectedObject = frame;
+				propertyGrid.SelectedObject = getSelectedFilter();
 				frames.Select();
 			}
 		}
