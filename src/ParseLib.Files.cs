@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using USB;
 
 internal partial class ParseLib
@@ -208,7 +209,8 @@ internal partial class ParseLib
   /// Writes the dLNB update of a static configuration as DiSEqC text lines: a Config Request
   /// (ID = session, Version = version id, Packets), one Configure per fixed user band
   /// (IF = transponder minus its input LO, output frequency and bandwidth of the band, AGC the
-  /// top 5 bits of a fixed gain) and a Commit whose CRC is the CRC-8 of the Configure frames.
+  /// top 5 bits of a fixed gain) and a Commit whose CRC is the CRC-8 of the Configure frames
+  /// without their own CRC bytes.
   /// </summary>
   public static void genDlnbFile (string filename, DLNB dlnb, byte[] image)
   {
@@ -234,7 +236,8 @@ internal partial class ParseLib
       configure.OutputFreq = (int) db.get_odu_ubx_freq (i);
       configure.Bandwidth = db.get_odu_ubx_bandwidth (i);
       frames.Add (configure);
-      all.AddRange (CDiseqcFile.parse (CStringConverter.splitSpace (configure.SendBuffer), 0));
+      byte[] frame = CDiseqcFile.parse (CStringConverter.splitSpace (configure.SendBuffer), 0);
+      all.AddRange (frame.Take (frame.Length - 1));
     }
     all.Add (0);
     var request = new CFrameDlnbCfgRequest ();

@@ -75,6 +75,9 @@ namespace UCIIP
         /// </summary>
         public void SetSharedMode(bool sm)
         {
+            // Setting the same collapse state again is ignored, so a Panel2 shown meanwhile by
+            // setConfig is expanded first; the split then lays out again.
+            splitContainerR.Panel2Collapsed = !sm;
             splitContainerR.Panel2Collapsed = sm;
             m_wires.SetSharedMode(sm);
             if (sm)

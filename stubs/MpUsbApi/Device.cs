@@ -406,8 +406,9 @@ namespace MpUsbApi
 
         /// <summary>
         /// dLNB update: 40 id version packets crc starts it, 41 ub… crc configures a user band, 42 id crc
-        /// version crc commits when the packets arrived, their CRC-8 is right and the image allows dLNB
-        /// updates; the bands get the new output frequency, bandwidth and transponder.
+        /// version crc commits when the packets arrived, the CRC-8 of their bytes (without their own
+        /// CRCs) is right and the image allows dLNB updates; the bands get the new output frequency,
+        /// bandwidth and transponder.
         /// </summary>
         private void dlnb(byte[] f)
         {
@@ -422,18 +423,18 @@ namespace MpUsbApi
             if (m_dlnbPackets < 0) return;
             if (f[0] == 0x41)
             {
-                m_dlnb.AddRange(f);
+                m_dlnb.AddRange(frame.GetRange(0, f.Length - 1));
                 return;
             }
             int packets = m_dlnbPackets;
             m_dlnbPackets = -1;
             m_dlnb.Add(0);
             uint boot = word(0x1C);
-            if (f.Length != 5 || crc8(m_dlnb, m_dlnb.Count - 1) != f[2] || m_dlnb.Count != 8 * packets + 1 || (boot & (1u << 10)) == 0 || Perso.Length < 0x210)
+            if (f.Length != 5 || crc8(m_dlnb, m_dlnb.Count - 1) != f[2] || m_dlnb.Count != 7 * packets + 1 || (boot & (1u << 10)) == 0 || Perso.Length < 0x210)
                 return;
             for (int p = 0; p < packets; p++)
             {
-                int i = 8 * p, ub = m_dlnb[i + 1] >> 3;
+                int i = 7 * p, ub = m_dlnb[i + 1] >> 3;
                 int input = ((m_dlnb[i + 1] & 7) << 8 | m_dlnb[i + 2]) + 300;
                 int output = ((m_dlnb[i + 4] & 7) << 8 | m_dlnb[i + 5]) + 300;
                 int sw = m_dlnb[i + 3] & 3;

@@ -3,6 +3,8 @@
 // EEPROM, sniffer and bootloader modes) and queues the replies the program reads. DiSEqC frames
 // go on to the emulated device in Device.cs.
 //
+// Setting (environment): MPUSB_SUPPLY, the volts of the box's power supply (default 15).
+//
 // Packets (both directions at most 64 bytes): C5 5A N <N command bytes> CHK, CHK being the 8-bit
 // sum of every byte before it. Every reply is one packet [len][len bytes].
 using System;
@@ -36,7 +38,7 @@ namespace MpUsbApi
 
         public ushort Firmware = 0x0240;
         public ushort BootloaderVersion = 0x0100;
-        public double Supply = 15.0;
+        public double Supply = double.Parse(Environment.GetEnvironmentVariable("MPUSB_SUPPLY") ?? "15", System.Globalization.CultureInfo.InvariantCulture);
         public int Voltage = 13;
         public bool Tone;
         public bool Loop = true;
