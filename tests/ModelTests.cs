@@ -20,7 +20,7 @@ public class ModelTests
         return (CDevice.IDatabase)typeof(CDevice).GetField("m_database", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dev);
     }
 
-    private static byte[] binary(CDevice dev, Scratch s)
+    public static byte[] binary(CDevice dev, Scratch s)
     {
         string file = s.File(Guid.NewGuid() + ".bin");
         Database(dev).ToBinFile(dev, file);

@@ -6,19 +6,10 @@ using Xunit;
 
 public class ScriptTests : System.IDisposable
 {
-    private class Lines : CConsole
-    {
-        public readonly List<string> Text = new List<string>();
-        public void write(string str) { lock (Text) Text.Add(str); }
-        public void writeline(string str) { lock (Text) Text.Add(str); }
-        public void clear() { }
-        public void disconnect() { }
-    }
-
     private readonly Scratch s = new Scratch();
     private readonly Programmer box = Programmer.Reset();
     private readonly CPic pic = new CPic();
-    private readonly Lines console = new Lines();
+    private readonly ConsoleLines console = new ConsoleLines();
 
     public ScriptTests()
     {

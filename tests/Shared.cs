@@ -68,3 +68,13 @@ public class OnStandIn : IDisposable
         return Run(ipc, req, last);
     }
 }
+
+/// <summary>The lines written to the program's console.</summary>
+public class ConsoleLines : CConsole
+{
+    public readonly List<string> Text = new List<string>();
+    public void write(string str) { lock (Text) Text.Add(str); }
+    public void writeline(string str) { lock (Text) Text.Add(str); }
+    public void clear() { }
+    public void disconnect() { }
+}

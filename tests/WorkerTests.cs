@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Text;
 using Xunit;
 
 public class WorkerTests : OnStandIn
@@ -13,5 +16,58 @@ public class WorkerTests : OnStandIn
 
         CRequest load = Run(new CRequest(CRequest.TYPE.DEVICE_LOAD));
         Assert.Equal(5151, load.Probe.Devices[0].Item);
+    }
+
+    [Fact]
+    public void ProgrammerSettingsAreAppliedAndTheDefaultsRestored()
+    {
+        var timings = new uint[] { 20, 15, 15, 250, 15 };
+        Run(new CRequest(CRequest.TYPE.PROGRAMMER_TIMINGS) { Timings = timings });
+        Assert.Equal(timings, Run(new CRequest(CRequest.TYPE.PROGRAMMER_TIMINGS)).Timings);
+        var status = new CPic.Status(CPic.CFG.CFG_SET_18V, true, false) { btnFunction = CPic.BtnFunction.SCAN_SWITCH, autoStandbyMin = 30 };
+        CPic.Status applied = Run(new CRequest(CRequest.TYPE.PROGRAMMER_STATUS) { Status = status }).Status;
+        Assert.Equal(18.0, applied.voltages[1], 1);
+        Assert.Equal(new object[] { CPic.CFG.CFG_SET_18V, true, false, CPic.BtnFunction.SCAN_SWITCH, 30 },
+            new object[] { applied.sta_voltage, applied.sta_22kHz, applied.sta_loop, applied.btnFunction, applied.autoStandbyMin });
+
+        // Task > Restore programmer defaults, as the programmer view posts it.
+        var view = new PRIRIRO.CTabProgrammer();
+        view.Request += (o, r) => { CRequest last = r; while (last.Next != null) last = last.Next; Run(r, last); };
+        view.setDefault();
+        Assert.Equal(PRIRIRO.CTabProgrammer.Default_Timings, Run(new CRequest(CRequest.TYPE.PROGRAMMER_TIMINGS)).Timings);
+        Assert.Equal(13, box.Voltage);
+        Assert.False(box.Tone);
+        Assert.Equal(0, box.Button);
+    }
+
+    [Fact]
+    public void ConfigurationSavedToTheProgrammerIsLoadedBack()
+    {
+        CDevice dev = ModelTests.CatalogueDevice(5151);
+        dev.CurrentChannelConfig.cfg[1].Frequency = 1262;
+        Run(new CRequest(CRequest.TYPE.PROGRAMMER_SEND_FRAME) { Filter = dev.ToDsq(null).Filter });
+        ModelTests.CatalogueDevice(5151);
+        CRequest load = Run(new CRequest(CRequest.TYPE.PROGRAMMER_LOAD));
+        Assert.Equal(1262, load.Probe.Devices[0].CurrentChannelConfig.cfg[1].Frequency);
+    }
+
+    [Fact]
+    public void ScriptRunsOnTheWorkerIntoTheConsole()
+    {
+        var console = new ConsoleLines();
+        worker.console_add(console);
+        File.WriteAllLines(s.File("version.scr"), new[] { "diseqc B0 04 5A 0E", "$sw = $return", "dump" });
+        Run(new CRequest(CRequest.TYPE.SCRIPT) { Filename = s.File("version.scr") });
+        Assert.Contains(console.Text, l => l.Contains("$sw = 20"));
+    }
+
+    [Fact]
+    public void FirmwareUpdateGoesThroughTheBootloaderAndDetectsAgain()
+    {
+        int detections = 0;
+        worker.Detection += i => detections++;
+        Run(new CFwUpdateRequest(Encoding.ASCII.GetBytes(":0400000001020304F2\n:00000001FF\n")));
+        Assert.Equal(new byte[] { 1, 2, 3, 4 }, new ArraySegment<byte>(box.Flash, 0, 4));
+        Assert.Equal(1, detections);
     }
 }
