@@ -158,19 +158,10 @@ public partial class CMicroChip
   }
 
   /// <summary>Sends a programmer query and returns the data of its [len][data] answer, or null.</summary>
-  public unsafe byte[] query (params byte[] command)
+  public byte[] query (params byte[] command)
   {
     purge ();
-    if (!this.command (command))
-      return null;
-    byte len;
-    if (read (&len, 1U) != 1)
-      return null;
-    var data = new byte[len];
-    fixed (byte* p = data)
-      if (len > 0 && read (p, len) != len)
-        return null;
-    return data;
+    return this.command (command) ? receive () : null;
   }
 
   /// <summary>The data of the next [len][data] packet, waiting up to the read timeout.</summary>

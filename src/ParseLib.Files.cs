@@ -236,7 +236,7 @@ internal partial class ParseLib
       configure.OutputFreq = (int) db.get_odu_ubx_freq (i);
       configure.Bandwidth = db.get_odu_ubx_bandwidth (i);
       frames.Add (configure);
-      byte[] frame = CDiseqcFile.parse (CStringConverter.splitSpace (configure.SendBuffer), 0);
+      byte[] frame = ((CPic.Frame) configure).send;
       all.AddRange (frame.Take (frame.Length - 1));
     }
     all.Add (0);

@@ -212,7 +212,9 @@ namespace MpUsbApi
                 case 0xA8:
                     if (!checksummed(f) || f.Length != 4) return null;
                     byte[] sector = f[2] == 0xFF ? Flash : slice(Flash, f[2] << 12, 0x1000);
-                    return Os == "ENTROPIC" ? crcReply(be(crc32Mpeg2(sector))) : crcReply((byte)(crc16(sector) >> 8), (byte)crc16(sector));
+                    if (Os == "ENTROPIC") return crcReply(be(crc32Mpeg2(sector)));
+                    ushort c16 = crc16(sector);
+                    return crcReply((byte)(c16 >> 8), (byte)c16);
                 case 0xB6:
                     return checksummed(f) && f.Length == 7 ? burnInRun(f[3], f[4] << 8 | f[5]) : null;
                 case 0xB7:
