@@ -33,8 +33,8 @@ public class CDevConfig
     public enum OUTPUT
     {
         INDEPENDENT, SHARED,
-        /// <summary>One group per port; a single port is stored as SHARED.</summary>
-        INDEPENDENT_ALL,
+        /// <summary>Independent outputs as setOutput makes them: each band regrouped onto one port.</summary>
+        INDEPENDENT_ALL = INDEPENDENT,
         /// <summary>Outputs shown one by one: an output without user bands shows its label.</summary>
         SINGLE = INDEPENDENT
     }

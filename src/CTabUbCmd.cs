@@ -505,7 +505,7 @@ public class CTabUbCmd
 		{
 			for (int i = 0; i < Current.Length; i++)
 				if (Current[i].Selected)
-					Current[i].frequency = freq;
+					Current[i].frequency = sender.frequency;
 		}
 		this.m_data.grid.InvalidateColumn(this.m_data.frequency.Index);
 	}
@@ -518,7 +518,7 @@ public class CTabUbCmd
 		{
 			for (int i = 0; i < Current.Length; i++)
 				if (Current[i].Selected)
-					Current[i].transponder = freq;
+					Current[i].transponder = sender.transponder;
 		}
 		this.m_data.grid.InvalidateColumn(this.m_data.transponder.Index);
 	}

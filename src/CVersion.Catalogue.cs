@@ -115,7 +115,7 @@ public partial class CVersion
     }
 
     /// <summary>Hardware byte of a configuration version; the chip offsets 20..23 of a multi-chip item count as 20.</summary>
-    private static uint hardware(uint cfg)
+    internal static uint hardware(uint cfg)
     {
         uint hw = cfg >> 24;
         return (hw >= 20 && hw <= 23) ? 20 : hw;

@@ -23,6 +23,7 @@ namespace UCIIP
         private readonly System.Collections.Generic.Queue<CRequest> m_queue = new System.Collections.Generic.Queue<CRequest>();
         private CProgress m_progress;
         private bool m_progressShown = true;
+        private string m_ready = "Ready";
         private CResource m_res;
         private CMenu m_menu;
         private PRIRIRO.CTabProgrammer m_prog;
@@ -111,7 +112,8 @@ namespace UCIIP
             m_worker.Progress += onProgress;
             m_worker.Exit += () => ui(Close);
             m_worker.Start();
-            Post(this, new CRequest(CRequest.TYPE.PROGRAMMER_DETECTION));
+            // Detected once the window has its handle, so that the result can be shown.
+            Load += (sender, e) => Post(this, new CRequest(CRequest.TYPE.PROGRAMMER_DETECTION));
         }
 
         /// <summary>
@@ -166,9 +168,11 @@ namespace UCIIP
             CProgress progress = m_progress;
             progressBar.Visible = progress != null;
             if (progress == null)
-                statusLabel.Text = "Ready";
+                statusLabel.Text = m_ready;
             else
             {
+                // The detection's text stays until the next progress.
+                m_ready = "Ready";
                 progressBar.Value = Math.Max(0, Math.Min(100, progress.Percent));
                 statusLabel.Text = progress.Text;
             }
@@ -180,7 +184,7 @@ namespace UCIIP
             ui(() =>
             {
                 onProgrammerDetection(detected);
-                statusLabel.Text = detected ? "Programmer detected, firmware " + CStringConverter.firmware(info.firmware, '.') : "No programmer detected";
+                statusLabel.Text = m_ready = detected ? "Programmer detected, firmware " + CStringConverter.firmware(info.firmware, '.') : "No programmer detected";
             });
         }
 
