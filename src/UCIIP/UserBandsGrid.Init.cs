@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
 using System.Globalization;
 using System.Windows.Forms;
@@ -22,6 +24,8 @@ namespace UCIIP
         public UserBandsGrid(CResource resource, int outputIdx)
         {
             InitializeComponent();
+            foreach (DataGridViewComboBoxColumn column in new[] { this.standard, this.remap, this.agc, this.pin })
+                column.CellTemplate = new ComboCell();
             PostInit();
             m_outputIdx = outputIdx;
             m_en50494 = resource.get(CResource.STRING.STANDARD_50494);
@@ -55,15 +59,78 @@ namespace UCIIP
 
             this.gridButtonPanel.Visible = false;
             this.Dock = DockStyle.Fill;
+            this.grid.CellFormatting += new DataGridViewCellFormattingEventHandler(this.onCellFormatting);
         }
 
-        /// <summary>Frequencies and transponders, bandwidths and powers take '.' or ',' as decimal separator.</summary>
+        /// <summary>
+        /// Combo cell whose chosen text goes through the grid's onCellParsing first, as the grid's
+        /// CellParsing does on .NET: Mono's grid raises no CellParsing.
+        /// </summary>
+        private class ComboCell : DataGridViewComboBoxCell
+        {
+            public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
+            {
+                var e = new DataGridViewCellParsingEventArgs(RowIndex, ColumnIndex, formattedValue, ValueType, cellStyle);
+                ((UserBandsGrid)DataGridView.Parent.Parent).onCellParsing(DataGridView, e);
+                return e.ParsingApplied ? e.Value : base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
+            }
+        }
+
+        /// <summary>
+        /// The other member of a combo cell's item whose member "from" equals key, from the cell's
+        /// DataSource (or its column's), or null: Mono's combo cells map neither way themselves.
+        /// </summary>
+        private object comboItem(int column, int row, object key, bool fromDisplay)
+        {
+            var cell = this.grid[column, row] as DataGridViewComboBoxCell;
+            var owner = this.grid.Columns[column] as DataGridViewComboBoxColumn;
+            if (cell == null || owner == null)
+                return null;
+            object source = cell.DataSource ?? owner.DataSource;
+            string display = string.IsNullOrEmpty(cell.DisplayMember) ? owner.DisplayMember : cell.DisplayMember;
+            string value = string.IsNullOrEmpty(cell.ValueMember) ? owner.ValueMember : cell.ValueMember;
+            if (source == null || string.IsNullOrEmpty(display) || string.IsNullOrEmpty(value))
+                return null;
+            foreach (object item in (IList)ListBindingHelper.GetList(source))
+            {
+                PropertyDescriptorCollection members = TypeDescriptor.GetProperties(item);
+                object shown = members[display].GetValue(item), held = members[value].GetValue(item);
+                if (object.Equals(fromDisplay ? shown : held, key))
+                    return fromDisplay ? held : shown;
+            }
+            return null;
+        }
+
+        /// <summary>Combo cells show the name of their value.</summary>
+        private void onCellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            if (e.RowIndex < 0 || e.Value == null)
+                return;
+            object name = comboItem(e.ColumnIndex, e.RowIndex, e.Value, false);
+            if (name != null)
+            {
+                e.Value = name;
+                e.FormattingApplied = true;
+            }
+        }
+
+        /// <summary>
+        /// Frequencies and transponders, bandwidths and powers take '.' or ',' as decimal separator;
+        /// a combo cell takes the value of the name chosen.
+        /// </summary>
         private void onCellParsing(object sender, DataGridViewCellParsingEventArgs e)
         {
             int column = e.ColumnIndex;
             string text = e.Value as string;
             if (text == null)
                 return;
+            object chosen = comboItem(column, e.RowIndex, text, true);
+            if (chosen != null)
+            {
+                e.Value = chosen;
+                e.ParsingApplied = true;
+                return;
+            }
             text = text.Trim().Replace(',', '.');
             if (column == this.frequency.Index || column == this.transponder.Index)
             {
