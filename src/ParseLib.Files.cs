@@ -210,7 +210,8 @@ internal partial class ParseLib
   /// (ID = session, Version = version id, Packets), one Configure per fixed user band
   /// (IF = transponder minus its input LO, output frequency and bandwidth of the band, AGC the
   /// top 5 bits of a fixed gain) and a Commit whose CRC is the CRC-8 of the Configure frames
-  /// without their own CRC bytes.
+  /// without their own CRC bytes. Beside it, when the dialog asks for them, the raw .dln file and
+  /// the .ts distribution file.
   /// </summary>
   public static void genDlnbFile (string filename, DLNB dlnb, byte[] image)
   {
@@ -249,14 +250,35 @@ internal partial class ParseLib
     commit.CRC = CDlnbFrame.crc8 (all.ToArray ());
     commit.Version = dlnb.ubid;
 
+    var chain = new List<CFilter> { request };
+    chain.AddRange (frames);
+    chain.Add (commit);
+    var raw = new List<byte> { dlnb.oemid, (byte) (dlnb.pid >> 8), (byte) dlnb.pid, dlnb.hwid, dlnb.sid, dlnb.ubid, (byte) (dlnb.level >> 8), (byte) dlnb.level };
     using (var writer = new StreamWriter (filename))
     {
       writer.WriteLine ("; dLNB update, level " + CStringConverter.firmware (dlnb.level, '.') + ", OEM " + dlnb.oemid + ", PID " + dlnb.pid + ", HWID " + dlnb.hwid);
-      writer.WriteLine (request.SendBuffer);
-      foreach (var configure in frames)
-        writer.WriteLine (configure.SendBuffer);
-      writer.WriteLine (commit.SendBuffer);
+      foreach (CFilter frame in chain)
+      {
+        writer.WriteLine (frame.SendBuffer);
+        raw.AddRange (((CPic.Frame) frame).send);
+      }
     }
+    // Raw file, as the dLNB receives the update: the identifiers, then the frames' bytes.
+    if (dlnb.genDLNFile)
+      File.WriteAllBytes (Path.ChangeExtension (filename, ".dln"), raw.ToArray ());
+    // TS distribution file: the same bytes in 188-byte transport stream packets on the PID.
+    if (dlnb.genTSFile)
+      using (var ts = File.Create (Path.ChangeExtension (filename, ".ts")))
+        for (int at = 0; at < raw.Count; at += 184)
+        {
+          byte[] packet = Enumerable.Repeat ((byte) 0xFF, 188).ToArray ();
+          packet[0] = 0x47;
+          packet[1] = (byte) ((at == 0 ? 0x40 : 0) | (dlnb.pid >> 8 & 0x1F));
+          packet[2] = (byte) dlnb.pid;
+          packet[3] = (byte) (0x10 | (at / 184 & 0x0F));
+          raw.CopyTo (at, packet, 4, Math.Min (184, raw.Count - at));
+          ts.Write (packet, 0, packet.Length);
+        }
   }
 
   /// <summary>
