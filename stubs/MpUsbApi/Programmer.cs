@@ -3,12 +3,15 @@
 // EEPROM, sniffer and bootloader modes) and queues the replies the program reads. DiSEqC frames
 // go on to the emulated device in Device.cs.
 //
-// Setting (environment): MPUSB_SUPPLY, the volts of the box's power supply (default 15).
+// Settings (environment): MPUSB_SUPPLY, the volts of the box's power supply (default 15), and
+// MPUSB_RECEIVER, a .dsq file whose frames an emulated receiver on the bus sends, one every
+// 100 ms, each time the sniffer starts (default none).
 //
 // Packets (both directions at most 64 bytes): C5 5A N <N command bytes> CHK, CHK being the 8-bit
 // sum of every byte before it. Every reply is one packet [len][len bytes].
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 
 namespace MpUsbApi
@@ -46,7 +49,7 @@ namespace MpUsbApi
         public byte Button;
         public byte Standby = 0xFF;
         public readonly byte[] Eeprom = new byte[EEPROM_SIZE];
-        public bool Attached = true;
+        public string Receiver = Environment.GetEnvironmentVariable("MPUSB_RECEIVER");
         public readonly Device Device = new Device();
         /// <summary>Frames seen on the DiSEqC bus, the box's own ones included.</summary>
         public readonly List<byte[]> Bus = new List<byte[]>();
@@ -59,7 +62,6 @@ namespace MpUsbApi
 
         public bool Answers(string vidPid)
         {
-            if (!Attached) return false;
             string wanted = m_mode == MODE.BOOTLOADER ? BOOT_VID_PID : VID_PID;
             return string.Equals(vidPid, wanted, StringComparison.OrdinalIgnoreCase);
         }
@@ -67,8 +69,21 @@ namespace MpUsbApi
         /// <summary>LNB output: the chosen voltage while the supply is at least 10 V, else what the supply gives.</summary>
         public double LnbVoltage { get { return Voltage == 0 ? 0.0 : Supply >= 10.0 ? Voltage : Supply - 0.5; } }
 
+        /// <summary>The receiver sends the frames of its .dsq file while the sniffer runs.</summary>
+        private void receive(string dsq)
+        {
+            foreach (string line in File.ReadAllLines(dsq))
+            {
+                string hex = line.Split(';')[0].Trim();
+                if (hex.Length == 0) continue;
+                Thread.Sleep(100);
+                if (m_mode != MODE.SNIFFER) return;
+                Inject(Array.ConvertAll(hex.Split((char[])null, StringSplitOptions.RemoveEmptyEntries), t => Convert.ToByte(t, 16)));
+            }
+        }
+
         /// <summary>A receiver on the bus sends a frame; the sniffer reports it.</summary>
-        public void Inject(byte[] frame)
+        private void Inject(byte[] frame)
         {
             lock (m_lock)
             {
@@ -92,8 +107,8 @@ namespace MpUsbApi
         {
             lock (m_lock)
             {
-                if (!Attached || packet.Length < 5 || packet.Length > 64 || packet[0] != 0xC5 || packet[1] != 0x5A)
-                    return Attached;
+                if (packet.Length < 5 || packet.Length > 64 || packet[0] != 0xC5 || packet[1] != 0x5A)
+                    return true;
                 int n = packet[2];
                 if (n + 4 != packet.Length) return true;
                 byte sum = 0;
@@ -192,6 +207,8 @@ namespace MpUsbApi
                     break;
                 case 0x4E:  // sniffer on
                     m_mode = MODE.SNIFFER;
+                    string dsq = Receiver;
+                    if (dsq != null) new Thread(() => receive(dsq)) { IsBackground = true }.Start();
                     break;
                 case 0x58:  // break: back to normal mode
                     m_mode = MODE.NORMAL;

@@ -4,11 +4,12 @@
 // second counts as one burn-in minute and as one hour of the long-term log.
 //
 // Burn-in sector: header [status, command, duration high, duration low] twice (status bit 0 set,
-// 1 completed, 2 failed, 7 not yet started), then one sample a minute [temperature, channelizer
-// mask]. Long-term log sectors: header [hours 17..10, hours 9..2, hours 1..0 | Tmin code 6..1,
-// Tmin code 0 | Tmax code] (code = (°C + 54) / 2), then one sample an hour [code << 1 |
-// channelizers bit 4, channelizers 3..0 << 4 | one cleared monitor bit per reset]; sectors not yet
-// reached carry the current hour and no samples. Erased bytes (FF FF) end the samples.
+// 1 completed, 2 failed, 7 not yet started), then one sample a minute [temperature, inverter bits:
+// one cleared per reboot that minute]. Long-term log sectors: header [hours 17..10, hours 9..2,
+// hours 1..0 | Tmin code 6..1, Tmin code 0 | Tmax code] (code = (°C + 54) / 2), then one sample
+// an hour [code << 1 | channelizers bit 4, channelizers 3..0 << 4 | one cleared monitor bit per
+// reset]; sectors not yet reached carry the current hour and no samples. Erased bytes (FF FF) end
+// the samples.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -22,7 +23,7 @@ namespace MpUsbApi
         private readonly Stopwatch m_clock = new Stopwatch();
         private long m_ticks;
         private byte m_burnInStatus, m_burnInCommand;
-        private int m_burnInDuration, m_burnInReboots, m_hourResets;
+        private int m_burnInDuration, m_burnInReboots, m_minuteReboots, m_hourResets;
         private bool m_burnInEver;
         private readonly List<byte> m_burnIn = new List<byte>();
         private readonly List<byte> m_ltl = new List<byte>();
@@ -53,7 +54,8 @@ namespace MpUsbApi
                     int minute = m_burnIn.Count / 2;
                     uint mask = (m_burnInCommand & 0x18) == 0x08 ? 1u << (minute % 8) : 0xFFu;
                     m_burnIn.Add((byte)(sbyte)(Temperature + bits(mask) * Math.Min(minute + 1, 10) / 10));
-                    m_burnIn.Add((byte)mask);
+                    m_burnIn.Add((byte)(0xFF & ~((1 << Math.Min(m_minuteReboots, 8)) - 1)));
+                    m_minuteReboots = 0;
                     if (minute + 1 >= m_burnInDuration)
                         m_burnInStatus = (byte)((m_burnInStatus & ~0x01) | 0x02);
                 }
@@ -74,8 +76,12 @@ namespace MpUsbApi
             if ((m_burnInStatus & 0x01) == 0) return;
             if ((m_burnInStatus & 0x80) != 0)
                 m_burnInStatus &= 0x7F;
-            else if (++m_burnInReboots > m_burnInCommand >> 5)
-                m_burnInStatus = (byte)((m_burnInStatus & ~0x01) | 0x04);
+            else
+            {
+                m_minuteReboots++;
+                if (++m_burnInReboots > m_burnInCommand >> 5)
+                    m_burnInStatus = (byte)((m_burnInStatus & ~0x01) | 0x04);
+            }
         }
 
         /// <summary>B6: command bit 0 starts (bit 1: at the next boot) or stops the burn-in.</summary>
@@ -86,7 +92,7 @@ namespace MpUsbApi
                 m_burnInEver = true;
                 m_burnInCommand = command;
                 m_burnInDuration = duration;
-                m_burnInReboots = 0;
+                m_burnInReboots = m_minuteReboots = 0;
                 m_burnIn.Clear();
                 m_burnInStatus = (byte)(0x01 | ((command & 0x02) != 0 ? 0x80 : 0));
             }
