@@ -24,8 +24,6 @@ namespace UCIIP
         public UserBandsGrid(CResource resource, int outputIdx)
         {
             InitializeComponent();
-            foreach (DataGridViewComboBoxColumn column in new[] { this.standard, this.remap, this.agc, this.pin })
-                column.CellTemplate = new ComboCell();
             PostInit();
             m_outputIdx = outputIdx;
             m_en50494 = resource.get(CResource.STRING.STANDARD_50494);
@@ -60,25 +58,38 @@ namespace UCIIP
             this.gridButtonPanel.Visible = false;
             this.Dock = DockStyle.Fill;
             this.grid.CellFormatting += new DataGridViewCellFormattingEventHandler(this.onCellFormatting);
+            this.grid.EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(this.onEditingControlShowing);
         }
 
-        /// <summary>
-        /// Combo cell whose chosen text goes through the grid's onCellParsing first, as the grid's
-        /// CellParsing does on .NET: Mono's grid raises no CellParsing.
-        /// </summary>
-        private class ComboCell : DataGridViewComboBoxCell
+        private void onEditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
-            public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
-            {
-                var e = new DataGridViewCellParsingEventArgs(RowIndex, ColumnIndex, formattedValue, ValueType, cellStyle);
-                ((UserBandsGrid)DataGridView.Parent.Parent).onCellParsing(DataGridView, e);
-                return e.ParsingApplied ? e.Value : base.ParseFormattedValue(formattedValue, cellStyle, formattedValueTypeConverter, valueTypeConverter);
-            }
+            var list = e.Control as ComboBox;
+            if (list == null)
+                return;
+            list.SelectionChangeCommitted -= onChosen;
+            list.SelectionChangeCommitted += onChosen;
         }
 
         /// <summary>
-        /// The other member of a combo cell's item whose member "from" equals key, from the cell's
-        /// DataSource (or its column's), or null: Mono's combo cells map neither way themselves.
+        /// A name chosen in a combo cell goes through onCellParsing into the cell's value at once:
+        /// Mono's grid raises no CellParsing, and cannot turn a name into its value itself.
+        /// </summary>
+        private void onChosen(object sender, EventArgs e)
+        {
+            var list = (ComboBox)sender;
+            DataGridViewCell cell = this.grid.CurrentCell;
+            var parsing = new DataGridViewCellParsingEventArgs(cell.RowIndex, cell.ColumnIndex, list.GetItemText(list.SelectedItem), cell.ValueType, cell.InheritedStyle);
+            onCellParsing(this.grid, parsing);
+            if (!parsing.ParsingApplied)
+                return;
+            this.grid.CancelEdit();
+            cell.Value = parsing.Value;
+        }
+
+        /// <summary>
+        /// From the items of a combo cell's DataSource (or its column's): the value of the item named
+        /// key when fromDisplay, else the name of the item whose value is key; null when none is.
+        /// Mono's combo cells map neither way themselves.
         /// </summary>
         private object comboItem(int column, int row, object key, bool fromDisplay)
         {
