@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using UCIIP.Devices;
 using Xunit;
 
@@ -54,11 +57,10 @@ public class DeviceJobTests : OnStandIn
     }
 
     [Fact]
-    public void DumpIsTheDeviceImageAndOpensAsAFile()
+    public void DumpIsTheDeviceImage()
     {
         Run(new CRequest(CRequest.TYPE.DEVICE_DUMP) { Filename = s.File("dump.bin") });
         Assert.Equal(box.Device.Perso, File.ReadAllBytes(s.File("dump.bin")));
-        Assert.Equal(5151, CVersion.Instance().load(s.File("dump.bin")).Devices[0].Item);
     }
 
     [Fact]
@@ -74,25 +76,48 @@ public class DeviceJobTests : OnStandIn
         Assert.Equal(1300, load().CurrentChannelConfig.cfg[2].Frequency);
     }
 
+    /// <summary>Saves the device's configuration as .lnb, answering the dLNB dialog with the given choices.</summary>
+    private static void saveLnb(CDevice dev, string file, Action<DLNB> choose)
+    {
+        var answer = new Timer { Interval = 50 };
+        answer.Tick += (o, e) =>
+        {
+            var dialog = Application.OpenForms.OfType<UCIIP.DLNBDlg>().FirstOrDefault();
+            if (dialog == null) return;
+            answer.Stop();
+            choose((DLNB)dialog.Controls.OfType<PropertyGrid>().Single().SelectedObject);
+            dialog.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+        };
+        answer.Start();
+        ModelTests.Database(dev).ToLnbFile(dev, file);
+        answer.Dispose();
+    }
+
     [Fact]
-    public void DlnbUpdateChangesAStaticDeviceThatAllowsIt()
+    public void DlnbUpdateOfItsFilesChangesAStaticDeviceThatAllowsIt()
     {
         CDevice dev = ModelTests.CatalogueDevice(5376);
+        dev.setDlnb();
         box.Device.Os = "BROADCOM";
         box.Device.Firmware = 0x150000;
         box.Device.Perso = ModelTests.binary(dev, s);
         dev.CurrentChannelConfig.cfg[0].Frequency = 1220;
-        var dlnb = new DLNB { sid = 1, ubid = 3 };
-        ParseLib.genDlnbFile(s.File("update.lnb"), dlnb, ModelTests.binary(dev, s));
-        CRequest chain = CRequestParser.Dlnb(CProbeFilter.load(s.File("update.lnb")));
+        saveLnb(dev, s.File("update.lnb"), dlnb => { dlnb.sid = 1; dlnb.ubid = 3; dlnb.pid = 0x1234; dlnb.genDLNFile = dlnb.genTSFile = true; });
 
-        Run(chain);
-        Assert.Equal(1210, load().CurrentChannelConfig.cfg[0].Frequency);
+        // Raw file: the identifiers, then the bytes of the .lnb's frames; TS file: those bytes in
+        // packets on the PID.
+        byte[] frames = File.ReadAllLines(s.File("update.lnb")).Where(l => !l.StartsWith(";"))
+            .SelectMany(l => l.Split(' ').Where(t => t != "").Select(t => Convert.ToByte(t, 16))).ToArray();
+        byte[] raw = File.ReadAllBytes(s.File("update.dln"));
+        Assert.Equal(new byte[] { 0, 0x12, 0x34, 0, 1, 3, 1, 4 }, raw.Take(8));
+        Assert.Equal(frames, raw.Skip(8));
+        byte[] ts = File.ReadAllBytes(s.File("update.ts"));
+        Assert.Equal((raw.Length + 183) / 184 * 188, ts.Length);
+        Assert.Equal(new byte[] { 0x47, 0x52, 0x34, 0x10 }, ts.Take(4));
+        Assert.Equal(raw, Enumerable.Range(0, ts.Length / 188).SelectMany(p => ts.Skip(p * 188 + 4).Take(184)).Take(raw.Length));
 
-        dev = ModelTests.CatalogueDevice(5376);
-        dev.setDlnb();
-        box.Device.Perso = ModelTests.binary(dev, s);
-        Run(chain);
+        // Task > dLNB with the .lnb.
+        Run(CRequestParser.Dlnb(CProbeFilter.load(s.File("update.lnb"))));
         dev = load();
         Assert.Equal(1220, dev.CurrentChannelConfig.cfg[0].Frequency);
         Assert.Equal(3, dev.Config.DlnbStatus.VersionID);

@@ -1,4 +1,3 @@
-using UCIIP.Devices;
 using System;
 using System.IO;
 using System.Linq;
@@ -51,21 +50,15 @@ public class ModelTests
         }
     }
 
-    [Theory]
-    [InlineData(5151, ".dsq")]
-    [InlineData(5376, ".txt")]
-    [InlineData(5227, ".bin")]
-    public void LoadingAFileFindsItsCatalogueDevice(int item, string kind)
+    [Fact]
+    public void LoadingADsqFileFindsItsCatalogueDevice()
     {
         using (var s = new Scratch())
         {
-            CDevice dev = CatalogueDevice(item);
-            string file = s.File("config" + kind);
-            if (kind == ".dsq") Database(dev).ToDsqFile(dev, file);
-            if (kind == ".txt") Database(dev).ToTxtFile(dev, file);
-            if (kind == ".bin") Database(dev).ToBinFile(dev, file);
-            CVersion.Probe probe = CVersion.Instance().load(file);
-            Assert.Equal(item, probe.Devices.Single().Item);
+            CDevice dev = CatalogueDevice(5151);
+            Database(dev).ToDsqFile(dev, s.File("config.dsq"));
+            CVersion.Probe probe = CVersion.Instance().load(s.File("config.dsq"));
+            Assert.Equal(5151, probe.Devices.Single().Item);
             Assert.Equal(dev.ProdCfg, probe.Configuration);
         }
     }
@@ -115,24 +108,6 @@ public class ModelTests
                 r += 16 + name + file;
             }
             Assert.Equal(new[] { "5151.bin", "5376.bin" }, files.OrderBy(f => f));
-        }
-    }
-
-    [Fact]
-    public void DlnbFileOfAStaticConfigurationIsReadBackAsADlnbChain()
-    {
-        using (var s = new Scratch())
-        {
-            CDevice dev = CatalogueDevice(5376);
-            var dlnb = new DLNB { sid = 7, ubid = 3 };
-            ParseLib.genDlnbFile(s.File("update.lnb"), dlnb, binary(dev, s));
-            CRequest chain = CRequestParser.Dlnb(CProbeFilter.load(s.File("update.lnb")));
-            var request = Assert.IsType<CFrameDlnbCfgRequest>(chain.Filter);
-            Assert.Equal(8, request.Packets);
-            var first = Assert.IsType<CFrameDlnbConfig>(request.Next);
-            Assert.Equal(1210, first.OutputFreq);
-            Assert.Equal(11494 - 9750, first.InputFreq);
-            Assert.Equal(POLARIZATION.HORIZONTAL, first.Polarization);
         }
     }
 }

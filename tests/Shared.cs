@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using MpUsbApi;
 using System.Windows.Forms;
@@ -77,4 +79,81 @@ public class ConsoleLines : CConsole
     public void writeline(string str) { lock (Text) Text.Add(str); }
     public void clear() { }
     public void disconnect() { }
+}
+
+/// <summary>Private members of the program's views, as the tests reach them.</summary>
+public static class Private
+{
+    public static T field<T>(object o, string name)
+    {
+        for (Type type = o.GetType(); type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            if (field != null) return (T)field.GetValue(o);
+        }
+        throw new MissingFieldException(o.GetType().Name, name);
+    }
+
+    public static void call(object o, string method, params object[] args)
+    {
+        for (Type type = o.GetType(); type != null; type = type.BaseType)
+        {
+            MethodInfo m = type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
+            if (m != null) { m.Invoke(o, args); return; }
+        }
+        throw new MissingMethodException(o.GetType().Name, method);
+    }
+}
+
+/// <summary>
+/// The main window, shown, on a new stand-in box, once it has detected the programmer. The window
+/// joins its views to the catalogue's devices; a new catalogue afterwards keeps the next tests
+/// apart from them.
+/// </summary>
+public class InWindow : IDisposable
+{
+    protected readonly Scratch s = new Scratch();
+    protected readonly Programmer box = Programmer.Reset();
+    protected readonly UCIIP.MainWindow window = new UCIIP.MainWindow();
+
+    public InWindow()
+    {
+        window.Show();
+        Until(() => Private.field<ToolStripStatusLabel>(window, "statusLabel").Text.StartsWith("Programmer detected"));
+    }
+
+    public void Dispose()
+    {
+        // As closing the window does: the worker stops first, its last answers still shown.
+        CWorker worker = Private.field<CWorker>(window, "m_worker");
+        worker.Stop();
+        Until(worker.Stopped);
+        window.Dispose();
+        typeof(CVersion).GetField("m_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        s.Dispose();
+    }
+
+    /// <summary>Lets the window handle its messages until the condition holds.</summary>
+    public static void Until(Func<bool> condition)
+    {
+        for (int i = 0; i < 800 && !condition(); i++)
+        {
+            Application.DoEvents();
+            Thread.Sleep(25);
+        }
+        Xunit.Assert.True(condition());
+    }
+
+    /// <summary>The menu item at the end of the path of texts.</summary>
+    protected ToolStripMenuItem Item(params string[] path)
+    {
+        ToolStripItemCollection items = window.MainMenuStrip.Items;
+        ToolStripMenuItem found = null;
+        foreach (string text in path)
+        {
+            found = items.OfType<ToolStripMenuItem>().First(i => i.Text == text);
+            items = found.DropDownItems;
+        }
+        return found;
+    }
 }

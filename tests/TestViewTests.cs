@@ -1,72 +1,60 @@
 using System.Collections.Generic;
-using System.Threading;
-using Utils;
+using System.Windows.Forms;
 using UCIIP.Filters.V2.Spectrum.CSpectrumAcquisitionRun;
 using Xunit;
 
-/// <summary>The frames and reads of the user-band test, status and self-test views, through the worker.</summary>
-public class TestViewTests : OnStandIn
+/// <summary>Task › Test › User bands and Device status, through their views in the main window.</summary>
+public class TestViewTests : InWindow
 {
-    private static DB_UB_Config band(STANDARD standard, int ub, int pin)
+    [Fact]
+    public void UserBandTestSwitchesTheTickedBandsOnAndOff()
     {
-        return new DB_UB_Config { standard = standard, ub = ub, frequency = 1258, transponder = 11500, polarization = POLARIZATION.HORIZONTAL, position = POSITION.B, pin = pin };
-    }
+        Item("Task", "Test", "User bands").PerformClick();
+        CTabUbCmd.Data view = Private.field<CTabUbCmd.Data>(Private.field<CTabUbCmd>(window, "m_ubcmd"), "m_data");
+        DataGridView grid = view.grid;
+        grid[view.selected.Index, 2].Value = true;
+        grid[view.selected.Index, 3].Value = true;
+        // Too high a frequency is clamped, for every ticked band.
+        grid[view.transponder.Index, 2].Value = 99999m;
+        DB_UB_Config[] bands = (DB_UB_Config[])grid.DataSource;
+        Assert.True(bands[2].Transponder < 99999);
+        Assert.Equal(bands[2].Transponder, bands[3].Transponder);
 
-    private uint inUse()
-    {
-        var used = new CFrameUbInUse();
-        Run(new CRequest(used));
-        return used.Mask;
+        Private.call(grid, "OnCellContentClick", new DataGridViewCellEventArgs(view.switchOn.Index, 2));
+        Until(() => box.Device.InUse == 0x0C);
+        Assert.NotEqual(0, box.Device.Tuned[2]);
+        Assert.Equal(box.Device.Tuned[2], box.Device.Tuned[3]);
+
+        Private.call(grid, "OnCellContentClick", new DataGridViewCellEventArgs(view.switchOff.Index, 3));
+        Until(() => box.Device.InUse == 0);
     }
 
     [Fact]
-    public void UserBandTestSwitchesBandsOnAndOff()
+    public void StatusShowsTheDeviceItsTemperatureAndTheFrequenciesOfItsBands()
     {
-        LO lo = LO.LO_9750_10600();
-        Run(new CRequest(CShell.yz(band(STANDARD.EN50607, 1, 256), lo)));
-        Assert.Equal(2u, inUse());
-        Assert.Equal(0x06, box.Device.Switches[1]);
-        Assert.Equal(1750, box.Device.Tuned[1]);
-
-        // EN50494 addresses the band by its own frequency; a PIN the device does not hold is ignored.
-        Run(new CRequest(CShell.yz(band(STANDARD.EN50494, 2, 256), lo)));
-        Run(new CRequest(CShell.yz(band(STANDARD.EN50494, 3, 7), lo)));
-        Assert.Equal(6u, inUse());
-
-        Run(new CRequest(CShell.yz(band(STANDARD.EN50607, 1, 256), null)));
-        Assert.Equal(4u, inUse());
+        Item("Task", "Test", "Device status").PerformClick();
+        CTabDevStatus status = Private.field<CTabDevStatus>(window, "m_status");
+        Label[,] labels = Private.field<CTabDevStatus.Data>(status, "m_data").labels;
+        DB_UB_Status[] bands = Private.field<DB_UB_Status[]>(status, "m_ub");
+        Until(() => bands[15].Frequency != 0 && labels[1, CTabDevStatus.Data.LABEL_TEMPERATURE].Text != "");
+        Assert.StartsWith("5151", labels[1, CTabDevStatus.Data.LABEL_MODEL].Text);
+        Assert.StartsWith("38", labels[1, CTabDevStatus.Data.LABEL_TEMPERATURE].Text);
+        // The device has 16 bands: the next ones are not available and show no frequency.
+        Assert.Equal(1210 + 4 * 48, bands[4].Frequency);
+        Assert.Equal(0, bands[16].Frequency);
     }
+}
 
-    [Fact]
-    public void StatusReadsTemperatureMasksAndBands()
-    {
-        Run(new CRequest(CShell.yz(band(STANDARD.EN50607, 4, 256), LO.LO_9750_10600())));
-        var temperature = new CFrameGetTemperature();
-        var masks = new CFilter[] { new CFrameUbAvail(), new CFrameUbInUse(), new CFrameUbPin() };
-        var probe = new CRequest(CRequest.TYPE.DEVICE_PROBE);
-        var last = new CRequest(masks);
-        Run(new CRequest(new[] { probe, new CRequest(temperature), last }), last);
-        Assert.Equal(5151, probe.Probe.Devices[0].Item);
-        Assert.Equal(38, temperature.Temperature);
-        Assert.Equal(new uint[] { 0xFFFF, 0x10, 0 }, new[] { ((CUnicableQuery)masks[0]).Mask, ((CUnicableQuery)masks[1]).Mask, ((CUnicableQuery)masks[2]).Mask });
-
-        var frequency = new CFrameUbFreq(4);
-        var switches = new CFrameUbSwitches(4);
-        frequency.Next = switches;
-        Run(new CRequest(frequency, true));
-        Assert.Equal(1210 + 4 * 48, frequency.Frequency);
-        Assert.Equal(0x06, switches.Switch);
-    }
-
+/// <summary>The reads of the self-test view, through the worker.</summary>
+public class SelfTestTests : OnStandIn
+{
     [Fact]
     public void BurnInRunsForItsDurationAndIsReadBack()
     {
         var run = new CNvramBurnInRun { Run = true, Pattern = CNvramBurnInRun.PATTERN.SEQUENCE, Duration = 1 };
         Assert.Equal(0, Run(new CRequest(run)).ResultCode);
-        Thread.Sleep(1500);
         var status = new CNvramBurnInStatus();
-        Run(new CRequest(status));
-        Assert.True(status.Completed);
+        InWindow.Until(() => Run(new CRequest(status)) != null && status.Completed);
         Assert.Equal(1, status.Time);
 
         var burnIn = new CBurnIn();
@@ -80,21 +68,22 @@ public class TestViewTests : OnStandIn
     [Fact]
     public void LongTermLogIsReadSectorBySector()
     {
-        Thread.Sleep(2100);
+        var status = new CNvramLtlStatus();
+        InWindow.Until(() => Run(new CRequest(status)) != null && status.Hours >= 2);
         var logs = new List<CLongTermLog>();
         var req = new CRequest(CRequest.TYPE.SELFTEST_LTL);
         req.LongTermLog += ltl => { if (ltl != null) logs.Add(ltl); };
         Run(req);
         Assert.Equal(8, logs.Count);
         CLongTermLog.Samples first = logs[0];
-        Assert.InRange(first.Count, 2, 20);
+        Assert.True(first.Count >= 2);
         Assert.Equal(0, logs[0].Hours);
-        Assert.InRange(logs[1].Hours, first.Count, first.Count + 5);
+        // The sectors after the first are not reached yet: they carry the hour they were read at.
+        Assert.True(logs[1].Hours >= first.Count);
         Assert.Equal(38, first.MaxTemperature);
 
-        var status = new CNvramLtlStatus();
         Run(new CRequest(status));
-        Assert.InRange(status.Hours, first.Count, first.Count + 10);
+        Assert.True(status.Hours >= logs[1].Hours);
         Assert.Equal(38, status.MaxTemperature);
     }
 

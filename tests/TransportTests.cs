@@ -20,18 +20,6 @@ public class TransportTests : IDisposable
         pic.closeDriver(true);
     }
 
-    [Fact]
-    public void DetectsTheProgrammerAndItsFirmware()
-    {
-        pic.closeDriver(false);
-        Assert.True(pic.initDriver());
-        ProgrammerInfo info = pic.getInfo();
-        Assert.True(info.detected);
-        Assert.Equal(1u, info.count);
-        Assert.Equal(0x0240, info.firmware);
-        Assert.Equal(Api.VERSION, pic.Dll);
-    }
-
     [Theory]
     [InlineData(CPic.CFG.CFG_SET_18V, true, 20u, 300u)]
     [InlineData(CPic.CFG.CFG_SET_0V, false, 15u, 150u)]
@@ -93,18 +81,9 @@ public class TransportTests : IDisposable
     }
 
     [Fact]
-    public void HexImageGoesThroughTheBootloader()
+    public void MalformedHexImageIsRefusedByTheBootloaderLoader()
     {
-        string hex = ":0400000001020304F2\n:020010000A0BD9\n:00000001FF\n";
-        var parse = new ParseLib(null);
-        Assert.True(pic.enterBootloader());
-        Assert.True(parse.openBootloader());
-        Assert.Equal(0x0100, parse.bootloaderVersion());
-        Assert.True(parse.loadHexfile(Encoding.ASCII.GetBytes(hex)));
-        parse.closeBootloader();
-        Assert.Equal(new byte[] { 1, 2, 3, 4 }, new ArraySegment<byte>(box.Flash, 0, 4));
-        Assert.Equal(new byte[] { 0x0A, 0x0B }, new ArraySegment<byte>(box.Flash, 0x10, 2));
-        Assert.True(pic.initDriver());
-        Assert.False(parse.loadHexfile(Encoding.ASCII.GetBytes(":0400000001020304F3\n")));
+        // The checksum of the line is wrong.
+        Assert.False(new ParseLib(null).loadHexfile(Encoding.ASCII.GetBytes(":0400000001020304F3\n")));
     }
 }

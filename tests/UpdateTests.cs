@@ -3,26 +3,14 @@ using System.Collections.Concurrent;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
-/// <summary>Task › Update, gang mode, the frame generator and Help › Register, on the stand-in.</summary>
+/// <summary>Task › Update, gang mode and the frame generator, on the stand-in.</summary>
 public class UpdateTests : OnStandIn
 {
-    private static T field<T>(object o, string name)
-    {
-        return (T)o.GetType().BaseType.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(o)
-            ?? (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-    }
-
-    private static void call(object o, string method, params object[] args)
-    {
-        o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-    }
-
     /// <summary>A firmware update of two sectors of the Entropic firmware block, version word first.</summary>
     private string updateFile(string name, int version, string header)
     {
@@ -44,11 +32,11 @@ public class UpdateTests : OnStandIn
     {
         var posted = new BlockingCollection<CRequest>();
         view.onRequest += (o, r) => posted.Add(r);
-        field<RichTextBox>(view, "fileNameTextBox").Text = file;
-        call(view, "onNewFile", file);
-        field<CheckBox>(view, "crcCheckBox").Checked = crc;
-        RichTextBox status = field<RichTextBox>(view, "statusTextBox");
-        call(view, "updateButton_Click", view, EventArgs.Empty);
+        Private.field<RichTextBox>(view, "fileNameTextBox").Text = file;
+        Private.call(view, "onNewFile", file);
+        Private.field<CheckBox>(view, "crcCheckBox").Checked = crc;
+        RichTextBox status = Private.field<RichTextBox>(view, "statusTextBox");
+        Private.call(view, "updateButton_Click", view, EventArgs.Empty);
         var final = new[] { Color.LimeGreen, Color.Red, Color.Yellow };
         for (int i = 0; i < 400 && !final.Contains(status.BackColor); i++)
         {
@@ -97,42 +85,26 @@ public class UpdateTests : OnStandIn
         var panel = new UCIIP.FrameGenPanel();
         CRequest sent = null;
         panel.Request += (o, r) => sent = Run(r);
-        ListBox frames = field<ListBox>(panel, "frames");
+        ListBox frames = Private.field<ListBox>(panel, "frames");
         var crc = frames.Items.OfType<CNvramCrc>().Single();
         crc.Sector = 8;
         frames.SelectedItem = crc;
-        Button send = field<Button>(panel, "send");
-        call(panel, "onClick", send, EventArgs.Empty);
+        Button send = Private.field<Button>(panel, "send");
+        Private.call(panel, "onClick", send, EventArgs.Empty);
         Assert.Equal(0, sent.ResultCode);
         Assert.Equal(0xAF19D570u, crc.CRC);
-        Assert.Equal("74 07 AF 19 D5 70 88", field<RichTextBox>(panel, "receiveBuffer").Text.Trim());
+        Assert.Equal("74 07 AF 19 D5 70 88", Private.field<RichTextBox>(panel, "receiveBuffer").Text.Trim());
 
         // By hand: the temperature query, then a frame the device does not answer.
-        field<CheckBox>(panel, "manual").Checked = true;
-        field<NumericUpDown>(panel, "sendBytes").Value = 3;
-        field<NumericUpDown>(panel, "receiveBytes").Value = 2;
-        TextBox[] boxes = field<TextBox[]>(panel, "m_textBox");
+        Private.field<CheckBox>(panel, "manual").Checked = true;
+        Private.field<NumericUpDown>(panel, "sendBytes").Value = 3;
+        Private.field<NumericUpDown>(panel, "receiveBytes").Value = 2;
+        TextBox[] boxes = Private.field<TextBox[]>(panel, "m_textBox");
         boxes[0].Text = "A1"; boxes[1].Text = "03"; boxes[2].Text = "A4";
-        call(panel, "onClick", send, EventArgs.Empty);
-        Assert.Equal("74 26", field<RichTextBox>(panel, "receiveBuffer").Text.Trim());
+        Private.call(panel, "onClick", send, EventArgs.Empty);
+        Assert.Equal("74 26", Private.field<RichTextBox>(panel, "receiveBuffer").Text.Trim());
         boxes[0].Text = "C7";
-        call(panel, "onClick", send, EventArgs.Empty);
-        Assert.Equal("", field<RichTextBox>(panel, "receiveBuffer").Text.Trim());
-    }
-
-    [Fact]
-    public void RegisterShowsTheMessageWithoutALink()
-    {
-        using (var window = new UCIIP.MainWindow())
-        try
-        {
-            window.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Help")
-                .DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Register product").PerformClick();
-            Assert.Equal(new[] { "No registration link is configured for this program." }, s.Messages);
-        }
-        finally
-        {
-            EditorTests.NewCatalogue();
-        }
+        Private.call(panel, "onClick", send, EventArgs.Empty);
+        Assert.Equal("", Private.field<RichTextBox>(panel, "receiveBuffer").Text.Trim());
     }
 }

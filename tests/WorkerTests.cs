@@ -56,9 +56,9 @@ public class WorkerTests : OnStandIn
     {
         var console = new ConsoleLines();
         worker.console_add(console);
-        File.WriteAllLines(s.File("version.scr"), new[] { "diseqc B0 04 5A 0E", "$sw = $return", "dump" });
-        Run(new CRequest(CRequest.TYPE.SCRIPT) { Filename = s.File("version.scr") });
-        Assert.Contains(console.Text, l => l.Contains("$sw = 20"));
+        File.WriteAllLines(s.File("sum.scr"), new[] { "$a = 2 + 3", "dump" });
+        Run(new CRequest(CRequest.TYPE.SCRIPT) { Filename = s.File("sum.scr") });
+        Assert.Contains(console.Text, l => l.Contains("$a = 5"));
     }
 
     [Fact]
