@@ -66,6 +66,8 @@ namespace UCIIP
             var list = e.Control as ComboBox;
             if (list == null)
                 return;
+            // The list opens on the cell's own name, which Mono's combo cells do not select.
+            list.SelectedIndex = list.FindStringExact(this.grid.CurrentCell.FormattedValue as string);
             list.SelectionChangeCommitted -= onChosen;
             list.SelectionChangeCommitted += onChosen;
         }
