@@ -165,8 +165,8 @@ public class BCMAgcCorrection
   // protected
 
   protected override decimal convert_from(int value) {
-    // Integer division happens before the decimal conversion, so 25 gives 2, not 2.5.
-    return value / 10;
+    // Device values are tenths of a dB: -96 gives -9.6.
+    return (decimal)value / 10;
   }
 
   protected override int convert_to(decimal value) {

@@ -208,8 +208,8 @@ class CFramePowerOffIIPin : CFramePowerOffII
     // Parsing reverses the constructor. The PIN byte is dropped and adding 255 to byte 0 wraps to
     // minus one, so the base parser sees a plain frame.
     byte[] ubffr = CByteArray.Sub(data, 0, data.Length - 1);
-    // Sub returns null when data is empty, so this line throws rather than returning null.
-    if (ubffr.Length == 0) return null;
+    // Sub returns null when data is empty.
+    if (ubffr == null || ubffr.Length == 0) return null;
     ubffr[0] += 255;
     if (CFramePowerOffII.fromArray(ubffr) == null) return null;
     CFramePowerOffIIPin f = new CFramePowerOffIIPin(0, 0);
@@ -244,7 +244,7 @@ class CFrameSwitchOnCwCenterIIPin : CFrameSwitchOnCwCenterII
   public new static CFrameSwitchOnCwCenterIIPin fromArray(byte[] data)
   {
     byte[] ubffr = CByteArray.Sub(data, 0, data.Length - 1);
-    if (ubffr.Length == 0) return null;
+    if (ubffr == null || ubffr.Length == 0) return null;
     ubffr[0] += 255;
     if (CFrameSwitchOnCwCenterII.fromArray(ubffr) == null) return null;
     CFrameSwitchOnCwCenterIIPin f = new CFrameSwitchOnCwCenterIIPin(0, 0);
@@ -279,7 +279,7 @@ class CFrameSwitchOnCwCenter20MHZIIPin : CFrameSwitchOnCwCenter20MHZII
   public new static CFrameSwitchOnCwCenter20MHZIIPin fromArray(byte[] data)
   {
     byte[] ubffr = CByteArray.Sub(data, 0, data.Length - 1);
-    if (ubffr.Length == 0) return null;
+    if (ubffr == null || ubffr.Length == 0) return null;
     ubffr[0] += 255;
     if (CFrameSwitchOnCwCenter20MHZII.fromArray(ubffr) == null) return null;
     CFrameSwitchOnCwCenter20MHZIIPin f = new CFrameSwitchOnCwCenter20MHZIIPin(0, 0);
@@ -314,7 +314,7 @@ class CFrameSwitchAllOnIIPin : CFrameSwitchAllOnII
   public new static CFrameSwitchAllOnIIPin fromArray(byte[] data)
   {
     byte[] ubffr = CByteArray.Sub(data, 0, data.Length - 1);
-    if (ubffr.Length == 0) return null;
+    if (ubffr == null || ubffr.Length == 0) return null;
     ubffr[0] += 255;
     if (CFrameSwitchAllOnII.fromArray(ubffr) == null) return null;
     CFrameSwitchAllOnIIPin f = new CFrameSwitchAllOnIIPin(0, 0);
@@ -349,7 +349,7 @@ class CFrameChannelChangeIIPin : CFrameChannelChangeII
   public new static CFrameChannelChangeIIPin fromArray(byte[] data)
   {
     byte[] ubffr = CByteArray.Sub(data, 0, data.Length - 1);
-    if (ubffr.Length == 0) return null;
+    if (ubffr == null || ubffr.Length == 0) return null;
     ubffr[0] += 255;
     if (CFrameChannelChangeII.fromArray(ubffr) == null) return null;
     CFrameChannelChangeIIPin f = new CFrameChannelChangeIIPin(0, 0);
@@ -385,7 +385,7 @@ class CFramePowerOffIPin : CFramePowerOffI
   {
     byte[] ubffr = CByteArray.Sub(data, 0, data.Length - 1);
     // Byte 2 must exist before the length is adjusted back for the base parser.
-    if (ubffr.Length < 3) return null;
+    if (ubffr == null || ubffr.Length < 3) return null;
     ubffr[2] -= 2;
     if (CFramePowerOffI.fromArray(ubffr) == null) return null;
     CFramePowerOffIPin f = new CFramePowerOffIPin(0, 0);
@@ -420,7 +420,7 @@ class CFrameChannelChangeIPin : CFrameChannelChangeI
   public new static CFrameChannelChangeIPin fromArray(byte[] data)
   {
     byte[] ubffr = CByteArray.Sub(data, 0, data.Length - 1);
-    if (ubffr.Length < 3) return null;
+    if (ubffr == null || ubffr.Length < 3) return null;
     ubffr[2] -= 2;
     if (CFrameChannelChangeI.fromArray(ubffr) == null) return null;
     CFrameChannelChangeIPin f = new CFrameChannelChangeIPin(0, 0);

@@ -275,7 +275,9 @@ using System;
                             do
                             {
                                 cNvramRead.Count = num1 - length;
-                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0)
+                                // A failed read or an empty chunk ends the loop; otherwise a device
+                                // that stops sending would be asked forever.
+                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || cNvramRead.Data.Length == 0)
                                 {
                                     break;
                                 }
@@ -377,7 +379,8 @@ using System;
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Count = 4;
             cNvramRead.Sleep = 1U;
-            if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
+            // A prefix shorter than its 4 bytes is taken as a failed read.
+            if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0 && 4 <= cNvramRead.Data.Length)
             {
                 buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
                 int byteIdx1 = (int)((byte[])buffer)[0] << 8;

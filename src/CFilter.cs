@@ -152,17 +152,21 @@ public class CFilter
                 return false;
         }
 
+        // The first match bytes must equal the template; a rejected probe leaves the frame as it
+        // was.
+        for (int i = 0; i < match; ++i)
+        {
+            if (data[i] != m_frame.send[i])
+                return false;
+        }
+
         // With RESIZE set the send buffer is cut to the data length, so a shorter probe changes
         // the frame length from then on.
         if (frameLenght < len || (flag & (CFilter.PROBE.RESIZE)) != 0)
             Array.Resize<byte>(ref m_frame.send, len);
 
-        // The first match bytes must equal the template; the bytes are written while comparing, so
-        // a late mismatch leaves the frame partly overwritten.
         for (int i = 0; i < len; ++i)
         {
-            if ((i < match) && (data[i] != m_frame.send[i]))
-                return false;
             m_frame.send[i] = data[i];
         }
         return true;

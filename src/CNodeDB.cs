@@ -236,7 +236,7 @@ public class CNodeDB : CNode
             dict = global.Dict;
             num7 = this[3].value(dict);
             // Index is 1-based; 0 is allowed and gives the defaults below.
-            if (num7 > cfg.Length)
+            if (num7 > cfg.Length || num7 < 0)
             {
                 m_global.Dict["$errno"] = -2147024809;
             }

@@ -140,9 +140,8 @@ using ag = CFrameChannelChangeIPin;
 					if ((file = ag.fromArray(data)) != null)
 						return file;
 					num = data[0];
-					// With ||, this condition is true for every byte, so CDiSEqCFrame is tried for
-					// the whole 0xE0 family.
-					if ((int)num >= 224 || (int)num <= 227)
+					// CDiSEqCFrame is tried for the framing bytes E0 to E3 only.
+					if ((int)num >= 224 && (int)num <= 227)
 					{
                         if ((file = CDiSEqCFrame.fromArray(data)) != null)
                             return file;

@@ -27,7 +27,7 @@ class CSatCRChannelChange : CSatCRFrame
 			send = this.m_frame.send;
 			send[1] = (byte)(send[1] & 0xFC);
 			send = this.m_frame.send;
-			send[1] = (byte)(send[1] | (tWord >> 8));
+			send[1] = (byte)(send[1] | ((tWord >> 8) & 0x03));
 			this.m_frame.send[2] = (byte)(tWord >> 0);
 		}
 	}

@@ -960,7 +960,7 @@ public class CNvramBurnInRun : CCrcFrame
             }
             else
             {
-                value = ((value <= 2044) ? value : 2044);
+                value = ((value <= DURATION_MAX) ? value : DURATION_MAX);
             }
             // The duration is stored big-endian in send[4..5].
             m_frame.send[4] = (byte)(value >> 8);

@@ -246,7 +246,9 @@ public class CWorker
                 if (req is null) continue;
             }
 
-            if (m_console is not null && req.ToString() is not null) m_console.writeline("Process request: " + req);
+            // Stop may clear the console from another thread, so it is read once.
+            CConsole console = m_console;
+            if (console is not null && req.ToString() is not null) console.writeline("Process request: " + req);
 
             ProgressEventHandler progress = Progress;
             if (progress is not null) progress(m_progress);
@@ -330,9 +332,10 @@ public class CWorker
             // On failure, unless the current link allows continuing, every remaining link is
             // skipped without being run and inherits the failing code. The last link then becomes
             // req and is dispatched on the next pass.
-            if (req.ResultCode != 0 && req.Next is not null)
+            if (req.ResultCode != 0 && req.Next is not null && !req.ContinueOnError())
             {
                 int code = req.ResultCode;
+                CRequest failed = req;
                 if (req.Next is not null)
                 {
                     do
@@ -340,6 +343,8 @@ public class CWorker
                         // A link that continues on error stops the skipping, so that link itself
                         // runs next.
                         if (req.ContinueOnError()) break;
+                        // Each skipped link's atom is passed, so progress stays on the link run.
+                        if (req != failed) m_progress.jump();
                         req = req.Next;
                         req.ResultCode = code;
                     }
@@ -705,9 +710,8 @@ public class CWorker
         byte[] array = m_version.dump(m_pic, m_progress.Atom);
         if (array is not null)
         {
-            BinaryWriter binaryWriter = new BinaryWriter(File.Open(req.Filename, FileMode.Create));
-            binaryWriter.Write(array);
-            binaryWriter.Close();
+            using (BinaryWriter binaryWriter = new BinaryWriter(File.Open(req.Filename, FileMode.Create)))
+                binaryWriter.Write(array);
         }
     }
 

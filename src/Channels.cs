@@ -67,7 +67,7 @@ public class CDevEntropic : CDevice
 		int Diseqc0123Mask = DiseqcMask;
 		int Output0123Mask = OutputMask;
 
-		if(Item == 5151 && Config.Mode == CDevChannel.MODE.FIXED) {
+		if(Item == 5151 && Config.Mode == CDevChannel.MODE.FIXED && Config.Legacy) {
 			if(this.RuntimeFw < 10) {
 				Module1.yk ("The setup option \"Static + Legacy\" is not supported by the current firmware of your device.\n"+
 					"Only the Static output will work.\nPlease contact Lornerex support for the latest firmware of your device.");

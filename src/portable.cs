@@ -68,11 +68,11 @@ public class CProgress
                 if( atom != null ) {
                     // Uses only the head segment, whose Start is the running sum of the step
                     // counts of all earlier segments. Example: segments of 10 and 30 steps with
-                    // the second at step 15 give (15 + 10) * 100 / 40 = 62. Once every segment has
-                    // been jumped past, the head is null and the total count is returned instead
-                    // of a percentage.
+                    // the second at step 15 give (15 + 10) * 100 / 40 = 62.
                     return (int)(((atom.Atom.Step + m_head.Start) * 100 / m_cnt));
                 }
+                // Every segment has been jumped past: the whole progress is done.
+                return 100;
             }
             // With no steps added this returns 0.
             return (int)cnt;

@@ -41,6 +41,25 @@ public class EditorTests : InWindow
     }
 
     [Fact]
+    public void StaticSetupWithoutLegacyIsWrittenWithItsOwnMasksAndNoWarning()
+    {
+        CDevice dev = ModelTests.CatalogueDevice(5151);
+        window.SetDevice(dev);
+        Item("Setup", "Static - shared output").PerformClick();
+        Assert.False(dev.Config.Legacy);
+        int diseqc = dev.DiseqcMask, output = dev.OutputMask;
+        var written = new CDBLornerex(CRequestParser.Config(new CRequest(new[] { dev.ToDsq(null) })));
+        Assert.Empty(s.Messages);
+        Assert.Equal(new[] { diseqc, output }, new[] { written.DiseqcMask, written.OutputMask });
+
+        // Static with Legacy is what firmware below 10 cannot do: it is warned of and downgraded.
+        Item("Setup", "Legacy output").PerformClick();
+        written = new CDBLornerex(CRequestParser.Config(new CRequest(new[] { dev.ToDsq(null) })));
+        Assert.Single(s.Messages);
+        Assert.Equal(new[] { 2, 2 }, new[] { written.DiseqcMask, written.OutputMask });
+    }
+
+    [Fact]
     public void NamesChosenInTheUserBandGridAreTheirValuesAndShown()
     {
         CDevice dev = ModelTests.CatalogueDevice(5151);

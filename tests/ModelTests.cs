@@ -64,6 +64,14 @@ public class ModelTests
     }
 
     [Fact]
+    public void AgcTiltOfTheBroadcomDeviceKeepsItsTenths()
+    {
+        CDevice dev = CatalogueDevice(5376);
+        Assert.Equal(-9.6m, dev.AGC.getNegativeTilt());
+        Assert.Equal(0m, dev.AGC.getPositiveTilt());
+    }
+
+    [Fact]
     public void MalformedTextFileIsRefused()
     {
         using (var s = new Scratch())

@@ -19,6 +19,21 @@ public class WorkerTests : OnStandIn
     }
 
     [Fact]
+    public void ChainGoesOnPastAFailedLinkThatContinuesOnErrorAndEndsAtFullProgress()
+    {
+        CProgress progress = null;
+        worker.Progress += p => { if (p != null) progress = p; };
+        box.Supply = 5;
+        var enter = new CRequest(CRequest.TYPE.PROGRAMMER_ENTER_PROG, true);
+        var timings = new CRequest(CRequest.TYPE.PROGRAMMER_TIMINGS);
+        Run(new CRequest(new[] { enter, timings }), timings);
+        Assert.Equal(-3, enter.ResultCode);
+        Assert.Equal(0, timings.ResultCode);
+        Assert.NotNull(timings.Timings);
+        Assert.Equal(100, progress.Percent);
+    }
+
+    [Fact]
     public void ProgrammerSettingsAreAppliedAndTheDefaultsRestored()
     {
         var timings = new uint[] { 20, 15, 15, 250, 15 };
