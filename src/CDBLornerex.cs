@@ -12,8 +12,8 @@ public class CDBLornerex : CDevice.IDatabase
     public CDBLornerex(byte[] db, DLNB dlnb)
     {
         m_db = new CDbLornerexInternal();
-        // On a failed load the stored setup is dropped and the getters return null or 0, but
-        // configure and the export methods still use it.
+        // On a failed load the stored setup is dropped: the getters return null or 0, and
+        // configure, the exports and compare do nothing.
         if (m_db.load(db) != 0)
         {
             m_db = null;
@@ -498,6 +498,7 @@ public class CDBLornerex : CDevice.IDatabase
 
     public virtual void ToTxtFile(CDevice device, string filename)
     {
+        if (m_db == null) return;
         prepare(device);
         StreamWriter llfb = new StreamWriter(filename);
 
@@ -665,6 +666,7 @@ public class CDBLornerex : CDevice.IDatabase
 
     public virtual void ToBinFile(CDevice device, string filename)
     {
+        if (m_db == null) return;
         if (device != null)
         {
             prepare(device);
@@ -677,6 +679,7 @@ public class CDBLornerex : CDevice.IDatabase
     }
     public virtual void ToDsqFile(CDevice device, string filename)
     {
+        if (m_db == null) return;
         prepare(device);
         // Each filter in the request chain becomes one line of the script, in chain order.
         CRequest request = CDeviceWriter.Config(COMPRESSION.CWAES, m_db.serialize());
@@ -702,6 +705,7 @@ public class CDBLornerex : CDevice.IDatabase
     /// </summary>
     public virtual void ToLnbFile(CDevice device, string filename)
     {
+        if (m_db == null) return;
         string ns_name = Module1.vw();
         if (!(ns_name == null))
         {
@@ -727,6 +731,7 @@ public class CDBLornerex : CDevice.IDatabase
     }
     public virtual CRequest ToDsq(CDevice device, string name)
     {
+        if (m_db == null) return null;
         prepare(device);
         if (name != null)
         {
@@ -861,6 +866,7 @@ public class CDBLornerex : CDevice.IDatabase
     }
     public virtual int[] ToArray()
     {
+        if (m_db == null) return null;
         return (int[])m_db;
     }
     /// <summary>
@@ -869,6 +875,7 @@ public class CDBLornerex : CDevice.IDatabase
     /// </summary>
     public virtual bool compare(CDevice device, int[] refDB)
     {
+        if (m_db == null) return false;
         prepare(device);
         return System.Linq.Enumerable.SequenceEqual(refDB, (int[])m_db);
     }

@@ -13,13 +13,14 @@ public class CDbMapFile : CTxtFile
         bool flag = false;
         try
         {
+            // A missing file gives an empty map.
+            m_map = new Dictionary<uint, string>();
             if (m_sr == null)
             {
                 flag = true;
             }
             else
             {
-                m_map = new Dictionary<uint, string>();
                 if (!m_sr.EndOfStream)
                 {
                     do
@@ -45,9 +46,10 @@ public class CDbMapFile : CTxtFile
                             {
                                 string[] source = strArray[0].Split(',');
                                 uint num1 = 0U;
-                                ushort result1;
-                                ushort result2;
-                                if (source.Length == 2 && ushort.TryParse(source[0], out result1) && ushort.TryParse(source[1], out result2))
+                                // The two numbers are the bytes of the 16-bit key.
+                                byte result1;
+                                byte result2;
+                                if (source.Length == 2 && byte.TryParse(source[0], out result1) && byte.TryParse(source[1], out result2))
                                     num1 = (uint)result1 << 8 | result2;
                                 // A left side that doesn't parse stores under key 0. A repeated
                                 // key keeps the last line's text, with surrounding quotes removed.

@@ -45,7 +45,10 @@ internal class CLocalDb
 			{
 				Console.WriteLine("SerializationException " + e.ToString());
 			}
-			if (stream != null) stream.Close();
+			finally
+			{
+				if (stream != null) stream.Close();
+			}
 		}
 		return db;
 	}
@@ -58,15 +61,17 @@ internal class CLocalDb
 	public void save(string filename, DB_Ref_Entry[] entries)
 	{
 		IFormatter formatter = new BinaryFormatter();
-		Stream stream = null;
+		// The entries are serialized before the file is opened, so a failure leaves it as it was.
+		MemoryStream stream = new MemoryStream();
 		try
 		{
-			stream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None);
 			formatter.Serialize(stream, entries);
+			File.WriteAllBytes(filename, stream.ToArray());
 		}
 		catch (SerializationException e)
 		{
 			Console.WriteLine("SerializationException " + e.ToString());
+			Module1.yk("The database could not be saved");
 		}
 		if (stream != null) stream.Close();
 	}

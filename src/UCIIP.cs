@@ -622,17 +622,22 @@ public class CDbManager
 				{
 					m_entries = (DB_Ref_Entry[])entries;
 					m_data.selector.Items.RemoveAt(index);
-					// Selects the entry before the removed one. Removing the first entry gives -1,
-					// which leaves nothing selected.
-					m_data.selector.SelectedIndex	= index - 1;
+					// Selects the entry before the removed one, or the new first entry when the
+					// first was removed.
+					m_data.selector.SelectedIndex	= (index > 0 || m_entries.Length == 0) ? index - 1 : 0;
 				}
 			}
 		}
 		else if (sender == data.cancel)
 		{
 			// Cancel reloads from the database file and clears the mode first, so setMode still
-			// runs its READ_ONLY path even if the mode was already READ_ONLY.
+			// runs its READ_ONLY path even if the mode was already READ_ONLY. The selector is
+			// filled again and keeps its position, or the last list when fewer were reloaded.
+			int	index	= m_data.selector.SelectedIndex;
 			m_entries		= m_db.load();
+			m_data.selector.Items.Clear();
+			m_data.selector.Items.AddRange(m_entries);
+			m_data.selector.SelectedIndex	= Math.Min(index, m_entries.Length - 1);
 			m_mode			= MODE.UNKNOWN;
 			setMode(MODE.READ_ONLY);
 		}
@@ -670,6 +675,7 @@ public class CDbManager
 				m_entries	= entries;
 				m_data.selector.Items.Clear();
 				m_data.selector.Items.AddRange(m_entries);
+				if (m_entries.Length > 0) m_data.selector.SelectedIndex	= 0;
 				DatabaseUpdate?.Invoke(m_entries);
 			}
 		}
@@ -700,6 +706,7 @@ public class CDbManager
 			// or when there is nothing to delete.
 			items[0]	= new CContextMenu.Item(m_imgAdd, "Insert", ((insert) ? new EventHandler(onRowInserted) : null));
 			items[1]	= new CContextMenu.Item(m_imgDel, "Delete", ((remove) ? new EventHandler(onRowDeleted) : null));
+			m_data.grid.ContextMenuStrip?.Dispose();
 			m_data.grid.ContextMenuStrip	= new CContextMenu(items);
 		}
 	}

@@ -82,6 +82,23 @@ public class EditorTests : InWindow
         Assert.Contains("50494=1-8,16", File.ReadAllLines(s.File("chosen.txt")).Select(l => l.Split(' ')[0]));
     }
 
+    [Fact]
+    public void CancelInTheListEditorShowsTheListsAsReloaded()
+    {
+        CTabRefTp refTp = Private.field<CTabRefTp>(Private.field<CTabDevOut[]>(Private.field<CTabDevConfig>(window, "m_cfg"), "m_out")[0], "m_refTp");
+        CDbManager db = Private.field<CDbManager>(refTp, "m_db");
+        CDbManager.Data lists = Private.field<CDbManager.Data>(db, "m_data");
+        // A new list, applied but not saved, then edited and cancelled: the file's lists come back.
+        Private.call(lists.add, "OnClick", System.EventArgs.Empty);
+        Private.call(lists.apply, "OnClick", System.EventArgs.Empty);
+        Assert.Equal(3, lists.selector.Items.Count);
+        Private.call(lists.edit, "OnClick", System.EventArgs.Empty);
+        Private.call(lists.cancel, "OnClick", System.EventArgs.Empty);
+        Assert.Equal(db.Entries, lists.selector.Items.Cast<DB_Ref_Entry>());
+        Assert.Equal(1, lists.selector.SelectedIndex);
+        Assert.Equal(db.Entries[1].Transponders, lists.grid.DataSource);
+    }
+
     /// <summary>Picks a name in a combo cell of the grid, as a click in its list does.</summary>
     private static void choose(DataGridView grid, int column, int row, string name)
     {

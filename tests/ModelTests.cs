@@ -72,6 +72,19 @@ public class ModelTests
     }
 
     [Fact]
+    public void CrcDescriptionsAreKeyedByTheirTwoBytesAndAMissingMapHasNone()
+    {
+        using (var s = new Scratch())
+        {
+            string desc = null;
+            Assert.False(new CDbMapFile(s.File("missing.txt")).getDescForDbCrc(0x012C, ref desc));
+            File.WriteAllLines(s.File("dbmap.txt"), new[] { "1,44 = \"bundle A\"", "0,300 = \"bundle B\"" });
+            Assert.True(new CDbMapFile(s.File("dbmap.txt")).getDescForDbCrc(0x012C, ref desc));
+            Assert.Equal("bundle A", desc);
+        }
+    }
+
+    [Fact]
     public void MalformedTextFileIsRefused()
     {
         using (var s = new Scratch())
