@@ -418,9 +418,8 @@ public partial class CMenu
                         this.menuItem_setup_input_quattro_B,
                         this.menuItem_setup_input_quattro_C,
                         this.menuItem_setup_input_quattro_D});
-                    // This branch never re-adds the wideband ABCD item, so for a device that is
-                    // not a switch the wideband submenu only offers AB and CD.
                     this.menuItem_setup_input_wideband.DropDownItems.AddRange(new ToolStripItem[] {
+                        this.menuItem_setup_input_wideband_ABCD,
                         this.menuItem_setup_input_wideband_AB,
                         this.menuItem_setup_input_wideband_CD});
                 }

@@ -331,8 +331,8 @@ public class CPlot : IDisposable
             do
             {
                 // Tries step sizes 1..stepX and takes the first whose pixel spacing reaches
-                // graduationX. The spacing is computed from the view height, even on the x axis.
-                int num = (int)(double)m_rect.Height * i / ((max - min) * stepX) * stepX;
+                // graduationX. The spacing is computed from the view width.
+                int num = (int)(double)m_rect.Width * i / ((max - min) * stepX) * stepX;
                 if (num >= graduationX && num != 0)
                 {
                     m_scaleInfo_x.min = min;
@@ -413,7 +413,10 @@ public class CPlot : IDisposable
             m_width = size3.Width;
             Size size4 = m_view.Size;
             m_height = size4.Height;
-            m_rect = m_view.ClientRectangle;
+            // The plot area leaves room on the left for the y labels and below for the x labels
+            // and the legend, which are drawn into the same buffer.
+            System.Drawing.Rectangle client = m_view.ClientRectangle;
+            m_rect = new RectangleF(client.Left + 40, client.Top, client.Width - 40, client.Height - 40);
             bufGfx = m_bufGfx;
             if (bufGfx != null)
             {
@@ -423,7 +426,9 @@ public class CPlot : IDisposable
             System.Drawing.Rectangle targetRectangle = new System.Drawing.Rectangle(0, 0, m_width, m_height);
             // Allocates a back buffer matching the view; the previous buffer is disposed first so
             // only one is held at a time.
-            BufferedGraphics bufGfx2 = m_bufGfxMgr.Allocate(m_view.CreateGraphics(), targetRectangle);
+            BufferedGraphics bufGfx2;
+            using (Graphics target = m_view.CreateGraphics())
+                bufGfx2 = m_bufGfxMgr.Allocate(target, targetRectangle);
             m_bufGfx = bufGfx2;
             bufGfx2.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
         }
@@ -579,13 +584,14 @@ public class CPlot : IDisposable
                             Pen pen2 = m_pen;
                             Color color = Color.Black;
                             pen2.Color = color;
-                            // A new brush is created on every call and not disposed.
-                            m_bufGfx.Graphics.FillRectangle(new SolidBrush(legend[num].color), rectangleF);
+                            using (Brush brush = new SolidBrush(legend[num].color))
+                                m_bufGfx.Graphics.FillRectangle(brush, rectangleF);
                             m_bufGfx.Graphics.DrawRectangle(m_pen, rectangleF.X, rectangleF.Y, rectangleF.Width, rectangleF.Height);
                             break;
                         }
                     case Legend.Shape.Symbol:
-                        m_bufGfx.Graphics.DrawString("XX", m_font, new SolidBrush(legend2.color), point, m_format);
+                        using (Brush brush = new SolidBrush(legend2.color))
+                            m_bufGfx.Graphics.DrawString("XX", m_font, brush, point, m_format);
                         break;
                 }
 
@@ -646,6 +652,7 @@ public class CPlot : IDisposable
 
     protected virtual void paint(Graphics g, RectangleF area)
     {
+        m_paint?.Invoke(g, area);
     }
 
     protected
@@ -694,6 +701,10 @@ public class CPlot : IDisposable
         if (disposing)
         {
             clean();
+            m_pen.Dispose();
+            m_font.Dispose();
+            m_bold.Dispose();
+            m_format.Dispose();
         }
     }
 

@@ -800,6 +800,7 @@ public class CTabDevConfig : ConfigView
 					break;
 				case 5457:
 				case 5458:
+				case 5760:
 					m_writeMultiConfigSize = 4;
 					m_writeMultiConfigStep = 1;
 					m_writeMultiConfigPortInc = 2;

@@ -131,6 +131,7 @@ public class CTabDevOut
 
 		// Editing is disabled in dynamic mode or when no row passed the output filter.
 		if (config.mode == CDevChannel.MODE.DYNAMIC || cfg.Length == 0) menu[1].Handler = null;
+		if (this.m_data.grid.ContextMenuStrip != null) this.m_data.grid.ContextMenuStrip.Dispose();
 		this.m_data.grid.ContextMenuStrip = new CContextMenu(menu);
 
 		//- Hover tips Range -

@@ -469,14 +469,16 @@ public partial class CTabDevSelftest : CPlot
 						// current one.
 						if(Errors > run.Error)		// show Errors error in pink
 						{
-							g.FillRectangle(new SolidBrush(cFailure), Xprev, area.Top, (X-Xprev), area.Height);
+							using (Brush failure = new SolidBrush(cFailure))
+								g.FillRectangle(failure, Xprev, area.Top, (X-Xprev), area.Height);
 						}
-						Errors += value;
 						m_pen.Color	= cReboot;
 						g.DrawLine(m_pen, Xprev, Yrebootprev, X, Yreboot);
 						m_pen.Color	= cTc;
 						g.DrawLine(m_pen, Xprev, Ytcprev, X, Ytc);
 					}
+					// Every sample's errors count, drawn or not.
+					Errors += value;
 					Xprev		= X;
 					Ytcprev		= Ytc;
 					Yrebootprev	= Yreboot;

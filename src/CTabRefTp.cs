@@ -227,9 +227,9 @@ public class CTabRefTp
 
     private void onDatabaseUpdate(DB_Ref_Entry[] entries)
     {
-        // Setting SelectedIndex to 0 throws when entries is empty. It also raises
-        // onSelectedIndexChanged, but in the constructor that handler is attached only afterwards.
-        m_data.sat_entry.Items.Clear(); for (int i = 0; i < entries.Length; ++i) { m_data.sat_entry.Items.Add(entries[i].Description); }    m_data.sat_entry.SelectedIndex = 0;
+        // With no entries nothing is selected. Selecting raises onSelectedIndexChanged, but in the
+        // constructor that handler is attached only afterwards.
+        m_data.sat_entry.Items.Clear(); for (int i = 0; i < entries.Length; ++i) { m_data.sat_entry.Items.Add(entries[i].Description); }    if (entries.Length > 0) { m_data.sat_entry.SelectedIndex = 0; }
     }
 
     private void onDatabaseEdited()

@@ -134,7 +134,8 @@ internal partial class CTpEditor : CPlot
             // Clearing the top alpha bit turns an opaque 255 alpha into 127, giving a
             // half-transparent fill.
             Color value = Color.FromArgb(color.ToArgb() & 0x7FFFFFFF);
-            g.FillRectangle(new SolidBrush(value), rect);
+            using (Brush fillBrush = new SolidBrush(value))
+                g.FillRectangle(fillBrush, rect);
         }
 
         float pw = py + 0;
@@ -147,7 +148,8 @@ internal partial class CTpEditor : CPlot
         // The dash style is reset because the pen is shared with other drawing.
         m_pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
 
-        g.DrawString(cfg.Channelizer, m_bold, new SolidBrush(color), (float)((px1 + px0) * 0.5), pz, m_format);
+        using (Brush textBrush = new SolidBrush(color))
+            g.DrawString(cfg.Channelizer, m_bold, textBrush, (float)((px1 + px0) * 0.5), pz, m_format);
     }
 
     private void editor_MouseDown(object sender, MouseEventArgs e)

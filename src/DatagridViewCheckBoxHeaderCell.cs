@@ -74,14 +74,14 @@ public class DatagridViewCheckBoxHeaderCell : DataGridViewColumnHeaderCell
         Size glyph_size = CheckBoxRenderer.GetGlyphSize(graphics, box_state);
 
         // Spare room around the glyph. For example, a 100x24 cell with a 13x13 glyph leaves 87 and
-        // 11, so the box is drawn at (43, 5). A negative value, where the glyph is larger than the
-        // cell, is clamped to 0.
+        // 11, so the box is drawn 43 and 5 px into the cell. A negative value, where the glyph is
+        // larger than the cell, is clamped to 0.
         int glyph_x = (cellBounds.Width - glyph_size.Width);
         int glyph_y = (cellBounds.Height - glyph_size.Height);
         int x = ( glyph_y < 0 ) ? 0 : glyph_y / 2;
         int y = ( glyph_x < 0 ) ? 0 : glyph_x / 2;
         
-        Point pt = new Point(y, x);
+        Point pt = new Point(cellBounds.X + y, cellBounds.Y + x);
         CheckBoxRenderer.DrawCheckBox(graphics, pt, box_state);
       
     }

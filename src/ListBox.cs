@@ -150,6 +150,8 @@ public class CFHTriStateCheckedListBox<T> : CFHCheckedListBox<T>
 
   public delegate void ItemCheckEventHandler(T selected, bool @checked);
   public event ItemCheckEventHandler ItemCheck;
+
+  private bool m_unlocking;
   
   
   // INTERFACE
@@ -167,10 +169,15 @@ public class CFHTriStateCheckedListBox<T> : CFHCheckedListBox<T>
       if (index >= 0 && index < m_clb.Items.Count) {
         if (value) {
           m_clb.SetItemCheckState(index, CheckState.Indeterminate);
-        } else if (m_clb.GetItemChecked(index)) {
-          m_clb.SetItemCheckState(index, CheckState.Checked);
         } else {
-          m_clb.SetItemCheckState(index, CheckState.Unchecked);
+          // Unlocking is the one change the ItemCheck handler lets through on a locked item.
+          m_unlocking = true;
+          if (m_clb.GetItemChecked(index)) {
+            m_clb.SetItemCheckState(index, CheckState.Checked);
+          } else {
+            m_clb.SetItemCheckState(index, CheckState.Unchecked);
+          }
+          m_unlocking = false;
         }
       }
     }
@@ -188,7 +195,7 @@ public class CFHTriStateCheckedListBox<T> : CFHCheckedListBox<T>
   
   protected void itemCheck(System.Object sender, System.Windows.Forms.ItemCheckEventArgs e)
   {
-    if (e.CurrentValue == CheckState.Indeterminate) {
+    if (e.CurrentValue == CheckState.Indeterminate && !m_unlocking) {
       // A locked item refuses a user toggle by keeping Indeterminate as its new value.
       e.NewValue = CheckState.Indeterminate;
     }

@@ -268,7 +268,7 @@ namespace UCIIP
 			{
 				// Moves to the next box once two digits are typed, but only if that box is
 				// visible, so the cursor never leaves the frame length.
-				for (int i=0; i<m_textBox.Length-2; i++)
+				for (int i=0; i<m_textBox.Length-1; i++)
 				{
 					if (sender == m_textBox[i] && m_textBox[i+1].Visible == true)
 					{
@@ -288,7 +288,7 @@ namespace UCIIP
 				var t = sender as TextBox;
 				if (t != null)
 				{
-					for (int i=0; i<m_textBox.Length-1; i++)
+					for (int i=0; i<m_textBox.Length; i++)
 					{
 						if (sender == m_textBox[i])
 						{
@@ -299,7 +299,7 @@ namespace UCIIP
 								e.Handled = true;
 								m_textBox[i-1].Select();
 							}
-							if (e.KeyData == Keys.Right && i < m_textBox.Length - 2)
+							if (e.KeyData == Keys.Right && i < m_textBox.Length - 1)
 							{
 								int ndx = i+1;
 								// Moves right only from the end of the text, and only into a

@@ -261,10 +261,10 @@ namespace UCIIP
     int xpos;
     int channel, col_i, row_i;
 
-    m_checkBox = new System.Windows.Forms.CheckBox [32];
+    m_checkBox = new System.Windows.Forms.CheckBox [(m_cfg.Length + 3) / 4 * 4];
     // Lays out four checkboxes per row, 23 px apart vertically and 44 px apart horizontally. A
-    // channel count that is not a multiple of four leaves the remainder without a box.
-    for(row_i = 0; row_i < (m_cfg.Length / 4); row_i ++)
+    // channel count that is not a multiple of four gets disabled boxes to fill its last row.
+    for(row_i = 0; row_i < (m_checkBox.Length / 4); row_i ++)
     {
      ypos = 30 + row_i * 23;
      for (col_i = 0; col_i < 4; col_i++)

@@ -148,7 +148,7 @@ namespace UCIIP
 			if (num2 != this.endVPos2)
 			{
 				this.endVPos2 = num2;
-				flag = !this.singleMode;
+				flag |= !this.singleMode;
 			}
 			// Repaints only when an end moved or the caller forces it.
 			if (flag || forceUpdate)
@@ -244,6 +244,7 @@ namespace UCIIP
 				try
 				{
 					this.DisposeComponents();
+					if (myPen != null) myPen.Dispose();
 				}
 				finally
 				{
