@@ -143,9 +143,9 @@ using System;
                                 // Each read asks for everything still missing and accepts whatever
                                 // length comes back.
                                 cNvramRead.Count = size - num;
-                                // The loop stops on a failed answer or when BurnIn.add rejects a
-                                // chunk.
-                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || !@params.BurnIn.add(cNvramRead.Data))
+                                // The loop stops on a failed answer, an empty chunk or when
+                                // BurnIn.add rejects a chunk.
+                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || cNvramRead.Data.Length == 0 || !@params.BurnIn.add(cNvramRead.Data))
                                 {
                                     break;
                                 }
@@ -205,7 +205,7 @@ using System;
                             do
                             {
                                 cNvramRead.Count = size - num;
-                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || !cLongTermLog.add(cNvramRead.Data))
+                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || cNvramRead.Data.Length == 0 || !cLongTermLog.add(cNvramRead.Data))
                                 {
                                     break;
                                 }
