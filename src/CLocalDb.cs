@@ -73,6 +73,6 @@ internal class CLocalDb
 			Console.WriteLine("SerializationException " + e.ToString());
 			Module1.yk("The database could not be saved");
 		}
-		if (stream != null) stream.Close();
+		stream.Close();
 	}
 }
