@@ -194,7 +194,7 @@ public partial class CVersion
         for (int i = 0; i < m_devices.Length; i++)
             if (m_devices[i] != null && marker[i] > best)
                 best = marker[i];
-        var devices = new ek(0);
+        var devices = new CDeviceList(0);
         if (best != 0)
             for (int i = 0; i < m_devices.Length; i++)
                 if (m_devices[i] != null && marker[i] == best)

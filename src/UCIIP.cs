@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using CEntryList = RefEntryList;
-using CTransponderList = cp;
 
 #region XML parsing
 

@@ -4,17 +4,17 @@ using System;
 /// Growable array of transponders. Every change builds a new array, so an array taken earlier
 /// through the implicit conversion keeps the old contents.
 /// </summary>
-public class cp
+public class CTransponderList
 {
     private DB_Ref_Transponder[] m_data;
 
-    public cp(DB_Ref_Transponder[] data)
+    public CTransponderList(DB_Ref_Transponder[] data)
     {
         m_data = data;
     }
     public int Length { get { return m_data.Length; } }
 
-    public static implicit operator DB_Ref_Transponder[](cp data)
+    public static implicit operator DB_Ref_Transponder[](CTransponderList data)
     {
         return data.m_data;
     }

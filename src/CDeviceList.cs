@@ -1,19 +1,19 @@
 using System;
 
-public class ek
+public class CDeviceList
 {
     private CDevice[] m_data;
 
     /// <summary>
     /// Starts with size null slots, and PushBack appends after them.
     /// </summary>
-    public ek(int size)
+    public CDeviceList(int size)
     {
         m_data = new CDevice[size];
     }
     public int Length { get { return m_data.Length; } }
 
-    public static implicit operator CDevice[](ek data)
+    public static implicit operator CDevice[](CDeviceList data)
     {
         return data.m_data;
     }
