@@ -1,4 +1,3 @@
-using ArrayHelper = CByteArray;
 using System.Runtime.CompilerServices;
 
 public class CBurnIn
@@ -167,9 +166,9 @@ public class CBurnIn
         public bool add(byte[] data)
         {
             int rebootBitfield = m_size;
-            // num is the byte total after the copy; ArrayHelper.Copy is taken to return the number
+            // num is the byte total after the copy; CByteArray.Copy is taken to return the number
             // of bytes copied.
-            int num = ArrayHelper.Copy(data, m_data, m_size) + rebootBitfield;
+            int num = CByteArray.Copy(data, m_data, m_size) + rebootBitfield;
             int num2 = rebootBitfield >> 1;
             int num3 = num >> 1;
             if (num2 < num3)

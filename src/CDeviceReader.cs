@@ -1,4 +1,3 @@
-using z = CByteArray;
 using System;
 
 	public class CDeviceReader
@@ -69,7 +68,7 @@ using System;
                         cNvramRead.Count = num2 <= num ? num2 : num;
                         // The loop stops on a failed answer or when Copy reports nothing copied,
                         // which prevents an endless loop on empty replies.
-                        if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || z.Copy(cNvramRead.Data, numArray, length) == 0)
+                        if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || CByteArray.Copy(cNvramRead.Data, numArray, length) == 0)
                         {
                             break;
                         }
@@ -244,7 +243,7 @@ using System;
 		public static void LongTermLogLZ(CPic pic, int offset, int size, CDeviceReader.Params @params)
 		{
 			CLongTermLog cLongTermLog = @params.LTL[@params.Index];
-			z buffer = new z(0);
+			CByteArray buffer = new CByteArray(0);
 			if (size != 0)
 			{
 				CProgress.CAtom progress = @params.Progress;
@@ -375,7 +374,7 @@ using System;
             pic.send_frame((CNvramEnterCaptureRo)c);
             int num = 0;
             int count = cspectrum.Size;
-            z buffer = new z(0);
+            CByteArray buffer = new CByteArray(0);
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Count = 4;
             cNvramRead.Sleep = 1U;
@@ -435,7 +434,7 @@ using System;
             // The restart frame waits for the spectrum's own timeout before its answer is taken.
             acquisitionRestart.Sleep = (uint)@params.Spectrum.getTimeout();
             int count = cspectrum.Size;
-            z buffer = new z(0);
+            CByteArray buffer = new CByteArray(0);
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Sleep = 1U;
             if (acquisitionRestart.onAnswer(pic.send_frame((CSpectrumAcquisitionRestart)acquisitionRestart)) == 0)

@@ -1,4 +1,3 @@
-using ArrayHelper = CByteArray;
 using System;
 using System.Runtime.CompilerServices;
 
@@ -131,7 +130,7 @@ public class CLongTermLog
         public bool add(byte[] data)
         {
             int rebootBitfield = m_size;
-            int num = ArrayHelper.Copy(data, m_data, m_size) + rebootBitfield;
+            int num = CByteArray.Copy(data, m_data, m_size) + rebootBitfield;
             int num2 = rebootBitfield >> 1;
             int num3 = num >> 1;
             if (num2 < num3)

@@ -1,4 +1,3 @@
-using z = CByteArray;
 using System.ComponentModel;
 
 internal class CNvramRead : CNvramFilter
@@ -56,7 +55,7 @@ internal class CNvramRead : CNvramFilter
         // Only a reply starting with 0x74 counts; that first byte is dropped, so Data holds the
         // rest of the reply.
         if (answer[0] != ANSWER_NVRAM_DATA) return -1;
-        m_data = z.Sub(answer, 1, l - 1);
+        m_data = CByteArray.Sub(answer, 1, l - 1);
         return 0;
     }
 }

@@ -1,12 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using aa = CFramePowerOffIIPin;
-using ab = CFrameSwitchOnCwCenterIIPin;
-using ac = CFrameSwitchOnCwCenter20MHZIIPin;
-using ad = CFrameSwitchAllOnIIPin;
-using ae = CFrameChannelChangeIIPin;
-using af = CFramePowerOffIPin;
-using ag = CFrameChannelChangeIPin;
 
 	public class CProbeFilter
 	{
@@ -84,15 +77,15 @@ using ag = CFrameChannelChangeIPin;
 						return file;
 					if ((file = CFrameChannelChangeII.fromArray(data)) != null)
 						return file;
-					if ((file = aa.fromArray(data)) != null)
+					if ((file = CFramePowerOffIIPin.fromArray(data)) != null)
 						return file;
-					if ((file = ab.fromArray(data)) != null)
+					if ((file = CFrameSwitchOnCwCenterIIPin.fromArray(data)) != null)
 						return file;
-					if ((file = ac.fromArray(data)) != null)
+					if ((file = CFrameSwitchOnCwCenter20MHZIIPin.fromArray(data)) != null)
 						return file;
-					if ((file = ad.fromArray(data)) != null)
+					if ((file = CFrameSwitchAllOnIIPin.fromArray(data)) != null)
 						return file;
-					if ((file = ae.fromArray(data)) != null)
+					if ((file = CFrameChannelChangeIIPin.fromArray(data)) != null)
 						return file;
 				}
                 if ((int)(byte)((uint)data[0] & 240U) == 160)
@@ -135,9 +128,9 @@ using ag = CFrameChannelChangeIPin;
                         return file;
                     if ((file = CFrameChannelChangeI.fromArray(data)) != null)
                         return file;
-					if ((file = af.fromArray(data)) != null)
+					if ((file = CFramePowerOffIPin.fromArray(data)) != null)
 						return file;
-					if ((file = ag.fromArray(data)) != null)
+					if ((file = CFrameChannelChangeIPin.fromArray(data)) != null)
 						return file;
 					num = data[0];
 					// CDiSEqCFrame is tried for the framing bytes E0 to E3 only.

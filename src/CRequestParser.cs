@@ -1,4 +1,3 @@
-using z = CByteArray;
 	public class CRequestParser
 	{
 		/// <summary>
@@ -46,7 +45,7 @@ using z = CByteArray;
 					// Data that overruns the confirmed length rejects the whole payload with null.
 					if (write.Length + offset > size)
 						return null;
-					offset = z.Copy(write.Data, db, offset) + offset;
+					offset = CByteArray.Copy(write.Data, db, offset) + offset;
 				}
 				else if (filter.GetType() == typeof(CNvramWriteBurst))
 				{
@@ -54,7 +53,7 @@ using z = CByteArray;
 					byte[] chunk = (byte[])burst.Data;
 					if (chunk != null && chunk.Length + offset > size)
 						return null;
-					offset = z.Copy(burst.Data, db, offset) + offset;
+					offset = CByteArray.Copy(burst.Data, db, offset) + offset;
 				}
 			}
 			// Trimming to the bytes actually collected lets a short payload decode without

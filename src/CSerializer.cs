@@ -1,14 +1,13 @@
-using z = CByteArray;
 public class CSerializer
 {
     private static byte FIELD_UNSIGNED_INT = 0;
     private static byte FIELD_STRING = 1;
 
-    private z mData;
+    private CByteArray mData;
 
     public CSerializer()
     {
-        mData = new z(0);
+        mData = new CByteArray(0);
     }
 
     public static implicit operator byte[](CSerializer data)

@@ -1,4 +1,3 @@
-using ArrayHelper = CByteArray;
 using System.Runtime.CompilerServices;
 
 public class CSpectrum
@@ -178,7 +177,7 @@ public class CSpectrum
         public bool add(byte[] data)
         {
             int rawDataFirst = m_size;
-            int num2 = ArrayHelper.Copy(data, m_data, m_size) + rawDataFirst;
+            int num2 = CByteArray.Copy(data, m_data, m_size) + rawDataFirst;
             int num = rawDataFirst;
             if (num < num2)
             {

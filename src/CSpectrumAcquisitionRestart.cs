@@ -1,4 +1,3 @@
-using z = CByteArray;
 using System.ComponentModel;
 using System.Drawing.Design;
 
@@ -29,7 +28,7 @@ public class CSpectrumAcquisitionRestart : CNvramFilter
         // A lone 0xae byte counts as success with no data and leaves the timeout as it was; any
         // other non-empty answer is kept whole and clears the timeout.
         if (answer[0] == 0xae && n == 1) return 0;
-        m_data = z.Sub(answer, 0, n);
+        m_data = CByteArray.Sub(answer, 0, n);
         m_frame.timeout = 0;
         return 0;
     }

@@ -5,7 +5,6 @@ using System.IO;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using CRawData = CByteArray;
 
 public partial class CVersion
 {
@@ -193,7 +192,7 @@ public partial class CVersion
             if (cfg != null)
             {
                 res.Answer = true;
-                CRawData.Copy(cfg, buffer, 0);
+                CByteArray.Copy(cfg, buffer, 0);
                 var hdr = new CDBLornerex(buffer);
                 if (hdr != null)
                 {
@@ -302,7 +301,7 @@ public partial class CVersion
                         res.Answer = true;
                         // The port strings are copied at offset 32 of the same buffer, so the
                         // header bytes read earlier stay in place.
-                        CRawData.Copy(cfg, buffer, 32);
+                        CByteArray.Copy(cfg, buffer, 32);
                         setMarkers_ports(marker, new CDBLornerex(buffer));
                     }
                 }
@@ -463,7 +462,7 @@ public partial class CVersion
 
     public void generatUpdate(string path)
     {
-        var serialize = new CRawData(0);
+        var serialize = new CByteArray(0);
         try
         {
             var dirI = new DirectoryInfo(path);
