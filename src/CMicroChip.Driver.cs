@@ -1,6 +1,6 @@
 using MpUsbApi;
 using System;
-using SN = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 /// <summary>
 /// USB transport to the programmer box: one instance, a write pipe and a read pipe. Reads are
@@ -37,14 +37,14 @@ public partial class CMicroChip
     return m_api != null;
   }
 
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool init ()
   {
     close ();
     if (!load ())
       return false;
     if (m_readBuff == null)
-      m_readBuff = (byte*) SN.Marshal.AllocHGlobal (PACKET_SIZE);
+      m_readBuff = (byte*) Marshal.AllocHGlobal (PACKET_SIZE);
     uint count = Api.GetDeviceCount (m_api, VID_PID);
     void* invalid = (void*) new IntPtr (-1);
     for (uint i = 0; i < count; ++i)
@@ -144,12 +144,12 @@ public partial class CMicroChip
     packet[2] = (byte) command.Length;
     command.CopyTo (packet, 3);
     fixed (byte* p = packet)
-      packet[packet.Length - 1] = Module1.yh (p, (byte) (packet.Length - 1));
+      packet[packet.Length - 1] = Module1.packetChecksum (p, (byte) (packet.Length - 1));
     return packet;
   }
 
   /// <summary>Sends a programmer command.</summary>
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool command (params byte[] command)
   {
     byte[] data = packet (command);

@@ -2,7 +2,7 @@ using MpUsbApi;
 using System;
 using System.Diagnostics;
 using System.Threading;
-using SN = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 public partial class CMicroChip : IDisposable
 {
@@ -27,10 +27,10 @@ public partial class CMicroChip : IDisposable
       Module1.delete (api);
     if (hinstance != null)
       Module1.FreeLibrary (hinstance);
-    Module1.abd (m_readBuff);
-    if (Module1.ft == null)
+    Module1.freeBuffer (m_readBuff);
+    if (Module1.deviceNotification == null)
       return;
-    Module1.UnregisterDeviceNotification (Module1.ft);
+    Module1.UnregisterDeviceNotification (Module1.deviceNotification);
   }
 
   public unsafe int read (void* pData, uint len)
@@ -61,7 +61,7 @@ public partial class CMicroChip : IDisposable
     return programmerInfo;
   }
 
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool isOpen ()
   {
     int num;
@@ -74,7 +74,7 @@ public partial class CMicroChip : IDisposable
     return (byte) num != 0;
   }
 
-  protected virtual void Dispose ([SN.MarshalAs (SN.UnmanagedType.U1)] bool A_0)
+  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool A_0)
   {
     if (A_0)
     {
@@ -140,13 +140,13 @@ public partial class CPic : IDisposable
   {
   }
 
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public bool initDriver ()
   {
     return m_driver.init ();
   }
 
-  public void closeDriver ([SN.MarshalAs (SN.UnmanagedType.U1)] bool full)
+  public void closeDriver ([MarshalAs (UnmanagedType.U1)] bool full)
   {
     m_driver.close ();
     if (!full)
@@ -187,7 +187,7 @@ public partial class CPic : IDisposable
 
   public bool DevicePowered
   {
-    [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+    [return: MarshalAs (UnmanagedType.U1)]
     get
     {
       var numArray = read_voltages ();
@@ -207,8 +207,8 @@ public partial class CPic : IDisposable
     }
   }
 
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
-  public bool checkLNBPower ([SN.MarshalAs (SN.UnmanagedType.U1)] bool warning)
+  [return: MarshalAs (UnmanagedType.U1)]
+  public bool checkLNBPower ([MarshalAs (UnmanagedType.U1)] bool warning)
   {
     var numArray = read_voltages ();
     // Supply voltage must be at least 10 V before the LNB rail is checked. A short or missing
@@ -330,7 +330,7 @@ public partial class CPic : IDisposable
     frame.timeout = 0U;
   }
 
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public bool timing_set (int ms, uint gapTimeMs)
   {
     // m_timings holds the values to restore, and a second call replaces them with what is
@@ -452,7 +452,7 @@ public partial class CPic : IDisposable
     xFrame[1] = (byte) 90;
     xFrame[2] = num7;
     byte num8 = (byte) ((uint) num7 + 3U);
-    xFrame[(int) num8] = Module1.yh (xFrame, num8);
+    xFrame[(int) num8] = Module1.packetChecksum (xFrame, num8);
     return (byte) ((uint) num8 + 1U);
   }
 
@@ -480,7 +480,7 @@ public partial class CPic : IDisposable
     m_consoleMonitor.Release ();
   }
 
-  protected virtual void Dispose ([SN.MarshalAs (SN.UnmanagedType.U1)] bool A_0)
+  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool A_0)
   {
     if (A_0)
     {
@@ -503,7 +503,7 @@ public partial class CPic : IDisposable
     public CPic.BtnFunction btnFunction;
     public int autoStandbyMin;
 
-    public Status (CPic.CFG _voltage, [SN.MarshalAs (SN.UnmanagedType.U1)] bool _22kHz, [SN.MarshalAs (SN.UnmanagedType.U1)] bool _loop)
+    public Status (CPic.CFG _voltage, [MarshalAs (UnmanagedType.U1)] bool _22kHz, [MarshalAs (UnmanagedType.U1)] bool _loop)
     {
       btnFunction = CPic.BtnFunction.ON_THE_GO;
       autoStandbyMin = -2;
@@ -518,7 +518,7 @@ public partial class CPic : IDisposable
       voltages = (double[]) null;
     }
 
-    public Status ([SN.MarshalAs (SN.UnmanagedType.U1)] bool _18V, [SN.MarshalAs (SN.UnmanagedType.U1)] bool _22kHz, [SN.MarshalAs (SN.UnmanagedType.U1)] bool _loop, double[] _voltages)
+    public Status ([MarshalAs (UnmanagedType.U1)] bool _18V, [MarshalAs (UnmanagedType.U1)] bool _22kHz, [MarshalAs (UnmanagedType.U1)] bool _loop, double[] _voltages)
     {
       btnFunction = CPic.BtnFunction.ON_THE_GO;
       autoStandbyMin = -2;

@@ -1,9 +1,9 @@
 using System;
-using SN = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 /// <summary>
 /// Commands of the programmer box. Every command travels as one packet C5 5A N command… CHK
-/// (CHK = 8-bit sum of the bytes before it, Module1.yh); every answer is one packet [len][data].
+/// (CHK = 8-bit sum of the bytes before it, Module1.packetChecksum); every answer is one packet [len][data].
 ///   4C FLAGS DE SLEEP frame…  forward a DiSEqC frame (genDsqCommand); answered only with FLAGS bit 3
 ///   46                         firmware            -> lo hi
 ///   56                         voltages            -> (lo hi) x 3: DC in, LNB out, LNB loop
@@ -79,7 +79,7 @@ public partial class CPic
   }
 
   /// <summary>Sends a CFG command; 0 on success. With timing, waits the programmer's gap after it.</summary>
-  public int send_cmd (CPic.CFG cfg, [SN.MarshalAs (SN.UnmanagedType.U1)] bool timing)
+  public int send_cmd (CPic.CFG cfg, [MarshalAs (UnmanagedType.U1)] bool timing)
   {
     if (cfg <= CFG.INVALID || cfg > CFG.CFG_SET_LNB_LOOP_OFF)
       return -1;
@@ -125,7 +125,7 @@ public partial class CPic
     return new uint[] { data[0], data[1], data[2], (uint) (data[3] | data[4] << 8), data[5] };
   }
 
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public bool send_timings (uint[] timings)
   {
     if (timings == null || timings.Length != 5)
@@ -169,7 +169,7 @@ public partial class CPic
   }
 
   /// <summary>Round trip that returns once the programmer has carried out the commands before it.</summary>
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public bool ping ()
   {
     return m_driver.query (CMD_PING) != null;
@@ -197,7 +197,7 @@ public partial class CPic
   }
 
   /// <summary>Makes the programmer jump to its bootloader and lets go of it.</summary>
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public bool enterBootloader ()
   {
     bool sent = m_driver.command (CMD_BOOTLOADER);

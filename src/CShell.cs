@@ -9,7 +9,7 @@ namespace Utils
 		/// Frame for user band c: a channel change to its transponder through lo, or with lo null
 		/// the power-off frame, in c's standard. A PIN of 0..255 (256 is none) gives the PIN form.
 		/// </summary>
-		public static CFilter yz(DB_UB_Config c, LO lo)
+		public static CFilter userBandFrame(DB_UB_Config c, LO lo)
 		{
 			bool pin = c.pin >= 0 && c.pin <= 255;
 			if (c.standard == STANDARD.EN50494)

@@ -241,7 +241,7 @@ public class CTabUbCmd
 				{
 					if (i == e.RowIndex || (current[e.RowIndex].Selected && current[i].Selected))
 					{
-						tail.Next = CShell.yz(current[i], lo);
+						tail.Next = CShell.userBandFrame(current[i], lo);
 						if (tail.Next != null) tail = tail.Next;
 					}
 				}

@@ -11,7 +11,7 @@ using MpUsbApi;
 public static unsafe partial class Module1
 {
     /// <summary>Device-change notification handle; never registered under Mono.</summary>
-    public static void* ft;
+    public static void* deviceNotification;
 
     public static bool UnregisterDeviceNotification(void* handle)
     {
@@ -28,13 +28,13 @@ public static unsafe partial class Module1
         Api.FreeLibrary(library);
     }
 
-    public static void abd(byte* buffer)
+    public static void freeBuffer(byte* buffer)
     {
         if (buffer != null) Marshal.FreeHGlobal((IntPtr)buffer);
     }
 
     /// <summary>Checksum of a programmer packet: the 8-bit sum of its first count bytes.</summary>
-    public static byte yh(byte* buffer, byte count)
+    public static byte packetChecksum(byte* buffer, byte count)
     {
         byte sum = 0;
         for (int i = 0; i < count; i++) sum += buffer[i];
@@ -52,7 +52,7 @@ public static unsafe partial class Module1
     private static Bootloader* s_bootloader;
 
     /// <summary>The bootloader handle.</summary>
-    public static void* abe()
+    public static void* bootloaderHandle()
     {
         if (s_bootloader == null)
         {
@@ -65,7 +65,7 @@ public static unsafe partial class Module1
     }
 
     /// <summary>Opens the bootloader; false while the programmer has not entered it.</summary>
-    public static bool abg(void* handle)
+    public static bool openBootloader(void* handle)
     {
         Bootloader* b = (Bootloader*)handle;
         void* invalid = (void*)new IntPtr(-1);
@@ -82,7 +82,7 @@ public static unsafe partial class Module1
     }
 
     /// <summary>Leaves the bootloader, which starts the programmer firmware again.</summary>
-    public static void abh(void* handle)
+    public static void closeBootloader(void* handle)
     {
         Bootloader* b = (Bootloader*)handle;
         void* invalid = (void*)new IntPtr(-1);
@@ -92,7 +92,7 @@ public static unsafe partial class Module1
         b->read = b->write = invalid;
     }
 
-    public static ushort abi(void* handle)
+    public static ushort bootloaderVersion(void* handle)
     {
         byte[] version = bootloaderCommand(handle, new byte[] { 0x76 }, true);
         return (ushort)(version != null && version.Length == 2 ? version[0] | version[1] << 8 : 0);

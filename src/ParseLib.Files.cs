@@ -290,7 +290,7 @@ internal partial class ParseLib
     var blocks = hexBlocks (data);
     if (blocks == null)
       return false;
-    void* handle = Module1.abe ();
+    void* handle = Module1.bootloaderHandle ();
     int total = 0, done = 0;
     foreach (var block in blocks)
       total += block.Value.Length;

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using SN = System.Runtime.InteropServices;
+using System.Runtime.InteropServices;
 
 public class CSerialize
 {
@@ -168,11 +168,11 @@ public class DLNB
   [System.ComponentModel.DisplayName ("Generate TS file")]
   public bool genTSFile
   {
-    [return: SN.MarshalAs (SN.UnmanagedType.U1)] get
+    [return: MarshalAs (UnmanagedType.U1)] get
     {
       return this.m_genTSFile;
     }
-    [param: SN.MarshalAs (SN.UnmanagedType.U1)] set
+    [param: MarshalAs (UnmanagedType.U1)] set
     {
       this.m_genTSFile = value;
     }
@@ -184,11 +184,11 @@ public class DLNB
   [System.ComponentModel.DisplayName ("Generate Raw file")]
   public bool genDLNFile
   {
-    [return: SN.MarshalAs (SN.UnmanagedType.U1)] get
+    [return: MarshalAs (UnmanagedType.U1)] get
     {
       return this.m_genDLNFile;
     }
-    [param: SN.MarshalAs (SN.UnmanagedType.U1)] set
+    [param: MarshalAs (UnmanagedType.U1)] set
     {
       this.m_genDLNFile = value;
     }
@@ -282,22 +282,22 @@ internal partial class ParseLib
     progressDelegate = new ProgressDelegate (onProgress);
   }
 
-  [return: SN.MarshalAs (SN.UnmanagedType.U1)]
+  [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool openBootloader ()
   {
-    // The handle from abe is passed straight to the bootloader calls, so all three methods act on
+    // The handle from bootloaderHandle is passed straight to the bootloader calls, so all three methods act on
     // the same handle.
-    return Module1.abg (Module1.abe ());
+    return Module1.openBootloader (Module1.bootloaderHandle ());
   }
 
   public unsafe void closeBootloader ()
   {
-    Module1.abh (Module1.abe ());
+    Module1.closeBootloader (Module1.bootloaderHandle ());
   }
 
   public unsafe ushort bootloaderVersion ()
   {
-    return Module1.abi (Module1.abe ());
+    return Module1.bootloaderVersion (Module1.bootloaderHandle ());
   }
 
   public void onProgress (int promil)
@@ -380,7 +380,7 @@ public class CLoader : IDisposable
   /// The temporary file is deleted only on an explicit Dispose. There is no finalizer, so an
   /// undisposed loader leaves the file behind.
   /// </summary>
-  protected virtual void Dispose ([SN.MarshalAs (SN.UnmanagedType.U1)] bool A_0)
+  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool A_0)
   {
     if (A_0)
     {
