@@ -49,34 +49,23 @@ public partial class CMicroChip : IDisposable
     var programmerInfo = new ProgrammerInfo ();
     programmerInfo.count = m_count;
     programmerInfo.usbInstance = m_instance;
-    int num;
     // A handle of -1 is treated as not detected; any other value, including null, counts as
     // detected.
-    if (!(m_writeHandle != (void*) new IntPtr (-1)))
-      num = 0;
-    else
-      num = 1;
-    int num1 = num;
-    programmerInfo.detected = (uint) num1 > 0U;
+    programmerInfo.detected = m_writeHandle != (void*) new IntPtr (-1);
     return programmerInfo;
   }
 
   [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool isOpen ()
   {
-    int num;
     // The device counts as open only when a write handle exists and at least one device was
     // counted.
-    if (m_writeHandle != null && m_count > 0U)
-      num = 1;
-    else
-      num = 0;
-    return (byte) num != 0;
+    return m_writeHandle != null && m_count > 0U;
   }
 
-  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool A_0)
+  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool disposing)
   {
-    if (A_0)
+    if (disposing)
     {
       this.release ();
     }
@@ -190,10 +179,10 @@ public partial class CPic : IDisposable
     [return: MarshalAs (UnmanagedType.U1)]
     get
     {
-      var numArray = read_voltages ();
+      var voltages = read_voltages ();
       // Below 6 V on the first channel the unit counts as unpowered. It also reports powered when
       // no reading is available.
-      if (numArray != null && numArray[0] < 6.0)
+      if (voltages != null && voltages[0] < 6.0)
         return false;
       return true;
     }
@@ -210,12 +199,12 @@ public partial class CPic : IDisposable
   [return: MarshalAs (UnmanagedType.U1)]
   public bool checkLNBPower ([MarshalAs (UnmanagedType.U1)] bool warning)
   {
-    var numArray = read_voltages ();
+    var voltages = read_voltages ();
     // Supply voltage must be at least 10 V before the LNB rail is checked. A short or missing
     // reading gives false.
-    if (numArray != null && numArray.Length >= 3 && numArray[0] >= 10.0)
+    if (voltages != null && voltages.Length >= 3 && voltages[0] >= 10.0)
     {
-      if (numArray[1] >= 10.0)
+      if (voltages[1] >= 10.0)
         return true;
       // The retry passes false, so a rail that stays low is tried only once.
       if (warning && send_cmd (CFG.CFG_SET_13V, true) == 0)
@@ -273,59 +262,41 @@ public partial class CPic : IDisposable
 
   public unsafe int receiveTimeout (byte* pBuffer, int size, int timeoutSec, CProgress.CAtom progress)
   {
-    int num1 = 0;
+    int received = 0;
     var stopwatch = new Stopwatch ();
-    int size1 = size;
-    uint num2;
-    if (progress != null)
-      num2 = progress.Step;
-    else
-      num2 = 0U;
-    var num3 = num2;
+    uint firstStep = progress != null ? progress.Step : 0U;
     stopwatch.Start ();
     // Firmware above 563 sends a length byte first. That byte becomes the read size and counts as
     // one byte received.
     if (m_firmware > 563 && m_driver.read (pBuffer, 1U) == 1)
     {
-      size1 = (int) *pBuffer;
+      size = *pBuffer;
       ++pBuffer;
-      num1 = 1;
+      received = 1;
     }
     do
     {
-      num1 = m_driver.read (pBuffer, (uint) size1) + num1;
+      received += m_driver.read (pBuffer, (uint) size);
       // Reading stops at the first data or when timeoutSec is 0. Otherwise progress moves forward
       // by one step per elapsed second.
-      if (num1 > 0 || timeoutSec == 0)
+      if (received > 0 || timeoutSec == 0)
         break;
-      var num4 = (int) (stopwatch.ElapsedMilliseconds / 1000L);
       if (progress != null)
-        progress.Step = (uint) num4 + num3;
+        progress.Step = (uint) (stopwatch.ElapsedMilliseconds / 1000L) + firstStep;
     }
     while (stopwatch.ElapsedMilliseconds / 1000L < timeoutSec);
-    return num1;
+    return received;
   }
 
   /// <summary>Wait atomic</summary>
   public void wait_frame (CPic.Frame frame, CProgress.CAtom progress)
   {
-    uint num1;
-    if (progress != null)
-      num1 = progress.Step;
-    else
-      num1 = 0U;
-    var num2 = num1;
-    uint num3 = 0;
-    if (0U < frame.timeout)
+    uint firstStep = progress != null ? progress.Step : 0U;
+    for (uint second = 0; second < frame.timeout; ++second)
     {
-      do
-      {
-        Module1.Sleep (1000U);
-        if (progress != null)
-          progress.Step = num2 + num3 + 2U;
-        ++num3;
-      }
-      while (num3 < frame.timeout);
+      Module1.Sleep (1000U);
+      if (progress != null)
+        progress.Step = firstStep + second + 2U;
     }
     frame.timeout = 0U;
   }
@@ -337,29 +308,20 @@ public partial class CPic : IDisposable
     // currently set.
     if (m_timings != null)
       writeLog ("Overidding previous Timings !!!");
-    var numArray = read_timings ();
-    m_timings = numArray;
-    if (numArray == null)
+    m_timings = read_timings ();
+    if (m_timings == null)
       return false;
-    int num1 = numArray.Length;
-    var timings = new uint[num1];
-    int index = 0;
-    if (0 < num1)
+    var timings = new uint[m_timings.Length];
+    for (int index = 0; index < m_timings.Length; ++index)
     {
-      do
-      {
-        // Each timing is raised to at least gapTimeMs; slot 3 is then replaced with the requested
-        // timeout.
-        timings[index] = m_timings[index];
-        if (timings[index] < gapTimeMs)
-          timings[index] = gapTimeMs;
-        ++index;
-      }
-      while (index < m_timings.Length);
+      // Each timing is raised to at least gapTimeMs; slot 3 is then replaced with the requested
+      // timeout.
+      timings[index] = m_timings[index];
+      if (timings[index] < gapTimeMs)
+        timings[index] = gapTimeMs;
     }
     timings[3] = (uint) ms;
-    int num2 = ms;
-    writeLog ("[Prog] Set timeout to " + num2.ToString ());
+    writeLog ("[Prog] Set timeout to " + ms);
     send_timings (timings);
     return true;
   }
@@ -394,10 +356,10 @@ public partial class CPic : IDisposable
     stopwatch.Stop ();
     // Ensures at least 40 ms pass between the start of burst_term and the return. If more has
     // already passed, there is no extra wait.
-    uint num = (uint) stopwatch.ElapsedMilliseconds;
-    if (num >= 0x28U)
+    uint elapsed = (uint) stopwatch.ElapsedMilliseconds;
+    if (elapsed >= 40U)
       return;
-    Module1.Sleep (40U - num);
+    Module1.Sleep (40U - elapsed);
   }
 
   public void setDsqTimeout ()
@@ -411,62 +373,45 @@ public partial class CPic : IDisposable
 
   private unsafe byte genDsqCommand (CPic.Frame frame, byte* xFrame)
   {
-    byte num1 = 0;
     // The sleep value is scaled by 10 and truncated to a byte, then reduced by one when above 2.
     // For example, a sleep of 3 gives 29.
-    byte num3 = (byte) ((uint) frame.sleep * 10U);
-    byte* numPtr = xFrame + 3;
-    byte num4 = (byte) frame.send.Length;
-    byte num5;
+    byte sleep = (byte) (frame.sleep * 10U);
+    byte* command = xFrame + 3;
+    byte length = (byte) frame.send.Length;
     // Flag 8 asks for a reply, and flag 4 asks for a toggle, which is never set in programming
     // mode.
-    if (frame.receive == 0)
-      num5 = num1;
-    else
-      num5 = (byte) 8;
-    byte num6 = num5;
+    byte flags = frame.receive == 0 ? (byte) 0 : (byte) 8;
     if (frame.toggle && !m_progMode)
-      num6 |= (byte) 4;
-    if (num3 > (byte) 2)
-      --num3;
-    *numPtr = (byte) 76;
-    numPtr[1] = num6;
-    numPtr[2] = (byte) 222;
-    numPtr[3] = num3;
-    byte num2 = 0;
-    if (0U < (uint) num4)
-    {
-      byte* ptr = numPtr + 4;
-      do
-      {
-        int index = (int) num2;
-        ptr[index] = frame.send[index];
-        ++num2;
-      }
-      while ((uint) num2 < (uint) num4);
-    }
+      flags |= 4;
+    if (sleep > 2)
+      --sleep;
+    command[0] = 0x4C;
+    command[1] = flags;
+    command[2] = 0xDE;
+    command[3] = sleep;
+    for (int index = 0; index < length; ++index)
+      command[4 + index] = frame.send[index];
     // The payload length covers the 4 header bytes plus the data. The checksum follows a 3-byte
     // prefix, so 2 data bytes give a 10-byte frame.
-    byte num7 = (byte) ((uint) num4 + 4U);
-    *xFrame = (byte) 197;
-    xFrame[1] = (byte) 90;
-    xFrame[2] = num7;
-    byte num8 = (byte) ((uint) num7 + 3U);
-    xFrame[(int) num8] = Module1.packetChecksum (xFrame, num8);
-    return (byte) ((uint) num8 + 1U);
+    byte payload = (byte) (length + 4);
+    xFrame[0] = 0xC5;
+    xFrame[1] = 0x5A;
+    xFrame[2] = payload;
+    byte end = (byte) (payload + 3);
+    xFrame[end] = Module1.packetChecksum (xFrame, end);
+    return (byte) (end + 1);
   }
 
   private unsafe double readVoltage (byte* pBuffer)
   {
     // The 10-bit reading, low byte first, is scaled as value*6/1024 and then multiplied by 3.3 or
     // 5 depending on the firmware. For example, 512 becomes 3*3.3=9.9 V.
-    double num = (double) ((int) pBuffer[1] << 8 | (int) *pBuffer) * 6.0 * (1.0 / 1024.0);
-    var firmware = m_firmware;
-    if (firmware > 512 && (firmware < 554 || firmware >= 557))
-      num *= 3.3f;
+    double voltage = (pBuffer[1] << 8 | pBuffer[0]) * 6.0 * (1.0 / 1024.0);
+    if (m_firmware > 512 && (m_firmware < 554 || m_firmware >= 557))
+      voltage *= 3.3f;
     else
-      num *= 5.0;
-    return num;
+      voltage *= 5.0;
+    return voltage;
   }
 
   private void writeLog (string msg)
@@ -480,9 +425,9 @@ public partial class CPic : IDisposable
     m_consoleMonitor.Release ();
   }
 
-  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool A_0)
+  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool disposing)
   {
-    if (A_0)
+    if (disposing)
     {
       this.cleanup ();
     }
@@ -535,38 +480,28 @@ public partial class CPic : IDisposable
 
     public override string ToString ()
     {
-      var str1 = "Voltage   : ";
+      var text = "Voltage   : ";
       switch (sta_voltage)
       {
         case CFG.CFG_SET_0V:
-          str1 += "0V";
+          text += "0V";
           break;
         case CFG.CFG_SET_13V:
-          str1 += "13V";
+          text += "13V";
           break;
         case CFG.CFG_SET_18V:
-          str1 += "18V";
+          text += "18V";
           break;
         default:
-          str1 += "?";
+          text += "?";
           break;
       }
-      var str2 = !sta_22kHz ? str1 + "\n22 kHz    : OFF" : str1 + "\n22 kHz    : ON";
-      var str3 = !sta_loop ? str2 + "\nLNB loop  : OFF" : str2 + "\nLNB loop  : ON";
-      int index = 0;
-      var voltages = this.voltages;
-      if (voltages != null && 0 < voltages.Length)
-      {
-        do
-        {
-          double num = voltages[index];
-          str3 = str3 + "\nvoltage[" + index + "]: " + num.ToString ("F2") + "V";
-          ++index;
-          voltages = this.voltages;
-        }
-        while (index < voltages.Length);
-      }
-      return str3;
+      text += sta_22kHz ? "\n22 kHz    : ON" : "\n22 kHz    : OFF";
+      text += sta_loop ? "\nLNB loop  : ON" : "\nLNB loop  : OFF";
+      if (voltages != null)
+        for (int index = 0; index < voltages.Length; ++index)
+          text += "\nvoltage[" + index + "]: " + voltages[index].ToString ("F2") + "V";
+      return text;
     }
   }
 
@@ -651,18 +586,13 @@ public partial class CPic : IDisposable
     {
       if (Length <= Position)
         return null;
-      var numArray = read (1);
-      var data = numArray != null ? read (numArray[0]) : null;
+      var length = read (1);
+      var data = length != null ? read (length[0]) : null;
       if (data == null)
         return null;
       ++Position;
-      var prog = m_progress;
-      if (prog != null)
-      {
-        var atom = prog;
-        var num = Position * 100;
-        atom.Percent = (uint) (num / Length);
-      }
+      if (m_progress != null)
+        m_progress.Percent = (uint) (Position * 100 / Length);
       return data;
     }
 
@@ -673,30 +603,21 @@ public partial class CPic : IDisposable
     public void write (CPic.Frame[] data)
     {
       m_addr = 0;
-      var data1 = new byte[1];
+      var length = new byte[1];
       // The frame count and each frame length are written as single bytes, so values above 255
       // wrap. A zero byte ends the list.
-      data1[0] = (byte) data.Length;
-      write (data1);
-      int index = 0;
-      if (0 < data.Length)
+      length[0] = (byte) data.Length;
+      write (length);
+      for (int index = 0; index < data.Length; ++index)
       {
-        int num = 100;
-        do
-        {
-          data1[0] = (byte) data[index].send.Length;
-          write (data1);
-          write (data[index].send);
-          var prog = m_progress;
-          if (prog != null)
-            prog.Percent = (uint) (num / data.Length);
-          ++index;
-          num += 100;
-        }
-        while (index < data.Length);
+        length[0] = (byte) data[index].send.Length;
+        write (length);
+        write (data[index].send);
+        if (m_progress != null)
+          m_progress.Percent = (uint) (100 * (index + 1) / data.Length);
       }
-      data1[0] = (byte) 0;
-      write (data1);
+      length[0] = 0;
+      write (length);
     }
 
     public byte[] readSerialNumber ()
@@ -716,14 +637,9 @@ public partial class CPic : IDisposable
       m_addr = 7176;
       Position = 0;
       Length = 16;
-      int index = 0;
-      do
-      {
-        // The first 8 bytes become "ABCDEFGH"; the last 8 keep the values just read.
-        data[index] = (byte) (65 + index);
-        ++index;
-      }
-      while (index < 8);
+      // The first 8 bytes become "ABCDEFGH"; the last 8 keep the values just read.
+      for (int index = 0; index < 8; ++index)
+        data[index] = (byte) ('A' + index);
       write (data);
     }
   }

@@ -380,9 +380,9 @@ public class CLoader : IDisposable
   /// The temporary file is deleted only on an explicit Dispose. There is no finalizer, so an
   /// undisposed loader leaves the file behind.
   /// </summary>
-  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool A_0)
+  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool disposing)
   {
-    if (A_0)
+    if (disposing)
     {
       this.deleteFile ();
     }
