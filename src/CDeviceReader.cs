@@ -42,9 +42,9 @@ using System;
 		/// </summary>
 		public static byte[] Config(CPic pic, int offset, int size, CDeviceReader.Params @params)
 		{
-			byte[] numArray = new byte[size];
+			byte[] image = new byte[size];
 			int length = 0;
-			int num = @params.readSize;
+			int readSize = @params.readSize;
 			// Every progress update is guarded by size != 0 so a zero-size request cannot divide
 			// by zero.
 			if (size != 0)
@@ -55,20 +55,20 @@ using System;
 			}
             // Reading is attempted only if the device answered the enter frame; otherwise length
             // stays 0 and null is returned.
-            if (pic.send_frame((CNvramEnterPersoRo)new CNvramEnterPersoRo(offset)) != null)
+            if (pic.send_frame(new CNvramEnterPersoRo(offset)) != null)
             {
                 CNvramRead cNvramRead = new CNvramRead();
                 if (0 != size)
                 {
                     do
                     {
-                        int num2 = size - length;
+                        int remaining = size - length;
                         // Each request asks for the remainder capped at readSize, e.g. size 100
                         // with readSize 0x1F gives 31, 31, 31, 7.
-                        cNvramRead.Count = num2 <= num ? num2 : num;
+                        cNvramRead.Count = remaining <= readSize ? remaining : readSize;
                         // The loop stops on a failed answer or when Copy reports nothing copied,
                         // which prevents an endless loop on empty replies.
-                        if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || CByteArray.Copy(cNvramRead.Data, numArray, length) == 0)
+                        if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) != 0 || CByteArray.Copy(cNvramRead.Data, image, length) == 0)
                         {
                             break;
                         }
@@ -105,7 +105,7 @@ using System;
             if (length != size)
                 return null;
             else
-                return numArray;
+                return image;
 		}
 
 		/// <summary>
@@ -120,13 +120,13 @@ using System;
 				if (progress != null)
 					progress.Percent = (uint)(0 / size);
 			}
-            if (pic.send_frame((CNvramEnterProgRo)new CNvramEnterProgRo(offset)) != null)
+            if (pic.send_frame(new CNvramEnterProgRo(offset)) != null)
             {
                 CNvramRead cNvramRead = new CNvramRead();
                 // The pause after entering read mode comes before the first read request.
                 Module1.Sleep(100U);
                 cNvramRead.Count = 8;
-                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0)
                 {
                     // size becomes the body length after the header, e.g. 1024 total with an
                     // 8-byte header leaves 1016. The final progress update uses this reduced size.
@@ -134,34 +134,34 @@ using System;
                     // The body is read only if the header is accepted for that body size.
                     if (@params.BurnIn.setHeader(cNvramRead.Data, size))
                     {
-                        int num = 0;
+                        int received = 0;
                         if (0 < size)
                         {
                             do
                             {
                                 // Each read asks for everything still missing and accepts whatever
                                 // length comes back.
-                                cNvramRead.Count = size - num;
+                                cNvramRead.Count = size - received;
                                 // The loop stops on a failed answer, an empty chunk or when
                                 // BurnIn.add rejects a chunk.
-                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || cNvramRead.Data.Length == 0 || !@params.BurnIn.add(cNvramRead.Data))
+                                if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) != 0 || cNvramRead.Data.Length == 0 || !@params.BurnIn.add(cNvramRead.Data))
                                 {
                                     break;
                                 }
                                 else
                                 {
-                                    num = cNvramRead.Data.Length + num;
+                                    received = cNvramRead.Data.Length + received;
                                     if (size != 0)
                                     {
                                         CProgress.CAtom progress = @params.Progress;
                                         if (progress != null)
                                         {
-                                            progress.Percent = (uint)(num * 100 / size);
+                                            progress.Percent = (uint)(received * 100 / size);
                                         }
                                     }
                                 }
                             }
-                            while (num < size);
+                            while (received < size);
                         }
                     }
                 }
@@ -188,40 +188,40 @@ using System;
                 if (progress != null)
                     progress.Percent = (uint)(0 / size);
             }
-            if (pic.send_frame((CNvramEnterProgRo)new CNvramEnterProgRo(offset)) != null)
+            if (pic.send_frame(new CNvramEnterProgRo(offset)) != null)
             {
                 CNvramRead cNvramRead = new CNvramRead();
                 Module1.Sleep(100U);
                 cNvramRead.Count = 8;
-                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0)
                 {
                     size = size - cNvramRead.Data.Length;
                     if (cLongTermLog.setHeader(cNvramRead.Data, size))
                     {
-                        int num = 0;
+                        int received = 0;
                         if (0 < size)
                         {
                             do
                             {
-                                cNvramRead.Count = size - num;
-                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || cNvramRead.Data.Length == 0 || !cLongTermLog.add(cNvramRead.Data))
+                                cNvramRead.Count = size - received;
+                                if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) != 0 || cNvramRead.Data.Length == 0 || !cLongTermLog.add(cNvramRead.Data))
                                 {
                                     break;
                                 }
                                 else
                                 {
-                                    num = cNvramRead.Data.Length + num;
+                                    received = cNvramRead.Data.Length + received;
                                     if (size != 0)
                                     {
                                         CProgress.CAtom progress = @params.Progress;
                                         if (progress != null)
                                         {
-                                            progress.Percent = (uint)(num * 100 / size);
+                                            progress.Percent = (uint)(received * 100 / size);
                                         }
                                     }
                                 }
                             }
-                            while (num < size);
+                            while (received < size);
                         }
                     }
                 }
@@ -250,7 +250,7 @@ using System;
 				if (progress != null)
 					progress.Percent = (uint)(0 / size);
 			}
-			if (pic.send_frame((CNvramEnterProgRoLZ)new CNvramEnterProgRoLZ(offset)) != null)
+			if (pic.send_frame(new CNvramEnterProgRoLZ(offset)) != null)
 			{
 				CNvramRead cNvramRead = new CNvramRead();
 				// The compressed read is given a longer timeout of 8 seconds.
@@ -259,24 +259,23 @@ using System;
 				// The first read of 10 bytes covers the 4-byte prefix plus the start of the
 				// payload.
 				cNvramRead.Count = 10;
-                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0)
                 {
                     buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
                     if (4 <= ((byte[])buffer).Length)
                     {
-                        // Worked example: prefix bytes 0x01 0x20 give num1 = 288 payload bytes.
-                        int byteIdx1 = (int)((byte[])buffer)[0] << 8;
-                        int num1 = (int)((byte[])buffer)[1] | byteIdx1;
+                        // Worked example: prefix bytes 0x01 0x20 give packedLength = 288 payload bytes.
+                        int packedLength = ((byte[])buffer)[0] << 8 | ((byte[])buffer)[1];
                         // Payload bytes already received, not counting the 4-byte prefix.
                         int length = ((byte[])buffer).Length - 4;
-                        if (length < num1)
+                        if (length < packedLength)
                         {
                             do
                             {
-                                cNvramRead.Count = num1 - length;
+                                cNvramRead.Count = packedLength - length;
                                 // A failed read or an empty chunk ends the loop; otherwise a device
                                 // that stops sending would be asked forever.
-                                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) != 0 || cNvramRead.Data.Length == 0)
+                                if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) != 0 || cNvramRead.Data.Length == 0)
                                 {
                                     break;
                                 }
@@ -284,17 +283,17 @@ using System;
                                 {
                                     length = cNvramRead.Data.Length + length;
                                     buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
-                                    if (num1 != 0)
+                                    if (packedLength != 0)
                                     {
                                         CProgress.CAtom progress = @params.Progress;
                                         if (progress != null)
                                         {
-                                            progress.Percent = (uint)(length * 100 / num1);
+                                            progress.Percent = (uint)(length * 100 / packedLength);
                                         }
                                     }
                                 }
                             }
-                            while (length < num1);
+                            while (length < packedLength);
                         }
                     }
                 }
@@ -306,9 +305,9 @@ using System;
 			{
 				// Output is sized to the caller's uncompressed size. setFullDB runs only if
 				// Module1.wi succeeds, but OnLongTermLog is raised either way.
-				byte[] numArray = new byte[size];
-				if (Module1.wi((byte[])buffer, numArray))
-					cLongTermLog.setFullDB(numArray);
+				byte[] log = new byte[size];
+				if (Module1.wi((byte[])buffer, log))
+					cLongTermLog.setFullDB(log);
 				@params.OnLongTermLog(@params.Index);
 			}
 			if (size != 0)
@@ -328,34 +327,34 @@ using System;
 			// Null inputs return before any frame is sent, so burst_term is not called.
 			if (pic == null || @params == null || @params.Spectrum == null)
 				return;
-            pic.send_frame((CNvramEnterCaptureRo)new CNvramEnterCaptureRo());
+            pic.send_frame(new CNvramEnterCaptureRo());
             Module1.Sleep(100U);
-            int num1 = 0;
+            int received = 0;
             int count = @params.Spectrum.Size;
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Count = count;
-            if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
+            if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0)
             {
                 do
                 {
                     @params.Spectrum.add(cNvramRead.Data);
                     int length = ((byte[])cNvramRead.Data).Length;
-                    num1 = length + num1;
+                    received = length + received;
                     if (count != 0)
                     {
                         CProgress.CAtom progress = @params.Progress;
                         if (progress != null)
-                            progress.Percent = (uint)(num1 * 100 / count);
+                            progress.Percent = (uint)(received * 100 / count);
                     }
 
                     // An empty chunk ends the loop; otherwise a device that stops sending would be
                     // asked forever.
-                    if (length == 0 || num1 == count) break;
-                    cNvramRead.Count = count - num1;
+                    if (length == 0 || received == count) break;
+                    cNvramRead.Count = count - received;
                     // The short pause between chunk requests is kept before each further read.
                     Module1.Sleep(20U);
                 }
-                while (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0);
+                while (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0);
             }
             pic.burst_term();
         }
@@ -371,43 +370,42 @@ using System;
                 return;
             CNvramEnterCaptureRo c = new CNvramEnterCaptureRo((byte)@params.compressMask);
             c.Sleep = 2U;
-            pic.send_frame((CNvramEnterCaptureRo)c);
-            int num = 0;
+            pic.send_frame(c);
+            int received = 0;
             int count = cspectrum.Size;
             CByteArray buffer = new CByteArray(0);
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Count = 4;
             cNvramRead.Sleep = 1U;
             // A prefix shorter than its 4 bytes is taken as a failed read.
-            if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0 && 4 <= cNvramRead.Data.Length)
+            if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0 && 4 <= cNvramRead.Data.Length)
             {
                 buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
-                int byteIdx1 = (int)((byte[])buffer)[0] << 8;
-                int num1 = (int)((byte[])buffer)[1] | byteIdx1;
-                // Unlike the log path, the prefix read holds only the prefix, so all num1 payload
+                int packedLength = ((byte[])buffer)[0] << 8 | ((byte[])buffer)[1];
+                // Unlike the log path, the prefix read holds only the prefix, so all packedLength payload
                 // bytes are requested next.
-                cNvramRead.Count = num1;
+                cNvramRead.Count = packedLength;
                 Module1.Sleep(20U);
-                if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0)
                 {
                     do
                     {
                         int length = cNvramRead.Data.Length;
-                        num = length + num;
+                        received = length + received;
                         buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
-                        if (num1 != 0)
+                        if (packedLength != 0)
                         {
                             CProgress.CAtom progress = @params.Progress;
                             if (progress != null)
-                                progress.Percent = (uint)(num * 100 / num1);
+                                progress.Percent = (uint)(received * 100 / packedLength);
                         }
 
-                        if (length == 0 || num == num1)
+                        if (length == 0 || received == packedLength)
                             break;
-                        cNvramRead.Count = num1 - num;
+                        cNvramRead.Count = packedLength - received;
                         Module1.Sleep(20U);
                     }
-                    while (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0);
+                    while (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0);
                 }
             }
             pic.burst_term();
@@ -415,9 +413,9 @@ using System;
             {
                 // The decompressed result is expected to be Spectrum.Size bytes; it is added only
                 // if Module1.wi succeeds.
-                byte[] numArray = new byte[count];
-                if (Module1.wi((byte[])buffer, numArray))
-                    @params.Spectrum.add(numArray);
+                byte[] samples = new byte[count];
+                if (Module1.wi((byte[])buffer, samples))
+                    @params.Spectrum.add(samples);
             }
         }
 
@@ -437,7 +435,7 @@ using System;
             CByteArray buffer = new CByteArray(0);
             CNvramRead cNvramRead = new CNvramRead();
             cNvramRead.Sleep = 1U;
-            if (acquisitionRestart.onAnswer(pic.send_frame((CSpectrumAcquisitionRestart)acquisitionRestart)) == 0)
+            if (acquisitionRestart.onAnswer(pic.send_frame(acquisitionRestart)) == 0)
             {
                 Module1.Sleep(20U);
                 // The restart answer may already carry the prefix and some payload; only if it has
@@ -449,39 +447,38 @@ using System;
                 else
                 {
                     cNvramRead.Count = 4;
-                    if (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                    if (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0)
                         buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
                     Module1.Sleep(20U);
                 }
                 if (4 <= ((byte[])buffer).Length)
                 {
-                    int byteIdx1 = (int)((byte[])buffer)[0] << 8;
-                    int num1 = (int)((byte[])buffer)[1] | byteIdx1;
+                    int packedLength = ((byte[])buffer)[0] << 8 | ((byte[])buffer)[1];
                     int length = ((byte[])buffer).Length - 4;
                     // Only the missing payload is requested. If the restart answer already held it
                     // all, the count is not positive and no read is sent.
-                    cNvramRead.Count = num1 - length;
+                    cNvramRead.Count = packedLength - length;
                     if (cNvramRead.Count > 0)
                     {
-                        while (cNvramRead.onAnswer(pic.send_frame((CNvramRead)cNvramRead)) == 0)
+                        while (cNvramRead.onAnswer(pic.send_frame(cNvramRead)) == 0)
                         {
-                            int num2 = cNvramRead.Data.Length;
-                            length = num2 + length;
+                            int chunk = cNvramRead.Data.Length;
+                            length = chunk + length;
                             buffer.PushBack(cNvramRead.Data, 0, cNvramRead.Data.Length);
-                            if (num1 != 0)
+                            if (packedLength != 0)
                             {
                                 CProgress.CAtom progress = @params.Progress;
                                 if (progress != null)
-                                    progress.Percent = (uint)(length * 100 / num1);
+                                    progress.Percent = (uint)(length * 100 / packedLength);
                             }
 
                             // Stop on an empty chunk or an exact total.
-                            if (num2 == 0 || length == num1)
+                            if (chunk == 0 || length == packedLength)
                             {
                                 break;
                             }
 
-                            cNvramRead.Count = num1 - length;
+                            cNvramRead.Count = packedLength - length;
                             Module1.Sleep(20U);
                             if (cNvramRead.Count <= 0)
                             {
@@ -492,12 +489,12 @@ using System;
                 }
             }
             pic.burst_term();
-            byte[] numArray;
+            byte[] samples;
             if (((byte[])buffer) != null)
             {
-                numArray = new byte[count];
-                if (Module1.wi((byte[])buffer, numArray))
-                    @params.Spectrum.addDiff(numArray);
+                samples = new byte[count];
+                if (Module1.wi((byte[])buffer, samples))
+                    @params.Spectrum.addDiff(samples);
             }
         }
 	}
