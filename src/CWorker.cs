@@ -440,18 +440,11 @@ public class CWorker
     /// </summary>
     private int count_frames(CFilter filter)
     {
-        int num = 0;
-        if (filter is not null)
-        {
-            do
-            {
-                num = (int)filter.Sleep + num + 1;
-                filter = filter.Next;
-            }
-            while (filter is not null);
-        }
+        int steps = 0;
+        for (; filter is not null; filter = filter.Next)
+            steps += (int)filter.Sleep + 1;
 
-        return num;
+        return steps;
     }
 
     /// <summary>
@@ -496,13 +489,12 @@ public class CWorker
         uint[] timings = m_pic.read_timings();
         if (timings is not null && timings.Length >= 5)
         {
-            uint num = timings[0];
             // Raises each timing to its floor (15, and 150 for index 3) and writes them back only
             // if at least one was below it. For example, {10,20,20,100,20} becomes
             // {15,20,20,150,20}.
-            if (num < 15 || timings[1] < 15 || timings[2] < 15 || timings[4] < 15 || timings[3] < 150)
+            if (timings[0] < 15 || timings[1] < 15 || timings[2] < 15 || timings[4] < 15 || timings[3] < 150)
             {
-                if (num < 15) timings[0] = 15u;
+                if (timings[0] < 15) timings[0] = 15u;
                 if (timings[1] < 15) timings[1] = 15u;
                 if (timings[2] < 15) timings[2] = 15u;
                 if (timings[3] < 150) timings[3] = 150u;
@@ -545,12 +537,10 @@ public class CWorker
 
     private void PROGRAMMER_ENTER_PROG(CRequest req)
     {
-        uint num = 8u;
         if (m_pic.DevicePowered && m_pic.checkLNBPower(warning: true))
         {
             // Mode 10 is used when any bit of 0xff0000 is set in ProgFirmware, otherwise mode 8.
-            num = ((req.ProgFirmware & 0xff0000) != 0) ? 10u : num;
-            m_pic.enterProgMode(num);
+            m_pic.enterProgMode((req.ProgFirmware & 0xff0000) != 0 ? 10u : 8u);
         }
         else
         {
@@ -563,40 +553,36 @@ public class CWorker
 
     /// <summary>
     /// Writes at most 256 frames to the programmer EEPROM. If the chain is longer than 256 or the
-    /// payloads exceed 32768 bytes in total, num is reset to 0 and an empty frame list is written.
+    /// payloads exceed 32768 bytes in total, the count is reset to 0 and an empty frame list is written.
     /// </summary>
     private void PROGRAMMER_SEND_FRAME(CRequest req)
     {
-        int num = 0;
-        CFilter next = req.Filter;
-        CPic.Frame[] array = null;
-        int sum = 0;
         CPic.CEeprom eeprom = m_pic.Eeprom;
         eeprom.Progress = m_progress.Atom;
         m_pic.setButtonFunction(CPic.BtnFunction.ON_THE_GO);
-        array = new CPic.Frame[256];
-        next = req.Filter;
-        num = 0;
-        sum = 0;
+        CPic.Frame[] array = new CPic.Frame[256];
+        CFilter next = req.Filter;
+        int count = 0;
+        int sum = 0;
         if (next is not null)
         {
             while (!m_ipc.isExit())
             {
-                if (num < 256)
+                if (count < 256)
                 {
-                    array[num] = next;
-                    sum = array[num].send.Length + sum;
+                    array[count] = next;
+                    sum += array[count].send.Length;
                 }
-                num++;
-                next = (CFilter)next.Next;
+                count++;
+                next = next.Next;
                 if (next is null) break;
             }
-            if (num > 256 || sum > 32768)
+            if (count > 256 || sum > 32768)
             {
-                num = 0;
+                count = 0;
             }
         }
-        Array.Resize(ref array, num);
+        Array.Resize(ref array, count);
         eeprom.write(array);
     }
 
@@ -615,12 +601,12 @@ public class CWorker
 
             // The bootloader is opened up to 4 times, 200 ms apart. If it never opens the method
             // returns without loading or re-detecting.
-            int num = 4;
+            int tries = 4;
             while (!parseLib.openBootloader())
             {
                 Module1.Sleep(200u);
-                num--;
-                if (num == 0)
+                tries--;
+                if (tries == 0)
                 {
                     return;
                 }
@@ -650,8 +636,8 @@ public class CWorker
     private void DEVICE_SEND_FRAME(CRequest req)
     {
         CFilter cFilter = req.Filter;
-        int num = 0;
-        int num3 = 0;
+        int step = 0;
+        int wrongUb = 0;
         if (cFilter is not null)
         {
             while (true)
@@ -663,39 +649,38 @@ public class CWorker
                 if (atom is not null)
                 {
                     atom.Text = text;
-                    atom.Step = (uint)num;
+                    atom.Step = (uint)step;
                 }
-                num++;
+                step++;
                 ProgressEventHandler progress = Progress;
                 if (progress is not null) progress(m_progress);
                 
-                int num4 = cFilter.onAnswer(m_pic.send_frame(cFilter, m_progress.Atom));
+                int result = cFilter.onAnswer(m_pic.send_frame(cFilter, m_progress.Atom));
                 m_pic.wait_frame(cFilter, m_progress.Atom);
-                if (num4 != 0)
+                if (result != 0)
                 {
-                    // An answer of -3 is tolerated once. On the second -3 the whole chain restarts
-                    // from the first filter with flag 8192 added to every filter. num3 keeps
-                    // counting afterwards, so this restart happens only once.
-                    if (num4 == -3)
+                    // A wrong user band answer is tolerated once. On the second one the whole chain
+                    // restarts from the first filter with the multi-choice flag added to every
+                    // filter. The count keeps counting afterwards, so this restart happens only once.
+                    if (result == CFilter.WRONG_UB_ERROR)
                     {
-                        uint serial = 8192u;
-                        num3++;
-                        if (num3 == 2)
+                        wrongUb++;
+                        if (wrongUb == 2)
                         {
-                            num = 0;
+                            step = 0;
                             cFilter = req.Filter;
-                            cFilter.addFlagForAll(serial);
+                            cFilter.addFlagForAll((uint)CFilter.FLAG.MULTI_CHOICE);
                             continue;
                         }
                     }
                     else if (!req.ContinueOnError())
                     {
-                        req.ResultCode = num4;
+                        req.ResultCode = result;
                         break;
                     }
                 }
-                num = (int)cFilter.Sleep + num;
-                cFilter = (CFilter)cFilter.Next;
+                step += (int)cFilter.Sleep;
+                cFilter = cFilter.Next;
                 if (cFilter is null) break;
             }
         }
