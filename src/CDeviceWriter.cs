@@ -7,35 +7,35 @@
 		public static CRequest Config(COMPRESSION compression, byte[] db)
 		{
 			int offset = 0;
-			byte[] numArray = (byte[])null;
-			CFilter next = (CFilter)null;
+			byte[] data = null;
+			CFilter next = null;
 			switch (compression)
 			{
 				case COMPRESSION.NONE:
-					next = (CFilter)new CNvramEnterPersoWo(0);
-					numArray = db;
+					next = new CNvramEnterPersoWo(0);
+					data = db;
 					break;
 				case COMPRESSION.CWAES:
 				case COMPRESSION.RLE:
 					// If RLE encoding yields null, the raw data is written with the plain enter
 					// frame instead.
-					numArray = CRle.encode(db);
-					if (numArray == null)
+					data = CRle.encode(db);
+					if (data == null)
 					{
-						numArray = db;
-						next = (CFilter)new CNvramEnterPersoWo(0);
+						data = db;
+						next = new CNvramEnterPersoWo(0);
 						break;
 					}
 					else
 					{
-						next = (CFilter)new CNvramEnterPersoWoRle(0);
+						next = new CNvramEnterPersoWoRle(0);
 						break;
 					}
 			}
-			if (next != null && numArray != null)
+			if (next != null && data != null)
 			{
 				CRequest cRequest = new CRequest(next);
-				if (0 != numArray.Length)
+				if (0 != data.Length)
 				{
 					CNvramWrite cNvramWrite;
 					do
@@ -43,20 +43,19 @@
 						// Each frame covers up to 16 bytes from offset. The loop ends on an exact
 						// match, so each frame's Length must advance offset to exactly the array
 						// length.
-						cNvramWrite = new CNvramWrite(numArray, offset, 16);
-						next.Next = (CFilter)cNvramWrite;
-						int length = cNvramWrite.Length;
-						offset = length + offset;
-						next = (CFilter)cNvramWrite;
+						cNvramWrite = new CNvramWrite(data, offset, 16);
+						next.Next = cNvramWrite;
+						offset += cNvramWrite.Length;
+						next = cNvramWrite;
 					}
-					while (offset != numArray.Length);
+					while (offset != data.Length);
 				}
 				// The confirm frame carries the length actually written, which is the encoded size
 				// when RLE was used.
-				next.Next = (CFilter)new CNvramConfirm(numArray.Length);
+				next.Next = new CNvramConfirm(data.Length);
 				return cRequest;
 			}
 			else
-				return (CRequest)null;
+				return null;
 		}
 	}

@@ -68,10 +68,8 @@ public class CNodeDB : CNode
         int i;
         int j;
         int k;
-        int num4;
-        int num5;
         int index;
-        int num7;
+        int ub;
         DB_DEV_Config config3;
         DB_DEV_Config[] configArray2;
         uint channel;
@@ -82,34 +80,11 @@ public class CNodeDB : CNode
         if (this[1].var == "load")
         {
             output("NODE DB Load");
-            num4 = 0;
             // Clears both tables first so entries from an earlier load never survive.
-            int dItt = m_global.EN50494.Length;
-            do
-            {
-                if (num4 >= dItt)
-                {
-                    break;
-                }
-                m_global.EN50494[num4] = null;
-                num4++;
-                dItt = m_global.EN50494.Length;
-            }
-            while (true);
-
-            num5 = 0;
-            dItt = m_global.EN50607.Length;
-            do
-            {
-                if (num5 >= dItt)
-                {
-                    break;
-                }
-                m_global.EN50607[num5] = null;
-                num5++;
-                dItt = m_global.EN50607.Length;
-            }
-            while (true);
+            for (int entry = 0; entry < m_global.EN50494.Length; entry++)
+                m_global.EN50494[entry] = null;
+            for (int entry = 0; entry < m_global.EN50607.Length; entry++)
+                m_global.EN50607[entry] = null;
 
             global = m_global;
             // Probes the device through the programmer; a null probe or no devices lands in the
@@ -234,9 +209,9 @@ public class CNodeDB : CNode
             }
 
             dict = global.Dict;
-            num7 = this[3].value(dict);
+            ub = this[3].value(dict);
             // Index is 1-based; 0 is allowed and gives the defaults below.
-            if (num7 > cfg.Length || num7 < 0)
+            if (ub > cfg.Length || ub < 0)
             {
                 m_global.Dict["$errno"] = -2147024809;
             }
@@ -247,14 +222,14 @@ public class CNodeDB : CNode
                 if (this[1].var == "available")
                 {
                     dict = m_global.Dict;
-                    dict["$return"] = (int)Module1.countAvailable(cfg, num7);
+                    dict["$return"] = (int)Module1.countAvailable(cfg, ub);
                 }
                 else if (this[1].var == "frequency")
                 {
                     int frequency = 0;
-                    if (num7 != 0)
+                    if (ub != 0)
                     {
-                        config3 = cfg[num7 - 1];
+                        config3 = cfg[ub - 1];
                         if (config3 != null)
                         {
                             frequency = (int)config3.Frequency;
@@ -270,9 +245,9 @@ public class CNodeDB : CNode
                         // 0x100 cannot be a byte value, marking "no pin" for missing or empty
                         // slots.
                         int pin = 0x100;
-                        if (num7 != 0)
+                        if (ub != 0)
                         {
-                            config3 = cfg[num7 - 1];
+                            config3 = cfg[ub - 1];
                             if (config3 != null)
                             {
                                 pin = config3.Pin;

@@ -182,7 +182,6 @@ public class CNodePic : CNode
 
         {
             int i;
-            string str4;
             int len = m_params.Length;
             // Five timing values, taken from indices 2 to 6.
             timings = new uint[len - 2];
@@ -200,8 +199,7 @@ public class CNodePic : CNode
             }
             while (true);
 
-            str4 = (timings != null) ? CStringConverter.JoinUInts(timings, timings.Length) : "";
-            output("NODE PROG Set Timings   " + str4);
+            output("NODE PROG Set Timings   " + (timings != null ? CStringConverter.JoinUInts(timings, timings.Length) : ""));
             m_global.Pic.send_timings(timings);
         }
     }

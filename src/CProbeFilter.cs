@@ -25,10 +25,10 @@ using System.Runtime.InteropServices;
                     if ((cDlnb = CFrameDlnbCommit.fromArray(data)) != null)
                         return cDlnb;
                 }
-                byte num = data[0];
+                byte command = data[0];
                 // A first byte of 127 selects the nonvolatile-memory frames. Within this group the
                 // enter parsers are tried before write, read and confirm.
-                if ((int)num == 127)
+                if (command == 127)
                 {
                     if ((file = CNvramEnterPersoWo.fromArray(data)) != null)
                         return file;
@@ -55,7 +55,7 @@ using System.Runtime.InteropServices;
                     if ((file = CNvramConfirm.fromArray(data)) != null)
                         return file;
                 }
-                else if ((int)(byte)((uint)num & 240U) == 112)
+                else if ((command & 0xF0) == 0x70)
                 {
                     if ((file = CFrameUbAvail.fromArray(data)) != null)
                         return file;
@@ -132,9 +132,9 @@ using System.Runtime.InteropServices;
 						return file;
 					if ((file = CFrameChannelChangeIPin.fromArray(data)) != null)
 						return file;
-					num = data[0];
+					command = data[0];
 					// CDiSEqCFrame is tried for the framing bytes E0 to E3 only.
-					if ((int)num >= 224 && (int)num <= 227)
+					if (command >= 0xE0 && command <= 0xE3)
 					{
                         if ((file = CDiSEqCFrame.fromArray(data)) != null)
                             return file;

@@ -104,16 +104,8 @@ public class CRequest
         // The filters are linked into a single chain. The last one's Next is cleared so that no
         // older chain hangs off the end. An empty array throws.
         Filter = filters[0];
-        int num = 0;
-        if (num < filters.Length - 1)
-        {
-            do
-            {
-                filters[num].Next = filters[num + 1];
-                num++;
-
-            } while (num < filters.Length - 1);
-        }
+        for (int index = 0; index < filters.Length - 1; index++)
+            filters[index].Next = filters[index + 1];
         filters[filters.Length - 1].Next = null;
     }
 
