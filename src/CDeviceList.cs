@@ -42,13 +42,11 @@ public class CDeviceList
 
     public int Find(CDevice obj)
     {
-        CDevice[] deviceArray = m_data;
-        if (deviceArray != null)
+        if (m_data != null)
         {
-            int length = deviceArray.Length;
-            for (int i = 0; i < length; i++)
+            for (int i = 0; i < m_data.Length; i++)
             {
-                if ((object)deviceArray[i] == (object)obj)
+                if ((object)m_data[i] == obj)
                 {
                     return i;
                 }

@@ -32,19 +32,13 @@ public class CTransponderList
             {
                 DB_Ref_Transponder[] array = new DB_Ref_Transponder[length - 1];
                 int i = 0;
-                int num2 = 0;
-                if (0 < length)
+                for (int source = 0; source < length; source++)
                 {
-                    do
+                    if (source != index)
                     {
-                        if (num2 != index)
-                        {
-                            array[i] = m_data[num2];
-                            i++;
-                        }
-                        num2++;
+                        array[i] = m_data[source];
+                        i++;
                     }
-                    while (num2 < m_data.Length);
                 }
                 m_data = array;
                 return index;
@@ -83,28 +77,20 @@ public class CTransponderList
             return PushBack(obj);
         }
         DB_Ref_Transponder[] array = new DB_Ref_Transponder[length + 1];
-        int num2 = 0;
-        int i = 0;
-        if (0 < array.Length)
+        int source = 0;
+        for (int i = 0; i < array.Length; i++)
         {
-            do
+            // The source index advances only when a slot is copied, so every element after the
+            // insert point shifts up by one.
+            if (i != index)
             {
-                DB_Ref_Transponder transponder;
-                // The source index advances only when a slot is copied, so every element after the
-                // insert point shifts up by one.
-                if (i != index)
-                {
-                    transponder = m_data[num2];
-                    num2++;
-                }
-                else
-                {
-                    transponder = obj;
-                }
-                array[i] = transponder;
-                i++;
+                array[i] = m_data[source];
+                source++;
             }
-            while (i < array.Length);
+            else
+            {
+                array[i] = obj;
+            }
         }
         m_data = array;
         return index;
@@ -115,13 +101,11 @@ public class CTransponderList
     /// </summary>
     public int Find(DB_Ref_Transponder obj)
     {
-        DB_Ref_Transponder[] transponderArray = m_data;
-        if (transponderArray != null)
+        if (m_data != null)
         {
-            int length = transponderArray.Length;
-            for (int i = 0; i < length; i++)
+            for (int i = 0; i < m_data.Length; i++)
             {
-                if ((object)transponderArray[i] == (object)obj)
+                if ((object)m_data[i] == obj)
                 {
                     return i;
                 }
