@@ -706,7 +706,7 @@ public class CDBLornerex : CDevice.IDatabase
     public virtual void ToLnbFile(CDevice device, string filename)
     {
         if (m_db == null) return;
-        string ns_name = Module1.vw();
+        string ns_name = Module1.dlnbTextFile();
         if (!(ns_name == null))
         {
             CfgFileData v = new CfgFileData();

@@ -197,7 +197,7 @@ public class CFilter
         // 0xA0000, and any other OS as 0.
         if (firmware != null && firmware.Length == 4)
         {
-            realVersion = Module1.wc(firmware);
+            realVersion = Module1.packVersion(firmware);
         }
         else
         {

@@ -71,7 +71,7 @@ internal class CLocalDb
 		catch (SerializationException e)
 		{
 			Console.WriteLine("SerializationException " + e.ToString());
-			Module1.yk("The database could not be saved");
+			Module1.showError("The database could not be saved");
 		}
 		stream.Close();
 	}

@@ -200,7 +200,7 @@ using System.Runtime.InteropServices;
 					if (data != null)
 					{
 						string hex = CStringConverter.ToHex(data, data.Length);
-						Module1.yk("Invalid command: " + hex);
+						Module1.showError("Invalid command: " + hex);
 						// An invalid line sets field to 0, so the array is trimmed to empty and
 						// null is returned.
 						field = 0;

@@ -549,7 +549,7 @@ public class CTabDevConfig : ConfigView
 		{
 			if ( m_dev.Errors == true )
 			{
-				Module1.yk(("The current configuration is invalid\nSome errors have to be fixed prior continuing"));
+				Module1.showError(("The current configuration is invalid\nSome errors have to be fixed prior continuing"));
 				if ( sender == this.send2OduBtn ||  sender == this.sendProgrammerBtn )
 				{
 					return;
@@ -559,7 +559,7 @@ public class CTabDevConfig : ConfigView
 			{
 				if ( m_dev.Warnings == true )
 				{
-					if ( Module1.yo(this, ("The current configuration raised some warnings\nDo you want do ignore them ?")) == false )
+					if ( Module1.askYesNo(this, ("The current configuration raised some warnings\nDo you want do ignore them ?")) == false )
 						return;
 				}
 			}
@@ -741,7 +741,7 @@ public class CTabDevConfig : ConfigView
 			CDevice[] devices = probe == null ? null : probe.Devices;
 			if ( devices == null || devices.Length == 0 )
 			{
-				Module1.yk(("The connected device was not properly recognized"));
+				Module1.showError(("The connected device was not properly recognized"));
 				return;
 			}
 			int count = devices.Length;
@@ -756,22 +756,22 @@ public class CTabDevConfig : ConfigView
 				{
 					if ( compatible == false )
 					{
-						Module1.yk(("The connected device was not properly recognized"));
+						Module1.showError(("The connected device was not properly recognized"));
 						return;
 					}
-					if ( Module1.ym(this, ("There is a mismatch between the current configuration and the connected device\nThe current database will be converted to the right format")) == false)
+					if ( Module1.confirmWarning(this, ("There is a mismatch between the current configuration and the connected device\nThe current database will be converted to the right format")) == false)
 						return;
 				}
 				else
 				{
 					if ( compatible == false )
 					{
-						if ( Module1.ym(this, ("There is a mismatch between the current configuration and the connected device.\nContinue ?")) == false )
+						if ( Module1.confirmWarning(this, ("There is a mismatch between the current configuration and the connected device.\nContinue ?")) == false )
 							return;
 					}
 					else
 					{
-						if ( Module1.ym(this, ("There is a mismatch between the current configuration and the connected device\nThe current database will be converted to the right format")) == false)
+						if ( Module1.confirmWarning(this, ("There is a mismatch between the current configuration and the connected device\nThe current database will be converted to the right format")) == false)
 							return;
 					}
 				}
@@ -813,7 +813,7 @@ public class CTabDevConfig : ConfigView
 			String prdMsg = Module1.getConnectMsg(m_writeMultiConfigInstance, (int)m_writeMultiConfigPortInc);
 			// Step-mode writes ask the user to connect the right port first. A single write (step
 			// 0) skips this prompt.
-			if ((m_writeMultiConfigStep == 1 || m_writeMultiConfigStep == 2) && !Module1.yn(this, prdMsg) )
+			if ((m_writeMultiConfigStep == 1 || m_writeMultiConfigStep == 2) && !Module1.askToConnect(this, prdMsg) )
 				return;
 
 			CRequestList reqs = new CRequestList(); reqs.Probe = req.Probe;
@@ -855,7 +855,7 @@ public class CTabDevConfig : ConfigView
 				uint nout = this.m_writeMultiConfigInstance + 1; this.m_writeMultiConfigInstance = nout; if ( nout >= this.m_writeMultiConfigSize ) { this.m_writeMultiConfigInstance = 0; }
 				this.m_dev.setOutputChipNumber(m_writeMultiConfigInstance);
 				this.onDeviceChanged(m_dev);
-				if ( Module1.yn(this, Module1.getConnectMsg(m_writeMultiConfigInstance, (int)m_writeMultiConfigPortInc)) )
+				if ( Module1.askToConnect(this, Module1.getConnectMsg(m_writeMultiConfigInstance, (int)m_writeMultiConfigPortInc)) )
 				{
 					this.m_writeMultiConfigStep++;
 					CRequestList reqs = new CRequestList();
@@ -866,7 +866,7 @@ public class CTabDevConfig : ConfigView
 			}
 			else
 			{
-				if ( Module1.yo(this, ("You need to restart the device to take the modification into acount.\nWould you like to perform a reset now ?")) == true )
+				if ( Module1.askYesNo(this, ("You need to restart the device to take the modification into acount.\nWould you like to perform a reset now ?")) == true )
 				{
 					raise_Request(this, new CRequest(new CFrameReset()));
 				}

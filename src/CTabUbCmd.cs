@@ -338,11 +338,11 @@ public class CTabUbCmd
 
 					if (result.Group == 0)
 					{
-						Module1.yk("The device is running a firmware that is not supporting this feature\n");
+						Module1.showError("The device is running a firmware that is not supporting this feature\n");
 					}
 					else if (cfg.mode != CDevChannel.MODE.DYNAMIC)
 					{
-						Module1.yk("The device is configured in Static Mode.\nThe User Band requests will be ignored");
+						Module1.showError("The device is configured in Static Mode.\nThe User Band requests will be ignored");
 					}
 					else
 					{
@@ -400,7 +400,7 @@ public class CTabUbCmd
 					return;
 				}
 			}
-			Module1.yk("Operation failed");
+			Module1.showError("Operation failed");
 		}
 	}
 

@@ -93,7 +93,7 @@ public class CWorker
                     pos = 1 - (int)layout[index].Begin;
                     len = (int)layout[index].End + pos;
                     len = Math.Min(len, 0xfa8);
-                    args.Progress = Module1.zc(m_progress.Atom, index, layout.Length);
+                    args.Progress = Module1.progressSlice(m_progress.Atom, index, layout.Length);
                     CDeviceReader.BurnIn(m_pic, (int)layout[index].Begin, len, args);
                     ++index;
                 } while (index < layout.Length);
@@ -132,7 +132,7 @@ public class CWorker
                     pos = 1 - (int)layout[args.Index].Begin;
                     len = (int)layout[args.Index].End + pos;
                     len = len <= 0x1000 ? len : 0x1000;
-                    args.Progress = Module1.zc(m_progress.Atom, args.Index, layout.Length);
+                    args.Progress = Module1.progressSlice(m_progress.Atom, args.Index, layout.Length);
                     // Whether LZ reads are used depends only on the first probed device.
                     if (probe.Devices[0].supportLZ())
                     {
@@ -544,7 +544,7 @@ public class CWorker
         }
         else
         {
-            Module1.yk("The programmer does not seem to be properly powered\nPlease check the power supply");
+            Module1.showError("The programmer does not seem to be properly powered\nPlease check the power supply");
             req.ResultCode = -3;
         }
     }

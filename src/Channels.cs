@@ -69,7 +69,7 @@ public class CDevEntropic : CDevice
 
 		if(Item == 5151 && Config.Mode == CDevChannel.MODE.FIXED && Config.Legacy) {
 			if(this.RuntimeFw < 10) {
-				Module1.yk ("The setup option \"Static + Legacy\" is not supported by the current firmware of your device.\n"+
+				Module1.showError ("The setup option \"Static + Legacy\" is not supported by the current firmware of your device.\n"+
 					"Only the Static output will work.\nPlease contact Lornerex support for the latest firmware of your device.");
 				Config.Legacy = false;
 				DiseqcMask = 2;

@@ -204,7 +204,7 @@ namespace UCIIP
                 if (probe != null && probe.Devices != null && probe.Devices.Length == 1)
                     SetDevice(probe.Devices[0]);
                 else
-                    Module1.yk("The connected device was not properly recognized");
+                    Module1.showError("The connected device was not properly recognized");
             });
         }
 
@@ -298,7 +298,7 @@ namespace UCIIP
             if (probe != null && probe.Devices != null && probe.Devices.Length == 1)
                 SetDevice(probe.Devices[0]);
             else
-                Module1.yk("Unsupported file: " + filename);
+                Module1.showError("Unsupported file: " + filename);
         }
 
         private void onGroupChange(int mask, bool alignment)
@@ -358,11 +358,11 @@ namespace UCIIP
                         if (chain != null)
                             Post(this, chain);
                         else
-                            Module1.yk("No dLNB update in " + lnb);
+                            Module1.showError("No dLNB update in " + lnb);
                     }
                     break;
                 case CMenu.TASK.PROGRAMMER_DEFAULT:
-                    if (Module1.yo(this, "Restore the default settings of the programmer?"))
+                    if (Module1.askYesNo(this, "Restore the default settings of the programmer?"))
                         m_prog.setDefault();
                     break;
             }
@@ -520,10 +520,10 @@ namespace UCIIP
             {
                 if (p == null || p.Devices == null || p.Devices.Length != 1)
                 {
-                    Module1.yk("The connected device was not properly recognized");
+                    Module1.showError("The connected device was not properly recognized");
                     return;
                 }
-                if (!Module1.yo(this, "Restore the factory configuration of the device " + p.Devices[0] + "?"))
+                if (!Module1.askYesNo(this, "Restore the factory configuration of the device " + p.Devices[0] + "?"))
                     return;
                 var reset = new CLornerexResetDB();
                 reset.Input = factoryInput(p.Devices[0].Config.Input);

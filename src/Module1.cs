@@ -30,7 +30,7 @@ public static partial class Module1
     }
 
     /// <summary>Error or information box.</summary>
-    public static void yk(string msg)
+    public static void showError(string msg)
     {
         Show(null, msg, MessageBoxButtons.OK, MessageBoxIcon.Error);
     }
@@ -41,19 +41,19 @@ public static partial class Module1
     }
 
     /// <summary>Warning that the user confirms with OK.</summary>
-    public static bool ym(IWin32Window owner, string msg)
+    public static bool confirmWarning(IWin32Window owner, string msg)
     {
         return Show(owner, msg, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK;
     }
 
     /// <summary>Asks to connect the programmer to another port; OK goes on.</summary>
-    public static bool yn(IWin32Window owner, string msg)
+    public static bool askToConnect(IWin32Window owner, string msg)
     {
         return Show(owner, msg, MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK;
     }
 
     /// <summary>Yes/No question.</summary>
-    public static bool yo(IWin32Window owner, string msg)
+    public static bool askYesNo(IWin32Window owner, string msg)
     {
         return Show(owner, msg, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
     }
@@ -64,7 +64,7 @@ public static partial class Module1
     }
 
     /// <summary>Progress window of block index out of count inside atom.</summary>
-    public static CProgress.CAtom zc(CProgress.CAtom atom, int index, int count)
+    public static CProgress.CAtom progressSlice(CProgress.CAtom atom, int index, int count)
     {
         if (atom != null && count > 0)
             atom.setBoundaries((uint)(atom.Count * index / count), (uint)(atom.Count * (index + 1) / count));
@@ -72,7 +72,7 @@ public static partial class Module1
     }
 
     /// <summary>Four version bytes, most significant first.</summary>
-    public static uint wc(byte[] version)
+    public static uint packVersion(byte[] version)
     {
         return (uint)(version[0] << 24 | version[1] << 16 | version[2] << 8 | version[3]);
     }
@@ -94,13 +94,13 @@ public static partial class Module1
     }
 
     /// <summary>Scratch file of the configuration loader.</summary>
-    public static string wm()
+    public static string configScratchFile()
     {
         return Path.GetTempFileName();
     }
 
     /// <summary>Temporary text file written beside a dLNB file.</summary>
-    public static string vw()
+    public static string dlnbTextFile()
     {
         return Path.GetTempFileName();
     }

@@ -317,8 +317,8 @@ public class CLoader : IDisposable
 
   public CLoader ()
   {
-    // The path comes from wm and is kept for the lifetime of the loader. Dispose deletes it.
-    m_file = Module1.wm ();
+    // The path comes from configScratchFile and is kept for the lifetime of the loader. Dispose deletes it.
+    m_file = Module1.configScratchFile ();
   }
 
   private void deleteFile ()

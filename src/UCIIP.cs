@@ -613,7 +613,7 @@ public class CDbManager
 		}
 		else if (sender == data.del)
 		{
-			if (Module1.yo(m_data.panel, "You are about to remove the entry: \"" + m_entry.Description + "\"\nDo you want to continue ?"))
+			if (Module1.askYesNo(m_data.panel, "You are about to remove the entry: \"" + m_entry.Description + "\"\nDo you want to continue ?"))
 			{
 				CEntryList	entries	= new CEntryList(m_entries);
 				int	index	= entries.RemoveElementAt(entries.Find(m_entry));

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using CFile = CRequest;
 
 namespace UCIIP
 {
@@ -525,7 +524,7 @@ namespace UCIIP
             statusTextBox.BackColor = statusTextBoxFlashColor;
 
             // A file that fails to load leaves "Please wait..." shown, and no request is sent.
-            CFile file = CProbeFilter.load(fileNameTextBox.Text);
+            CRequest file = CProbeFilter.load(fileNameTextBox.Text);
             CRequest reqEnterProg = new CRequest(CRequest.TYPE.PROGRAMMER_ENTER_PROG);
 
             if (file != null)
