@@ -162,8 +162,8 @@ public class CPlot : IDisposable
             if (m_layout == GRID.CENTER)
             {
                 double bottom = m_rect.Bottom;
-                double num = (bottom - m_rect.Top) * 0.5;
-                y = (float)(m_rect.Top + num);
+                double half = (bottom - m_rect.Top) * 0.5;
+                y = (float)(m_rect.Top + half);
             }
 
             PointF result = new PointF(x, y);
@@ -197,12 +197,12 @@ public class CPlot : IDisposable
     {
         get
         {
-            double num = index - (double)m_rect.Left;
+            double offset = index - (double)m_rect.Left;
             ScaleInfo scaleInfoX = m_scaleInfo_x;
             // Inverse of PixelX that also removes the scroll offset. The cast to int happens
             // before the multiply, so the pixel distance is truncated first; graduation must be
             // non-zero or this divides by zero.
-            return (int)(num - (double)m_translateX) * scaleInfoX.step / scaleInfoX.graduation + scaleInfoX.min;
+            return (int)(offset - (double)m_translateX) * scaleInfoX.step / scaleInfoX.graduation + scaleInfoX.min;
         }
     }
 
@@ -266,26 +266,26 @@ public class CPlot : IDisposable
         panel.Controls.Add(m_view);
         // The bottom 25 px of the host panel hold the zoom buttons and scroll bar; the plot view
         // gets the rest of the height.
-        int num = panel.Height - 25;
-        m_zoomIn.Location = new Point(5, num);
+        int buttonTop = panel.Height - 25;
+        m_zoomIn.Location = new Point(5, buttonTop);
         m_zoomIn.Size = new Size(25, 23);
         m_zoomIn.UseVisualStyleBackColor = true;
         m_zoomIn.Image = resource[CResource.ICON.ZOOM_IN];
         m_zoomIn.Text = null;
         m_zoomIn.Click += button_zoom_in_Click;
-        m_zoomOut.Location = new Point(35, num);
+        m_zoomOut.Location = new Point(35, buttonTop);
         m_zoomOut.Size = new Size(25, 23);
         m_zoomOut.UseVisualStyleBackColor = true;
         m_zoomOut.Image = resource[CResource.ICON.ZOOM_OUT];
         m_zoomOut.Text = null;
         m_zoomOut.Click += button_zoom_out_Click;
         m_hScrollBar.Anchor = (AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
-        m_hScrollBar.Location = new Point(65, num);
+        m_hScrollBar.Location = new Point(65, buttonTop);
         m_hScrollBar.Size = new Size(panel.Width - 65, 23);
         m_hScrollBar.Scroll += hScrollBar_Scroll;
         m_view.Anchor = (AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right);
         m_view.Location = new Point(0, 0);
-        m_view.Size = new Size(panel.Width, num);
+        m_view.Size = new Size(panel.Width, buttonTop);
         // -1 never equals a real size, so the first paint always allocates the back buffer.
         m_width = -1;
         m_height = -1;
@@ -332,11 +332,11 @@ public class CPlot : IDisposable
             {
                 // Tries step sizes 1..stepX and takes the first whose pixel spacing reaches
                 // graduationX. The spacing is computed from the view width.
-                int num = (int)(double)m_rect.Width * i / ((max - min) * stepX) * stepX;
-                if (num >= graduationX && num != 0)
+                int spacing = (int)m_rect.Width * i / ((max - min) * stepX) * stepX;
+                if (spacing >= graduationX && spacing != 0)
                 {
                     m_scaleInfo_x.min = min;
-                    m_scaleInfo_x.graduation = num;
+                    m_scaleInfo_x.graduation = spacing;
                     m_scaleInfo_x.step = i;
                     break;
                 }
@@ -362,11 +362,11 @@ public class CPlot : IDisposable
             // Pixels per step if the whole min..max range filled the view width. For example, 600
             // px * 100 / 1450 gives 41 after integer division. Graduation is only raised, never
             // lowered, so the range fills at least the visible width.
-            int num = rectangle.Width * scaleInfo.step / (max - min);
+            int spacing = rectangle.Width * scaleInfo.step / (max - min);
             scaleInfo = m_scaleInfo_x;
-            if (scaleInfo.graduation < num)
+            if (scaleInfo.graduation < spacing)
             {
-                scaleInfo.graduation = num;
+                scaleInfo.graduation = spacing;
             }
         }
     }
@@ -435,12 +435,12 @@ public class CPlot : IDisposable
 
         // Scrolling is enabled only when the scale's max lies past the right edge. The translation
         // is negative, between 0 and (width - maxPixel), scaled by the scroll fraction.
-        float num = PixelX(m_scaleInfo_x.max);
-        if (num > m_rect.Right)
+        float maxX = PixelX(m_scaleInfo_x.max);
+        if (maxX > m_rect.Right)
         {
             m_hScrollBar.Enabled = true;
-            double num2 = (int)(m_rect.Width - (double)num);
-            m_translateX = (float)(m_scrollX * num2);
+            double overflow = (int)(m_rect.Width - (double)maxX);
+            m_translateX = (float)(m_scrollX * overflow);
         }
         else
         {
@@ -486,33 +486,20 @@ public class CPlot : IDisposable
         {
             m_format.Alignment = StringAlignment.Center;
             m_format.LineAlignment = StringAlignment.Near;
-            ScaleInfo scaleInfoX = m_scaleInfo_x;
-            int num = scaleInfoX.min;
             // Labels run from min up to the first tick at or past max. Ticks scrolled left of the
             // plot edge are skipped.
-            if (num < scaleInfoX.max + scaleInfoX.step)
+            for (int value = m_scaleInfo_x.min; value < m_scaleInfo_x.max + m_scaleInfo_x.step; value += m_scaleInfo_x.step)
             {
-                do
+                float x = (float)(m_translateX + (double)PixelX(value));
+                if (x >= m_rect.Left)
                 {
-                    double num2 = PixelX(num);
-                    float num3 = (float)(m_translateX + num2);
-                    if ((double)num3 >= (double)m_rect.Left)
+                    m_bufGfx.Graphics.DrawLine(m_pen, x, gridOrigin.Y, x, gridOrigin.Y + 4f);
+                    m_bufGfx.Graphics.DrawString(value.ToString(), m_font, Brushes.Gray, x, gridOrigin.Y + 4f, m_format);
+                    if (axisX)
                     {
-                        m_bufGfx.Graphics.DrawLine(m_pen, num3, gridOrigin.Y, num3, gridOrigin.Y + 4f);
-                        int value = num;
-                        string s = value.ToString();
-                        m_bufGfx.Graphics.DrawString(s, m_font, Brushes.Gray, num3, gridOrigin.Y + 4f, m_format);
-                        if (axisX)
-                        {
-                            m_bufGfx.Graphics.DrawLine(m_pen, num3, m_rect.Bottom, num3, m_rect.Top);
-                        }
+                        m_bufGfx.Graphics.DrawLine(m_pen, x, m_rect.Bottom, x, m_rect.Top);
                     }
-
-                    scaleInfoX = m_scaleInfo_x;
-                    int step = scaleInfoX.step;
-                    num += step;
                 }
-                while (num < scaleInfoX.max + scaleInfoX.step);
             }
         }
 
@@ -520,33 +507,24 @@ public class CPlot : IDisposable
         {
             m_format.Alignment = StringAlignment.Far;
             m_format.LineAlignment = StringAlignment.Center;
-            float num4 = m_rect.Bottom;
-            if ((double)num4 >= (double)m_rect.Top)
+            // Steps upward by one graduation per tick; graduation must be positive or this loop
+            // never ends.
+            for (float y = m_rect.Bottom; y >= m_rect.Top; y -= m_scaleInfo_y.graduation)
             {
-                do
+                m_bufGfx.Graphics.DrawLine(m_pen, m_rect.Left - 4f, y, m_rect.Left, y);
+                double height = (double)m_rect.Bottom - y;
+                // Converts the pixel height back to a scale value. Labels whose text contains
+                // a '.' are not drawn, so only whole values get a label and a grid line.
+                float label = (float)(m_scaleInfo_y.step * height / m_scaleInfo_y.graduation + m_scaleInfo_y.min);
+                string text = label.ToString();
+                if (text.IndexOf('.') < 0)
                 {
-                    m_bufGfx.Graphics.DrawLine(m_pen, m_rect.Left - 4f, num4, m_rect.Left, num4);
-                    double num5 = (double)m_rect.Bottom - (double)num4;
-                    ScaleInfo scaleInfoY = m_scaleInfo_y;
-                    // Converts the pixel height back to a scale value. Labels whose text contains
-                    // a '.' are not drawn, so only whole values get a label and a grid line.
-                    float label = (float)((float)scaleInfoY.step * num5 / (float)scaleInfoY.graduation + (float)scaleInfoY.min);
-                    string text = label.ToString();
-                    int num6 = text.IndexOf('.');
-                    if (num6 < 0)
+                    m_bufGfx.Graphics.DrawString(text, m_font, Brushes.Gray, m_rect.Left - 4f, y, m_format);
+                    if (axisY)
                     {
-                        m_bufGfx.Graphics.DrawString(text, m_font, Brushes.Gray, m_rect.Left - 4f, num4, m_format);
-                        if (axisY)
-                        {
-                            m_bufGfx.Graphics.DrawLine(m_pen, m_rect.Left, num4, m_rect.Right, num4);
-                        }
+                        m_bufGfx.Graphics.DrawLine(m_pen, m_rect.Left, y, m_rect.Right, y);
                     }
-
-                    // Steps upward by one graduation per tick; graduation must be positive or this
-                    // loop never ends.
-                    num4 = (float)((double)num4 - (double)m_scaleInfo_y.graduation);
                 }
-                while ((double)num4 >= (double)m_rect.Top);
             }
         }
     }
@@ -558,54 +536,40 @@ public class CPlot : IDisposable
         PointF point = new PointF(m_rect.X, m_rect.Bottom + 22f);
         m_format.Alignment = StringAlignment.Near;
         m_format.LineAlignment = StringAlignment.Center;
-        int num = 0;
-        if (0 < legend.Length)
+        foreach (Legend entry in legend)
         {
-            do
+            RectangleF rectangleF = new RectangleF(point.X, point.Y - 5f, 20f, 10f);
+            switch (entry.shape)
             {
-                RectangleF rectangleF = new RectangleF(point.X, point.Y - 5f, 20f, 10f);
-                Legend legend2 = legend[num];
-                switch (legend2.shape)
-                {
-                    case Legend.Shape.Line:
-                        {
-                            m_pen.Width = 3f;
-                            Pen pen = m_pen;
-                            Color color = legend[num].color;
-                            pen.Color = color;
-                            double num2 = rectangleF.Height * 0.5;
-                            double num3 = rectangleF.Height * 0.5;
-                            m_bufGfx.Graphics.DrawLine(m_pen, rectangleF.Left, (float)((float)rectangleF.Top + (float)num3), rectangleF.Right, (float)((float)rectangleF.Top + (float)num2));
-                            break;
-                        }
-                    case Legend.Shape.Rectangle:
-                        {
-                            m_pen.Width = 1f;
-                            Pen pen2 = m_pen;
-                            Color color = Color.Black;
-                            pen2.Color = color;
-                            using (Brush brush = new SolidBrush(legend[num].color))
-                                m_bufGfx.Graphics.FillRectangle(brush, rectangleF);
-                            m_bufGfx.Graphics.DrawRectangle(m_pen, rectangleF.X, rectangleF.Y, rectangleF.Width, rectangleF.Height);
-                            break;
-                        }
-                    case Legend.Shape.Symbol:
-                        using (Brush brush = new SolidBrush(legend2.color))
-                            m_bufGfx.Graphics.DrawString("XX", m_font, brush, point, m_format);
+                case Legend.Shape.Line:
+                    {
+                        m_pen.Width = 3f;
+                        m_pen.Color = entry.color;
+                        float middle = rectangleF.Top + rectangleF.Height * 0.5f;
+                        m_bufGfx.Graphics.DrawLine(m_pen, rectangleF.Left, middle, rectangleF.Right, middle);
                         break;
-                }
-
-                double width = rectangleF.Width;
-                // The name starts just after the 20 px swatch; each entry then advances by the
-                // text width plus a 20 px gap.
-                point.X = (float)((float)point.X + (float)width);
-                m_bufGfx.Graphics.DrawString(legend[num].name, m_font, Brushes.Black, point, m_format);
-                SizeF sizeF = m_bufGfx.Graphics.MeasureString(legend[num].name, m_font, point, m_format);
-                double num4 = sizeF.Width + 20.0;
-                point.X = (float)((float)point.X + (float)num4);
-                num++;
+                    }
+                case Legend.Shape.Rectangle:
+                    {
+                        m_pen.Width = 1f;
+                        m_pen.Color = Color.Black;
+                        using (Brush brush = new SolidBrush(entry.color))
+                            m_bufGfx.Graphics.FillRectangle(brush, rectangleF);
+                        m_bufGfx.Graphics.DrawRectangle(m_pen, rectangleF.X, rectangleF.Y, rectangleF.Width, rectangleF.Height);
+                        break;
+                    }
+                case Legend.Shape.Symbol:
+                    using (Brush brush = new SolidBrush(entry.color))
+                        m_bufGfx.Graphics.DrawString("XX", m_font, brush, point, m_format);
+                    break;
             }
-            while (num < legend.Length);
+
+            // The name starts just after the 20 px swatch; each entry then advances by the
+            // text width plus a 20 px gap.
+            point.X += rectangleF.Width;
+            m_bufGfx.Graphics.DrawString(entry.name, m_font, Brushes.Black, point, m_format);
+            SizeF sizeF = m_bufGfx.Graphics.MeasureString(entry.name, m_font, point, m_format);
+            point.X += sizeF.Width + 20f;
         }
     }
 
@@ -626,11 +590,11 @@ public class CPlot : IDisposable
         {
             do
             {
-                int num = (int)(double)m_rect.Height * i / ((max - min) * stepY) * stepY;
-                if (num >= graduationY && num != 0)
+                int spacing = (int)m_rect.Height * i / ((max - min) * stepY) * stepY;
+                if (spacing >= graduationY && spacing != 0)
                 {
                     m_scaleInfo_y.min = min;
-                    m_scaleInfo_y.graduation = num;
+                    m_scaleInfo_y.graduation = spacing;
                     m_scaleInfo_y.step = i;
                     break;
                 }
@@ -659,40 +623,28 @@ public class CPlot : IDisposable
     PointF[] Trapezoid(float center, int top, int bottom, bool up)
     {
         PointF gridOrigin = GridOrigin;
-        float num;
+        float apex;
         if (up)
         {
-            float y = gridOrigin.Y;
             // The apex height is half way between the axis and the top. The else branch adds Top
             // to a midpoint that already includes it.
-            num = (float)((y - m_rect.Top) * 0.5);
+            apex = (float)((gridOrigin.Y - m_rect.Top) * 0.5);
         }
         else
         {
-            float bottom2 = m_rect.Bottom;
-            float y2 = gridOrigin.Y;
-            double num2 = (y2 + (double)bottom2) * 0.5;
-            num = (float)(m_rect.Top + num2);
+            apex = (float)(m_rect.Top + (gridOrigin.Y + (double)m_rect.Bottom) * 0.5);
         }
 
         PointF[] array = new PointF[4];
-        float num3 = m_translateX;
         // Points 0 and 3 form the base, `bottom` units wide on the axis; points 1 and 2 form the
         // top edge, `top` units wide. All four points are shifted by the current scroll offset.
         // Intersection relies on this point order.
-        double num4 = (float)bottom * 0.5;
-        PointF pointF = new PointF((float)((double)PixelX((float)(center - num4)) + (double)num3), gridOrigin.Y);
-        array[0] = pointF;
-        float num5 = m_translateX;
-        double num6 = (float)top * 0.5;
-        PointF pointF2 = new PointF((float)((double)PixelX((float)(center - num6)) + (double)num5), num);
-        array[1] = pointF2;
-        float num7 = m_translateX;
-        PointF pointF3 = new PointF((float)((double)PixelX((float)(center + num6)) + (double)num7), num);
-        array[2] = pointF3;
-        float num8 = m_translateX;
-        PointF pointF4 = new PointF((float)((double)PixelX((float)(center + num4)) + (double)num8), gridOrigin.Y);
-        array[3] = pointF4;
+        double halfBottom = bottom * 0.5;
+        double halfTop = top * 0.5;
+        array[0] = new PointF((float)(PixelX((float)(center - halfBottom)) + (double)m_translateX), gridOrigin.Y);
+        array[1] = new PointF((float)(PixelX((float)(center - halfTop)) + (double)m_translateX), apex);
+        array[2] = new PointF((float)(PixelX((float)(center + halfTop)) + (double)m_translateX), apex);
+        array[3] = new PointF((float)(PixelX((float)(center + halfBottom)) + (double)m_translateX), gridOrigin.Y);
         return array;
     }
 
