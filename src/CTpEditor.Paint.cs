@@ -28,7 +28,7 @@ internal partial class CTpEditor
             }
         }
         if (m_pt != null)
-            paint_coordinates(this[(float)((Point)m_pt).X] + " MHz");
+            paint_coordinates(this[(float)m_pt.Value.X] + " MHz");
     }
 
     private void editor_MouseMove(object sender, MouseEventArgs e)

@@ -11,7 +11,7 @@ internal partial class CTpEditor : CPlot
     /// <summary>
     /// Reset to null when the mouse leaves, which makes the editor repaint.
     /// </summary>
-    private ValueType m_pt;
+    private Point? m_pt;
 
     public int Channelizer { set { m_channelizer = value; } get { return m_channelizer; } }
 

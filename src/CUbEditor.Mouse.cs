@@ -14,7 +14,7 @@ public partial class CUbEditor
                 paint_ub(g, ref area, this[cfg], cfg, i == m_channelizer ? Color.Red : Color.Black);
         }
         if (m_pt != null)
-            paint_coordinates(this[(float)((Point)m_pt).X] + " MHz");
+            paint_coordinates(this[(float)m_pt.Value.X] + " MHz");
     }
 
     /// <summary>Band under the point and which part of it, OUTSIDE when none.</summary>
@@ -56,7 +56,7 @@ public partial class CUbEditor
         m_pt = e.Location;
         if (m_down != null && m_selected != null && m_mode != CDevChannel.MODE.DYNAMIC)
         {
-            int delta = this[(float)e.X] - this[(float)((Point)m_down).X];
+            int delta = this[(float)e.X] - this[(float)m_down.Value.X];
             switch (m_pointer)
             {
                 case POINTER.CENTER: m_selected.Frequency = m_freq + delta; break;

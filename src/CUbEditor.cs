@@ -27,9 +27,9 @@ public partial class CUbEditor : CPlot
 
     private Panel m_panel;
 
-    private ValueType m_pt;
+    private Point? m_pt;
 
-    private ValueType m_down;
+    private Point? m_down;
 
     private POINTER m_pointer;
 
@@ -296,36 +296,30 @@ public partial class CUbEditor : CPlot
         // The base is widened by the configured gap, so neighbouring bands show their spacing on
         // the axis.
         PointF[] array = Trapezoid((float)cfg.Frequency, cfg.Bandwidth, cfg.Bandwidth + m_gap, up: true);
-        Color black = Color.Black;
-        m_pen.Color = black;
+        m_pen.Color = Color.Black;
         m_pen.Width = 1f;
         g.FillPolygon(brush, array);
         g.DrawLines(m_pen, array);
-        Color lightGray = Color.LightGray;
-        m_pen.Color = lightGray;
+        m_pen.Color = Color.LightGray;
         m_pen.Width = 3f;
-        double x = array[2].X;
-        double num = (array[1].X + x) * 0.5;
+        float center = (float)((array[1].X + (double)array[2].X) * 0.5);
         // Marks the centre frequency with a line from just above the apex down to the axis.
-        g.DrawLine(m_pen, (float)num, array[1].Y - 4f, (float)num, array[0].Y);
+        g.DrawLine(m_pen, center, array[1].Y - 4f, center, array[0].Y);
         m_format.Alignment = StringAlignment.Center;
         m_format.LineAlignment = StringAlignment.Far;
+        float top = array[1].Y - 4f;
         // In DYNAMIC mode three lines are stacked above the apex: channelizer, EN50494 name and
         // EN50607 name. Otherwise two lines are drawn: channelizer and transponder.
         if (m_mode == CDevChannel.MODE.DYNAMIC)
         {
-            double num2 = array[1].Y - 4.0;
-            g.DrawString(cfg.Channelizer, m_bold, new SolidBrush(color), (float)num, (float)((double)(float)num2 - (double)(float)((float)m_font.Height * 2f)), m_format);
-            double num3 = array[1].Y - 4.0;
-            g.DrawString(cfg.EN50494, m_font, this[STANDARD.EN50494], (float)num, (float)((double)(float)num3 - (double)(float)m_font.Height), m_format);
-            g.DrawString(cfg.EN50607, m_font, this[STANDARD.EN50607], (float)num, (float)((double)array[1].Y - 4.0 - 0.0), m_format);
+            g.DrawString(cfg.Channelizer, m_bold, new SolidBrush(color), center, top - m_font.Height * 2f, m_format);
+            g.DrawString(cfg.EN50494, m_font, this[STANDARD.EN50494], center, top - m_font.Height, m_format);
+            g.DrawString(cfg.EN50607, m_font, this[STANDARD.EN50607], center, top, m_format);
         }
         else
         {
-            double num4 = array[1].Y - 4.0;
-            g.DrawString(cfg.Channelizer, m_bold, new SolidBrush(color), (float)num, (float)((double)(float)num4 - (double)(float)m_font.Height), m_format);
-            Color black2 = Color.Black;
-            g.DrawString(cfg.Transponder.ToString(), m_font, new SolidBrush(black2), (float)num, (float)((double)array[1].Y - 4.0 - 0.0), m_format);
+            g.DrawString(cfg.Channelizer, m_bold, new SolidBrush(color), center, top - m_font.Height, m_format);
+            g.DrawString(cfg.Transponder.ToString(), m_font, new SolidBrush(Color.Black), center, top, m_format);
         }
     }
 
