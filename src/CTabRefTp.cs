@@ -106,32 +106,17 @@ public class CTabRefTp
 
         if (0 < m_cfg.Length)
         {
-            {
-                NumericUpDown num = m_data.transponder;
-
-                decimal value1 = range.TransponderMin;
-                decimal value2 = range.TransponderMax;
-
-                // Minimum is set before Maximum and Value, and Value goes to the minimum, so every
-                // box starts at the lower end of its range.
-                num.Minimum = value1;   num.Maximum = value2;   num.Value = value1;
-            }
-            {
-                NumericUpDown num = m_data.frequency;
-
-                decimal value1 = range.OutFreqMin;
-                decimal value2 = range.OutFreqMax;
-
-                num.Minimum = value1;   num.Maximum = value2;   num.Value = value1;
-            }
-            {
-                NumericUpDown num = m_data.bandwidth;
-
-                decimal value1 = range.BandwidthMin;
-                decimal value2 = range.BandwidthMax;
-
-                num.Minimum = value1; num.Maximum = value2; num.Value = value1;
-            }
+            // Minimum is set before Maximum and Value, and Value goes to the minimum, so every
+            // box starts at the lower end of its range.
+            m_data.transponder.Minimum = range.TransponderMin;
+            m_data.transponder.Maximum = range.TransponderMax;
+            m_data.transponder.Value = range.TransponderMin;
+            m_data.frequency.Minimum = range.OutFreqMin;
+            m_data.frequency.Maximum = range.OutFreqMax;
+            m_data.frequency.Value = range.OutFreqMin;
+            m_data.bandwidth.Minimum = range.BandwidthMin;
+            m_data.bandwidth.Maximum = range.BandwidthMax;
+            m_data.bandwidth.Value = range.BandwidthMin;
         }
 
         // Setting SelectedIndex to 0 raises onSelectedIndexChanged while the source is still

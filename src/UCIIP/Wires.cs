@@ -60,10 +60,10 @@ namespace UCIIP
 			// point is then made local to the control.
 			if (p.X != location.X)
 			{
-				int num2 = location.X - p.X;
-				if (num2 > 0)
+				int widening = location.X - p.X;
+				if (widening > 0)
 				{
-					size.Width += num2;
+					size.Width += widening;
 					location.X = p.X;
 				}
 			}
@@ -118,36 +118,35 @@ namespace UCIIP
 		// dans l'intervalle courant du panel transparent.
 		public void SetEndPoints(ControlPos ctr1, ControlPos ctr2, bool forceUpdate)
 		{
-			int val;
-			int num2;
+			int end1;
+			int end2;
 			bool flag = false;
 			// In shared mode, both ends sit on ctr1 at 1/5 and 4/5 of its height. For example, Y 0
 			// and height 100 give 20 and 80.
 			if (this.sharedMode && !this.singleMode)
 			{
-				val = ctr1.Location.Y + (ctr1.Size.Height / 5);
-				num2 = ctr1.Location.Y + ((ctr1.Size.Height * 4) / 5);
+				end1 = ctr1.Location.Y + (ctr1.Size.Height / 5);
+				end2 = ctr1.Location.Y + ((ctr1.Size.Height * 4) / 5);
 			}
 			else
 			{
-				val = ctr1.Location.Y + (ctr1.Size.Height / 2);
+				end1 = ctr1.Location.Y + (ctr1.Size.Height / 2);
 				if (!this.singleMode)
 				{
 					// The first end is kept at least 20 px above the second start so the two lines
 					// do not cross.
-					int num4 = this.startPos2.Y - 20;
-					val = (val <= num4) ? val : num4;
+					end1 = Math.Min(end1, this.startPos2.Y - 20);
 				}
-				num2 = ctr2.Location.Y + (ctr2.Size.Height / 2);
+				end2 = ctr2.Location.Y + (ctr2.Size.Height / 2);
 			}
-			if (val != this.endVPos1)
+			if (end1 != this.endVPos1)
 			{
-				this.endVPos1 = val;
+				this.endVPos1 = end1;
 				flag = true;
 			}
-			if (num2 != this.endVPos2)
+			if (end2 != this.endVPos2)
 			{
-				this.endVPos2 = num2;
+				this.endVPos2 = end2;
 				flag |= !this.singleMode;
 			}
 			// Repaints only when an end moved or the caller forces it.
