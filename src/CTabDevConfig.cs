@@ -577,7 +577,7 @@ public class CTabDevConfig : ConfigView
 	{
 		for (int i = 0; i < this.m_out.Length; i++)
 		{
-			if ((object)sender == this.m_data.output[i].button)
+			if (sender == this.m_data.output[i].button)
 			{
 				CDevice dev;
 				Int32 mask;

@@ -267,22 +267,22 @@ public partial class CUbEditor : CPlot
         // trapezoid[1].Y is the apex height and trapezoid[0].Y is the axis. The tests use the
         // bounding box of the base, so points beside the slanted edges still count as LEFT or
         // RIGHT.
-        if ((double)Y < (double)trapezoid[1].Y || (double)Y > (double)trapezoid[0].Y)
+        if (Y < trapezoid[1].Y || Y > trapezoid[0].Y)
         {
             return POINTER.OUTSIDE;
         }
 
-        if ((double)X < (double)trapezoid[0].X || (double)X > (double)trapezoid[3].X)
+        if (X < trapezoid[0].X || X > trapezoid[3].X)
         {
             return POINTER.OUTSIDE;
         }
 
-        if ((double)X <= (double)trapezoid[1].X)
+        if (X <= trapezoid[1].X)
         {
             return POINTER.LEFT;
         }
 
-        if ((double)X >= (double)trapezoid[2].X)
+        if (X >= trapezoid[2].X)
         {
             return POINTER.RIGHT;
         }

@@ -56,7 +56,7 @@ namespace UCIIP
 			// are copied back field by field only on OK.
 			dlnb2 = (new DLNB(dlnb));
 			m_dlnb = dlnb2;
-			propertyGrid.SelectedObject = (object)dlnb2;
+			propertyGrid.SelectedObject = dlnb2;
 			
 			ushort level = dlnb.level;
 			

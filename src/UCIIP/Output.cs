@@ -315,7 +315,7 @@ namespace UCIIP
   private void menu_toolStripMenuItem_Click(object sender, EventArgs e)
   {
    // Sending F1 lets the HelpProvider open the topic registered for this form.
-   if (sender == (object)menu_toolStripMenuItem_help_f1)
+   if (sender == menu_toolStripMenuItem_help_f1)
     SendKeys.Send("{F1}");
    else
    {

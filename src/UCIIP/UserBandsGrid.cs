@@ -32,7 +32,7 @@ namespace UCIIP
 
             // bind to current selected output ...
             this.grid.SuspendLayout();
-            this.grid.DataSource = (object)m_dataSource; // bind to current output
+            this.grid.DataSource = m_dataSource; // bind to current output
             this.grid.ResumeLayout();
         }
 
