@@ -500,80 +500,80 @@ public class CDBLornerex : CDevice.IDatabase
     {
         if (m_db == null) return;
         prepare(device);
-        StreamWriter llfb = new StreamWriter(filename);
+        StreamWriter writer = new StreamWriter(filename);
 
-        llfb.WriteLine("[ODU_VER]");
-        llfb.WriteLine("version={0,-20}; {1}", CStringConverter.firmware(m_db.odu_ver, ','), (object)CVersion.Description(m_db.odu_ver));
-        llfb.WriteLine();
+        writer.WriteLine("[ODU_VER]");
+        writer.WriteLine("version={0,-20}; {1}", CStringConverter.firmware(m_db.odu_ver, ','), (object)CVersion.Description(m_db.odu_ver));
+        writer.WriteLine();
 
-        llfb.WriteLine("[ODU_NAME]");
-        llfb.WriteLine("name={0,-23}; symbolic name, can be obtained from BF 04 5A 1D, or when accessing memory", "\"" + CStringConverter.ToName(m_db.odu_name) + "\"");
-        llfb.WriteLine();
+        writer.WriteLine("[ODU_NAME]");
+        writer.WriteLine("name={0,-23}; symbolic name, can be obtained from BF 04 5A 1D, or when accessing memory", "\"" + CStringConverter.ToName(m_db.odu_name) + "\"");
+        writer.WriteLine();
 
-        llfb.WriteLine("[ODU_LO]");
-        llfb.WriteLine("stb={0, 5},{1, -5}             ; values to enter for Set Top Box low and high LO", m_db.odu_stblo[BAND.LOW], m_db.odu_stblo[BAND.HIGH]);
-        llfb.WriteLine("input_a={0 ,5},{1, -5}         ; values for option input A - can be 0 for switches ", m_db.get_odu_inlo(POSITION.A)[BAND.LOW], m_db.get_odu_inlo(POSITION.A)[BAND.HIGH]);
-        llfb.WriteLine("input_b={0, 5},{1, -5}         ; values for option input B - can be 0 for switches ", m_db.get_odu_inlo(POSITION.B)[BAND.LOW], m_db.get_odu_inlo(POSITION.B)[BAND.HIGH]);
-        llfb.WriteLine();
+        writer.WriteLine("[ODU_LO]");
+        writer.WriteLine("stb={0, 5},{1, -5}             ; values to enter for Set Top Box low and high LO", m_db.odu_stblo[BAND.LOW], m_db.odu_stblo[BAND.HIGH]);
+        writer.WriteLine("input_a={0 ,5},{1, -5}         ; values for option input A - can be 0 for switches ", m_db.get_odu_inlo(POSITION.A)[BAND.LOW], m_db.get_odu_inlo(POSITION.A)[BAND.HIGH]);
+        writer.WriteLine("input_b={0, 5},{1, -5}         ; values for option input B - can be 0 for switches ", m_db.get_odu_inlo(POSITION.B)[BAND.LOW], m_db.get_odu_inlo(POSITION.B)[BAND.HIGH]);
+        writer.WriteLine();
 
-        llfb.WriteLine("[ODU_BOOT]");
-        llfb.WriteLine("fixed_css={0,-3}               ; yes\\no, if not, then device starts in dish alignment mode, if yes, fixed channel stacking", m_db.odu_boot_fixed_css ? "yes" : "no");
-        llfb.WriteLine("persistent_css={0,-3}          ; yes\\no, when yes, fixed channels stacking or alignment stacking is restored everytime channels are freed.", m_db.odu_boot_persistent_css ? "yes" : "no");
-        llfb.WriteLine("ignore_494_607={0,-3}          ; yes\\no  when yes, the device will ignore all 494\\607 command, and will stay in fixed channel stacking (it is a security)", m_db.odu_boot_ignore_494_607 ? "yes" : "no");
-        llfb.WriteLine("legacy_mode={0,-3}             ; if no fixed band, option might be to allow legacy mode starting", m_db.odu_boot_legacy_mode ? "yes" : "no");
-        llfb.WriteLine("diseqc_mask={0,-3}             ; indicates which Diseqc should be enabled from 1 to 15 generally ", m_db.odu_boot_diseqc_mask);
-        llfb.WriteLine("output_mask={0,-3}             ; indicates whether all outputs should be stacked on same or different output 0-1-2", m_db.odu_boot_output_mask);
+        writer.WriteLine("[ODU_BOOT]");
+        writer.WriteLine("fixed_css={0,-3}               ; yes\\no, if not, then device starts in dish alignment mode, if yes, fixed channel stacking", m_db.odu_boot_fixed_css ? "yes" : "no");
+        writer.WriteLine("persistent_css={0,-3}          ; yes\\no, when yes, fixed channels stacking or alignment stacking is restored everytime channels are freed.", m_db.odu_boot_persistent_css ? "yes" : "no");
+        writer.WriteLine("ignore_494_607={0,-3}          ; yes\\no  when yes, the device will ignore all 494\\607 command, and will stay in fixed channel stacking (it is a security)", m_db.odu_boot_ignore_494_607 ? "yes" : "no");
+        writer.WriteLine("legacy_mode={0,-3}             ; if no fixed band, option might be to allow legacy mode starting", m_db.odu_boot_legacy_mode ? "yes" : "no");
+        writer.WriteLine("diseqc_mask={0,-3}             ; indicates which Diseqc should be enabled from 1 to 15 generally ", m_db.odu_boot_diseqc_mask);
+        writer.WriteLine("output_mask={0,-3}             ; indicates whether all outputs should be stacked on same or different output 0-1-2", m_db.odu_boot_output_mask);
         // Optional keys are written for Broadcom devices, or on other devices only when the value
         // is set, so files from other chips leave out unused fields.
         if (device.Os == OS.BROADCOM || (m_db.odu_boot_hsamp_input || m_db.odu_boot_hsamp_output))
         {
-            llfb.WriteLine("hsamp_input={0,-3}             ; indicate whether high sampling clock is used for ADC input", m_db.odu_boot_hsamp_input ? "yes" : "no");
-            llfb.WriteLine("hsamp_output={0,-3}            ; indicates whether high sampling clock is used for DAC output", m_db.odu_boot_hsamp_output ? "yes" : "no");
+            writer.WriteLine("hsamp_input={0,-3}             ; indicate whether high sampling clock is used for ADC input", m_db.odu_boot_hsamp_input ? "yes" : "no");
+            writer.WriteLine("hsamp_output={0,-3}            ; indicates whether high sampling clock is used for DAC output", m_db.odu_boot_hsamp_output ? "yes" : "no");
         }
-        llfb.WriteLine("agc_freeze_universal={0,-3}    ; indicates whether the AGC should be frozen when in universal mode or not", m_db.odu_boot_agc_freeze_universal ? "yes" : "no");
-        llfb.WriteLine("agc_freeze_css={0,-3}          ; indicates whether the AGC should be frozen when in CSS mode", m_db.odu_boot_agc_freeze_css ? "yes" : "no");
-        llfb.WriteLine("dac_atten={0,-3}               ; median value =15 - from 0 to 31", m_db.odu_boot_dac_atten);
+        writer.WriteLine("agc_freeze_universal={0,-3}    ; indicates whether the AGC should be frozen when in universal mode or not", m_db.odu_boot_agc_freeze_universal ? "yes" : "no");
+        writer.WriteLine("agc_freeze_css={0,-3}          ; indicates whether the AGC should be frozen when in CSS mode", m_db.odu_boot_agc_freeze_css ? "yes" : "no");
+        writer.WriteLine("dac_atten={0,-3}               ; median value =15 - from 0 to 31", m_db.odu_boot_dac_atten);
 
         if (device.Os == OS.BROADCOM || (m_db.odu_boot_bs_not_cs))
         {
-            llfb.WriteLine("bs_not_cs={0,-3}               ; when in universal, indicates whether band stacking or channel stacking should be used", m_db.odu_boot_bs_not_cs ? "yes" : "no");
+            writer.WriteLine("bs_not_cs={0,-3}               ; when in universal, indicates whether band stacking or channel stacking should be used", m_db.odu_boot_bs_not_cs ? "yes" : "no");
         }
 
 
         int num = m_db.odu_agc;
         // The AGC is printed as at least 5 hex digits.
-        llfb.WriteLine("agc_input=0x{0,-12        }    ; AGC used when using frozen AGC - 16 MSB significant bits only", num.ToString("X5"));
+        writer.WriteLine("agc_input=0x{0,-12        }    ; AGC used when using frozen AGC - 16 MSB significant bits only", num.ToString("X5"));
 
         if (device.Os == OS.BROADCOM || m_db.power_threshold != 0)
         {
             num = m_db.power_threshold;
-            llfb.WriteLine("power_threshold=0x{0,-5  }     ; output gain amplification, 0x6A7D6 - +1.5dB, 0x8E01A - +4.0dB, 0xB2C69 - +6.0dB",  num.ToString("X5"));
+            writer.WriteLine("power_threshold=0x{0,-5  }     ; output gain amplification, 0x6A7D6 - +1.5dB, 0x8E01A - +4.0dB, 0xB2C69 - +6.0dB",  num.ToString("X5"));
         }
 
 
-        llfb.WriteLine("sat_cd={0,-3}                  ; if no, device answers to A and B command. If yes, device answers to C and D commands.", m_db.odu_boot_sat_cd ? "yes" : "no");
-        llfb.WriteLine("dlnb_db_up_allowed={0,-3}      ; when set does allow DB Updates over DLNB, otherwise DB updates prohibited this way", m_db.dlnb_db_up_allowed ? "yes" : "no");
+        writer.WriteLine("sat_cd={0,-3}                  ; if no, device answers to A and B command. If yes, device answers to C and D commands.", m_db.odu_boot_sat_cd ? "yes" : "no");
+        writer.WriteLine("dlnb_db_up_allowed={0,-3}      ; when set does allow DB Updates over DLNB, otherwise DB updates prohibited this way", m_db.dlnb_db_up_allowed ? "yes" : "no");
         if (device.Os == OS.BROADCOM || m_db.bypass_out_filter)
         {
-            llfb.WriteLine("bypass_out_filter={0,-3}       ; when set does activate bypassing of output filter in order to reduce power consumption", m_db.bypass_out_filter ? "yes" : "no");
+            writer.WriteLine("bypass_out_filter={0,-3}       ; when set does activate bypassing of output filter in order to reduce power consumption", m_db.bypass_out_filter ? "yes" : "no");
         }
-        llfb.WriteLine("sat_group={0,-3}               ; satellite group from 0 to 3 to address up to 16 satellites", m_db.odu_boot_sat_group);
-        llfb.WriteLine("sat_single_band={0,-3}         ; if no=>standard quattro or wide band LNB, if yes, 4 independant satellites", m_db.odu_boot_sat_single_band ? "yes" : "no");
-        llfb.WriteLine("allow_satcr={0,-3}             ; this indicates whether SatCR commands should be processed or not", m_db.allow_satcr ? "yes" : "no");
-        llfb.WriteLine("disable_power_savings={0,-3}   ; disabling of power savings reduces potential tuning time, even after long inactivity", m_db.disable_power_savings ? "yes" : "no");
-        llfb.WriteLine("lock_db_update={0,-3}          ; the database is locked so no way to upgrade it", m_db.lock_db_update ? "yes" : "no");
+        writer.WriteLine("sat_group={0,-3}               ; satellite group from 0 to 3 to address up to 16 satellites", m_db.odu_boot_sat_group);
+        writer.WriteLine("sat_single_band={0,-3}         ; if no=>standard quattro or wide band LNB, if yes, 4 independant satellites", m_db.odu_boot_sat_single_band ? "yes" : "no");
+        writer.WriteLine("allow_satcr={0,-3}             ; this indicates whether SatCR commands should be processed or not", m_db.allow_satcr ? "yes" : "no");
+        writer.WriteLine("disable_power_savings={0,-3}   ; disabling of power savings reduces potential tuning time, even after long inactivity", m_db.disable_power_savings ? "yes" : "no");
+        writer.WriteLine("lock_db_update={0,-3}          ; the database is locked so no way to upgrade it", m_db.lock_db_update ? "yes" : "no");
         if (m_db.dlnb_db_up_allowed)
         {
-            llfb.WriteLine("disable_dlnb_cwtone={0,-3}     ; disable the CW tone notification. Only DiSEqC 1.0 upgrade.", m_db.disable_dlnb_cwtone ? "yes" : "no");
+            writer.WriteLine("disable_dlnb_cwtone={0,-3}     ; disable the CW tone notification. Only DiSEqC 1.0 upgrade.", m_db.disable_dlnb_cwtone ? "yes" : "no");
         }
 
-        llfb.WriteLine("dlnb_versionid={0,-3}          ; tells the current version of DLNB update file received", m_db.dlnb_versionid);
-        llfb.WriteLine("dlnb_updated_once={0,-3}       ; indicates whether DLNB update was received once or not ( factory defaults).", m_db.dlnb_updated_once ? "yes" : "no");
-        llfb.WriteLine("dlnb_hwid={0,-3}               ; a value between 0 and 7 indicating a mask to which update applies. If 0, verification is disabled", m_db.dlnb_hwid);
+        writer.WriteLine("dlnb_versionid={0,-3}          ; tells the current version of DLNB update file received", m_db.dlnb_versionid);
+        writer.WriteLine("dlnb_updated_once={0,-3}       ; indicates whether DLNB update was received once or not ( factory defaults).", m_db.dlnb_updated_once ? "yes" : "no");
+        writer.WriteLine("dlnb_hwid={0,-3}               ; a value between 0 and 7 indicating a mask to which update applies. If 0, verification is disabled", m_db.dlnb_hwid);
 
         if (m_db.dlnb_tlf_hwid)
         {
-            llfb.WriteLine("dlnb_tlf_hwid={0,-3}\t          ; indicates DLNB hwid compare method.", m_db.dlnb_tlf_hwid ? "yes" : "no");
+            writer.WriteLine("dlnb_tlf_hwid={0,-3}\t          ; indicates DLNB hwid compare method.", m_db.dlnb_tlf_hwid ? "yes" : "no");
         }
 
         if (m_db.reserved0 != 0)
@@ -581,87 +581,87 @@ public class CDBLornerex : CDevice.IDatabase
             // The shift by 13 places the 19 reserved bits at the top of a 32-bit word to match the
             // text of the comment; for example 1 prints as 0x00002000.
             num = m_db.reserved0 << 13;
-            llfb.WriteLine("reserved0=0x{0,-12}    ; reserved0 (19 bits from left) for future use", num.ToString("X8"));
+            writer.WriteLine("reserved0=0x{0,-12}    ; reserved0 (19 bits from left) for future use", num.ToString("X8"));
         }
         if (m_db.reserved1 != 0)
         {
             num = m_db.reserved1;
-            llfb.WriteLine("reserved1=0x{0,-12}    ; 32-bits reserved1 for future use", num.ToString("X8"));
+            writer.WriteLine("reserved1=0x{0,-12}    ; 32-bits reserved1 for future use", num.ToString("X8"));
         }
-        llfb.WriteLine();    
+        writer.WriteLine();    
 
-        llfb.WriteLine("[ODU_MASK]");
-        llfb.WriteLine("default={0,-16            }    ; give a range or explicit values for alignment, fixed channel stacking mode", Module1.vy((uint)m_db.odu_css_default));
-        llfb.WriteLine("50494={0,-16            }      ; give a range of user bands to be accessible for the 494 standard", Module1.vy((uint)m_db.odu_css_50494));
-        llfb.WriteLine("50607={0,-16            }      ; provide a range of user bands to be accessible for the 607 standard", Module1.vy((uint)m_db.odu_css_50607));
+        writer.WriteLine("[ODU_MASK]");
+        writer.WriteLine("default={0,-16            }    ; give a range or explicit values for alignment, fixed channel stacking mode", Module1.maskToRanges((uint)m_db.odu_css_default));
+        writer.WriteLine("50494={0,-16            }      ; give a range of user bands to be accessible for the 494 standard", Module1.maskToRanges((uint)m_db.odu_css_50494));
+        writer.WriteLine("50607={0,-16            }      ; provide a range of user bands to be accessible for the 607 standard", Module1.maskToRanges((uint)m_db.odu_css_50607));
         if (m_db.odu_css_mask != 0)
         {
-            llfb.WriteLine("css_map_607={0,-16            }; provide a mapping for the channels", Module1.vy((uint)m_db.odu_css_mask));
+            writer.WriteLine("css_map_607={0,-16            }; provide a mapping for the channels", Module1.maskToRanges((uint)m_db.odu_css_mask));
         }
-        llfb.WriteLine();
+        writer.WriteLine();
 
-        llfb.WriteLine("[ODU_BAND]");
+        writer.WriteLine("[ODU_BAND]");
         // Writes all 8 port entries; odu_ports must hold at least 8 values.
-        llfb.Write("map={0}", m_db.odu_ports[0]);
+        writer.Write("map={0}", m_db.odu_ports[0]);
         for (int i = 1; i < 8; i++)
         {
-            llfb.Write(",{0}", m_db.odu_ports[i]);
+            writer.Write(",{0}", m_db.odu_ports[i]);
         }
-        llfb.WriteLine("         ; map all the inputs to each of the ports");
-        llfb.WriteLine();
-        llfb.WriteLine("[ODU_UB_CSS]                ; provide the list of user bands for fixed stacking, 50494, 50607 stacking mode");
+        writer.WriteLine("         ; map all the inputs to each of the ports");
+        writer.WriteLine();
+        writer.WriteLine("[ODU_UB_CSS]                ; provide the list of user bands for fixed stacking, 50494, 50607 stacking mode");
         for (int i = 0; i < 32; i++)
         {
             if (m_db.get_odu_ubx(i) != 0)
             {
-                llfb.Write("UB{0,-2}={1,-20}   ; freq(MHz)", i + 1, Module1.vz(m_db, i));                
+                writer.Write("UB{0,-2}={1,-20}   ; freq(MHz)", i + 1, Module1.userBandLine(m_db, i));                
                 if (device.Os == OS.ENTROPIC)
                 {
-                    llfb.Write(", group(2 to 6)");
+                    writer.Write(", group(2 to 6)");
                 }
 
                 if(device.Os == OS.BROADCOM)
                 { 
-                    llfb.Write(", group(1 to 15)");                   
+                    writer.Write(", group(1 to 15)");                   
                 }
                 if(device.Os == OS.MXLLORNEREX)
                 {
-                    llfb.Write(", group(1)");
+                    writer.Write(", group(1)");
                 }
 
 
-                llfb.Write(", bw(" + device.Range.BandwidthMin + " to " + device.Range.BandwidthMax + " MHz), pin(dec)");
+                writer.Write(", bw(" + device.Range.BandwidthMin + " to " + device.Range.BandwidthMax + " MHz), pin(dec)");
                 if (device.Os == OS.ENTROPIC)
                 {
-                    llfb.Write(", agc boost(-8192=-4dB, 0=0dB, 8192=+4dB)");
+                    writer.Write(", agc boost(-8192=-4dB, 0=0dB, 8192=+4dB)");
                 }
-                llfb.WriteLine();
+                writer.WriteLine();
             }
         }
-        llfb.WriteLine();
+        writer.WriteLine();
 
-        llfb.WriteLine("[ODU_UB_ALIGN]              ; provide the list of user bands for alignment");
+        writer.WriteLine("[ODU_UB_ALIGN]              ; provide the list of user bands for alignment");
         for (int i = 0; i < 32; i++)
         {
             // Uses the same 21-bit test as the alignment availability check.
             if ((m_db.get_odu_align(i) & 0x1fffff) != 0)
             {
-                llfb.WriteLine("UB{0,-2}={1,-16}       ; frequency(MHz) , AGC(0-automatic, >0 : fixed gain), bandwidth(MHz)", i + 1, Module1.wa(m_db, i));    
+                writer.WriteLine("UB{0,-2}={1,-16}       ; frequency(MHz) , AGC(0-automatic, >0 : fixed gain), bandwidth(MHz)", i + 1, Module1.alignmentBandLine(m_db, i));    
             }
         }
-        llfb.WriteLine();
+        writer.WriteLine();
 
-        llfb.WriteLine("[ODU_FIXED_FREQ]");
+        writer.WriteLine("[ODU_FIXED_FREQ]");
         for (int i = 0; i < 32; i++)
         {
             if (m_db.get_odu_css_default(i) || m_db.get_odu_freqx(i) != 0)
             {
-                llfb.WriteLine("FREQ{0,-2}={1,-16}     ; satellite option, frequency, polarity : from option, polarity and bands are derived the IF", i + 1, Module1.wb(m_db, i));
+                writer.WriteLine("FREQ{0,-2}={1,-16}     ; satellite option, frequency, polarity : from option, polarity and bands are derived the IF", i + 1, Module1.fixedFrequencyLine(m_db, i));
             }
         }
-        llfb.WriteLine();
+        writer.WriteLine();
 
-        llfb.Close();
+        writer.Close();
     }
 
     public virtual void ToBinFile(CDevice device, string filename)
@@ -706,8 +706,8 @@ public class CDBLornerex : CDevice.IDatabase
     public virtual void ToLnbFile(CDevice device, string filename)
     {
         if (m_db == null) return;
-        string ns_name = Module1.dlnbTextFile();
-        if (!(ns_name == null))
+        string textFile = Module1.dlnbTextFile();
+        if (textFile != null)
         {
             CfgFileData v = new CfgFileData();
             if (m_dlnb == null)
@@ -716,14 +716,14 @@ public class CDBLornerex : CDevice.IDatabase
             }
             if (UCIIP.DLNBDlg.ShowModalDialog(m_dlnb))
             {
-                ToTxtFile(device, ns_name);
+                ToTxtFile(device, textFile);
                 v.data = m_db.serialize();
                 m_dlnb.os = device.Os;
                 m_dlnb.signalLevel = device.signalLevel();
                 ParseLib.genDlnbFile(filename, m_dlnb, v.data);
-                if (ns_name != null)
+                if (textFile != null)
                 {
-                    File.Delete(ns_name);
+                    File.Delete(textFile);
                 }
             }
 
@@ -947,7 +947,7 @@ public class CDBLornerex : CDevice.IDatabase
         }
         if (dev.Config.Input != CDevConfig.INPUT.UNKNOWN)
         {
-            Module1.vx(m_db, dev.Config, dev.LOFs);
+            Module1.writeInputSetup(m_db, dev.Config, dev.LOFs);
         }
         // The three masks are zeroed so the per-band setters below can set bits one band at a
         // time; a band that is not available keeps its bit cleared.

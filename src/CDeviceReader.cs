@@ -304,9 +304,9 @@ using System;
 			if (((byte[])buffer) != null)
 			{
 				// Output is sized to the caller's uncompressed size. setFullDB runs only if
-				// Module1.wi succeeds, but OnLongTermLog is raised either way.
+				// Module1.decompressLz succeeds, but OnLongTermLog is raised either way.
 				byte[] log = new byte[size];
-				if (Module1.wi((byte[])buffer, log))
+				if (Module1.decompressLz((byte[])buffer, log))
 					cLongTermLog.setFullDB(log);
 				@params.OnLongTermLog(@params.Index);
 			}
@@ -412,9 +412,9 @@ using System;
             if (((byte[])buffer) != null)
             {
                 // The decompressed result is expected to be Spectrum.Size bytes; it is added only
-                // if Module1.wi succeeds.
+                // if Module1.decompressLz succeeds.
                 byte[] samples = new byte[count];
-                if (Module1.wi((byte[])buffer, samples))
+                if (Module1.decompressLz((byte[])buffer, samples))
                     @params.Spectrum.add(samples);
             }
         }
@@ -493,7 +493,7 @@ using System;
             if (((byte[])buffer) != null)
             {
                 samples = new byte[count];
-                if (Module1.wi((byte[])buffer, samples))
+                if (Module1.decompressLz((byte[])buffer, samples))
                     @params.Spectrum.addDiff(samples);
             }
         }

@@ -31,7 +31,7 @@ partial class CSectorInfoList
       if (lz)
       {
         byte[] unpacked = new byte[data.Length >= 4 ? data[2] << 8 | data[3] : 0];
-        if (!Module1.wi(data, unpacked))
+        if (!Module1.decompressLz(data, unpacked))
           continue;
         data = unpacked;
       }

@@ -187,7 +187,7 @@ internal partial class ParseLib
   private static uint masks (Dictionary<string, string> section, string key)
   {
     uint mask = 0;
-    if (section.ContainsKey (key) && !Module1.vyParse (section[key], out mask))
+    if (section.ContainsKey (key) && !Module1.rangesToMask (section[key], out mask))
       throw new FormatException (key);
     return mask;
   }

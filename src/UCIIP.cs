@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using CEntryList = RefEntryList;
 
 #region XML parsing
 
@@ -512,7 +511,7 @@ public class CDbManager
 				if (previous == MODE.ADD)
 				{
 					m_entry.Description		= m_data.name.Text;
-					CEntryList	entries		= new CEntryList(m_entries);
+					RefEntryList	entries		= new RefEntryList(m_entries);
 					int		index		= entries.PushBack(m_entry);
 					m_entries			= (DB_Ref_Entry[])entries;
 					m_data.selector.Items.Add(m_entry);
@@ -615,7 +614,7 @@ public class CDbManager
 		{
 			if (Module1.askYesNo(m_data.panel, "You are about to remove the entry: \"" + m_entry.Description + "\"\nDo you want to continue ?"))
 			{
-				CEntryList	entries	= new CEntryList(m_entries);
+				RefEntryList	entries	= new RefEntryList(m_entries);
 				int	index	= entries.RemoveElementAt(entries.Find(m_entry));
 				if (index >= 0)
 				{
