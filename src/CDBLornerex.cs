@@ -38,42 +38,35 @@ public class CDBLornerex : CDevice.IDatabase
             {
                 return null;
             }
-            int num, count;
-            sbyte val;
-            char[] crtName_char;
-
             sbyte[] name = m_db.odu_name;
 
-            count = name.Length;
-            crtName_char = new char[count];
+            int count = name.Length;
+            char[] characters = new char[count];
 
             // The name is a zero-padded array of signed bytes and ends at the first zero.
             // Characters after it are still copied but are cut off by the count.
-            for (num = 0; num < count; num++)
+            for (int i = 0; i < count; i++)
             {
-                val = name[num];
-                if (val == 0)
+                if (name[i] == 0)
                 {
-                    count = num;
+                    count = i;
                 }
-                crtName_char[num] = (char)val;
+                characters[i] = (char)name[i];
             }
 
-            return new string(crtName_char, 0, count);
+            return new string(characters, 0, count);
         }
         set
         {
             // Names longer than 12 characters or null are ignored without any error. Each
             // character is cut to one signed byte, and the rest of the 12 bytes stay zero.
-            if (!(value == null) && value.Length <= 12)
+            if (value != null && value.Length <= 12)
             {
-                int num;
                 sbyte[] name = new sbyte[12];
 
-                for (num = 0; num < value.Length; num++)
+                for (int i = 0; i < value.Length; i++)
                 {
-                    sbyte val = (sbyte)value[num];
-                    name[num] = val;
+                    name[i] = (sbyte)value[i];
                 }
                 m_db.odu_name = name;
             }
@@ -105,52 +98,41 @@ public class CDBLornerex : CDevice.IDatabase
             {
                 return null;
             }
-            int num, n;
-            uint j;
             int outputs = m_db.odu_boot_output_mask;
-            uint num2 = (uint)outputs;
-            for (num = 0; num2 != 0; num2 >>= 1)
+            int outputCount = 0;
+            for (uint bits = (uint)outputs; bits != 0; bits >>= 1)
             {
-                num += (int)(num2 & 1);
+                outputCount += (int)(bits & 1);
             }
 
-            int num4 = num;
-            int num6, num7, num8;
-            DevOutput[] dout;
+            int ports = outputCount;
             // Apart from runtime versions matching 0x021B18xx, a setup with a single output and
             // exactly two DiSEqC bits uses the DiSEqC mask for the ports. For example, output mask
             // 1 and DiSEqC mask 5 give two ports, 1 and 4.
             if (0x021B1800 != (m_db.odu_ver & 0xffffff00))
             {
-                uint num3 = (uint)DiseqcMask;
-                for (num6 = 0; num3 != 0; num3 >>= 1)
+                int diseqcCount = 0;
+                for (uint bits = (uint)DiseqcMask; bits != 0; bits >>= 1)
                 {
-                    num6 += (int)(num3 & 1);
+                    diseqcCount += (int)(bits & 1);
                 }
-                if (((num6 == 2) && (num == 1)))
+                if (diseqcCount == 2 && outputCount == 1)
                 {
                     outputs = DiseqcMask;
-                    j = (uint)DiseqcMask;
-                    n = 0;
-                    for (; j != 0; j >>= 1)
-                    {
-                        n += (int)(j & 1);
-                    }
-                    num4 = n;
+                    ports = diseqcCount;
                 }
             }
-            dout = new DevOutput[num4];
-            num8 = num7 = 0;
-            do
+            DevOutput[] dout = new DevOutput[ports];
+            int port = 0;
+            for (int bit = 0; bit < 4; bit++)
             {
                 if ((outputs & 1) != 0)
                 {
-                    dout[num8] = new DevOutput(1 << num7, false);
-                    num8++;
+                    dout[port] = new DevOutput(1 << bit, false);
+                    port++;
                 }
                 outputs = outputs >> 1;
-                num7++;
-            } while (num7 < 4); 
+            }
             return dout;
         }
     }
@@ -190,176 +172,106 @@ public class CDBLornerex : CDevice.IDatabase
     /// </summary>
     private void configure(CRange range, CDevChannel channel)
     {
-        int num, num2, num3;
-        int num8, num9;
-        decimal num11;
-        bool flag;
-        int id = 300;
-        int num13 = 0;
-        DB_DEV_Config[] ptr2 = channel.Align.cfg;
-        if (0 < ptr2.Length)
+        DB_DEV_Config[] align = channel.Align.cfg;
+        for (int i = 0; i < align.Length; i++)
         {
-            do
+            DB_DEV_Config config = align[i];
+            config.Range = range;
+            // An alignment band counts as available only when the low 21 bits of its align
+            // word are nonzero and it has a fixed frequency entry.
+            config.Available = (m_db.get_odu_align(i) & 0x1fffff) != 0 && m_db.get_odu_freqx(i) != 0;
+            config.Group = m_db.odu_boot_diseqc_mask;
+            config.Frequency = m_db.get_odu_align_freq(i);
+            config.Bandwidth = m_db.get_odu_align_bandwidth(i);
+
+            int gain = m_db.get_odu_align_agc_gain(i);
+            // A nonzero gain that is not marked valid is loaded as a fixed gain; every other
+            // case loads automatic AGC.
+            if (gain != 0 && !m_db.get_odu_align_agc_valid(i))
             {
-                int num17;
-                DB_DEV_Config config2 = ptr2[num13];
-                config2.Range = range;
-                // An alignment band counts as available only when the low 21 bits of its align
-                // word are nonzero and it has a fixed frequency entry.
-                if ((((m_db.get_odu_align(num13) & 0x1fffff) != 0) && (m_db.get_odu_freqx(num13) != 0)))
-                {
-                    num8 = 1;
-                }
-                else
-                {
-                    num8 = 0;
-                }
-                config2.Available = num8 != 0;
-                config2.Group = m_db.odu_boot_diseqc_mask;
-                decimal num15 = m_db.get_odu_align_freq(num13);
-                config2.Frequency = num15;
-                config2.Bandwidth = m_db.get_odu_align_bandwidth(num13);
+                config.setRawAgc(gain, m_db.get_odu_align_agc_variable(i), false);
+            }
+            else
+            {
+                config.setRawAgc(0, false, false);
+            }
 
-                num17 = m_db.get_odu_align_agc_gain(num13);
-                // A nonzero gain that is not marked valid is loaded as a fixed gain; every other
-                // case loads automatic AGC.
-                if (((num17 != 0)
-                    && !m_db.get_odu_align_agc_valid(num13)))
-                {
-                    config2.setRawAgc(num17, m_db.get_odu_align_agc_variable(num13), false);
-                }
-                else
-                {
-                    config2.setRawAgc(0, false, false);
-                }
-
-                config2.Position = m_db.get_odu_freqx_pos(num13);
-                decimal num19 = m_db[num13];
-                config2.Transponder = num19;
-                config2.Polarization = m_db.get_odu_freqx_polarity(num13);
-                num13++;
-            } while (num13 < ptr2.Length);
+            config.Position = m_db.get_odu_freqx_pos(i);
+            config.Transponder = m_db[i];
+            config.Polarization = m_db.get_odu_freqx_polarity(i);
         }
         channel.Dynamic.map = (uint)m_db.odu_css_mask;
-        bool flag2 = false;
-        num = 0;
-        DB_DEV_Config[] ptr3 = channel.Dynamic.cfg;
-        if (0 < ptr3.Length)
+        DB_DEV_Config[] dynamic = channel.Dynamic.cfg;
+        for (int i = 0; i < dynamic.Length; i++)
         {
-            do
+            DB_DEV_Config config = dynamic[i];
+            config.Range = range;
+            bool en50494 = m_db.get_odu_css_50494(i);
+            bool en50607 = m_db.get_odu_css_50607(i);
+            config.Available = en50494 || en50607;
+            // Both standard bits set reads as EN50XXX, and 50494 alone as EN50494. With
+            // neither bit set the band is unavailable but still reads as EN50607.
+            if (en50494)
             {
-                decimal num16;
-                DB_DEV_Config config3 = ptr3[num];
-                config3.Range = range;
-                flag2 = m_db.get_odu_css_50494(num);
-                flag = m_db.get_odu_css_50607(num);
-                if ((flag2 || flag))
-                {
-                    num9 = 1;
-                }
-                else
-                {
-                    num9 = 0;
-                }
-                config3.Available = num9 != 0;
-                // Both standard bits set reads as EN50XXX, and 50494 alone as EN50494. With
-                // neither bit set the band is unavailable but still reads as EN50607.
-                if (flag2)
-                {
-                    config3._Standard = flag ? STANDARD.EN50XXX : STANDARD.EN50494;
-                }
-                else
-                {
-                    config3._Standard = STANDARD.EN50607;
-                }
+                config._Standard = en50607 ? STANDARD.EN50XXX : STANDARD.EN50494;
+            }
+            else
+            {
+                config._Standard = STANDARD.EN50607;
+            }
 
-                num16 = m_db.get_odu_ubx_freq(num);
-                config3.Frequency = num16;
-                config3.Group = m_db.get_odu_ubx_group(num);
-                config3.Bandwidth = m_db.get_odu_ubx_bandwidth(num);
-                config3.Pin = m_db.get_odu_ubx_pin(num);
+            config.Frequency = m_db.get_odu_ubx_freq(i);
+            config.Group = m_db.get_odu_ubx_group(i);
+            config.Bandwidth = m_db.get_odu_ubx_bandwidth(i);
+            config.Pin = m_db.get_odu_ubx_pin(i);
 
-                if (m_db.get_odu_align_agc_valid(num))
-                {
-                    config3.setRawAgc(m_db.get_odu_align_agc_gain(num), m_db.get_odu_align_agc_variable(num), true);
-                }
-                else
-                {
-                    config3.setRawAgc(0, false, false);
-                }
-                num++;
-            } while (num < ptr3.Length);
+            if (m_db.get_odu_align_agc_valid(i))
+            {
+                config.setRawAgc(m_db.get_odu_align_agc_gain(i), m_db.get_odu_align_agc_variable(i), true);
+            }
+            else
+            {
+                config.setRawAgc(0, false, false);
+            }
         }
-        num2 = 0;
-        DB_DEV_Config[] ptr4 = channel.Fixed.cfg;
-        if (0 < ptr4.Length)
+        DB_DEV_Config[] fixedBands = channel.Fixed.cfg;
+        for (int i = 0; i < fixedBands.Length; i++)
         {
-            do
+            DB_DEV_Config config = fixedBands[i];
+            config.Range = range;
+            // A fixed band is available only when its default bit is set and the setup boots
+            // in fixed stacking.
+            config.Available = m_db.get_odu_css_default(i) && m_db.odu_boot_fixed_css;
+
+            config.Frequency = m_db.get_odu_ubx_freq(i);
+            config.Group = m_db.get_odu_ubx_group(i);
+            config.Bandwidth = m_db.get_odu_ubx_bandwidth(i);
+            config.Pin = m_db.get_odu_ubx_pin(i);
+            if (m_db.get_odu_align_agc_valid(i))
             {
-                decimal num18, num20;
-                DB_DEV_Config config4 = ptr4[num2];
-                config4.Range = range;
-                // A fixed band is available only when its default bit is set and the setup boots
-                // in fixed stacking.
-                if ((m_db.get_odu_css_default(num2) && m_db.odu_boot_fixed_css))
-                {
-                    num9 = 1;
-                }
-                else
-                {
-                    num9 = 0;
-                }
-                config4.Available = num9 != 0;
+                config.setRawAgc(m_db.get_odu_align_agc_gain(i), m_db.get_odu_align_agc_variable(i), true);
+            }
+            else
+            {
+                config.setRawAgc(0, false, false);
+            }
 
-                num18 = m_db.get_odu_ubx_freq(num2);
-                config4.Frequency = num18;
-                config4.Group = m_db.get_odu_ubx_group(num2);
-                config4.Bandwidth = m_db.get_odu_ubx_bandwidth(num2);
-                config4.Pin = m_db.get_odu_ubx_pin(num2);
-                if (m_db.get_odu_align_agc_valid(num2))
-                {
-                    config4.setRawAgc(m_db.get_odu_align_agc_gain(num2), m_db.get_odu_align_agc_variable(num2), true);
-                }
-                else
-                {
-                    config4.setRawAgc(0, false, false);
-                }           
-
-                config4.Position = m_db.get_odu_freqx_pos(num2);
-                num20 = m_db[num2];
-                config4.Transponder = num20;
-                config4.Polarization = m_db.get_odu_freqx_polarity(num2);
-                num2++;
-            } while (num2 < ptr4.Length);
+            config.Position = m_db.get_odu_freqx_pos(i);
+            config.Transponder = m_db[i];
+            config.Polarization = m_db.get_odu_freqx_polarity(i);
         }
-        num3 = 0;
-        DB_DEV_Config[] ptr5 = channel.SatCR.cfg;
-        if (0 < ptr5.Length)
+        DB_DEV_Config[] satcr = channel.SatCR.cfg;
+        for (int i = 0; i < satcr.Length; i++)
         {
-            do
-            {
-                decimal num22;
-                DB_DEV_Config config5 = ptr5[num3];
-                config5.Range = range;
-                config5.Group = m_db.get_odu_ubx_group(num3);
-                num11 = (decimal)id;
-                // A SatCR band is available when its align frequency is above 300 and it has no
-                // fixed frequency entry, which keeps it apart from alignment bands that do have
-                // one.
-                if (((m_db.get_odu_align_freq(num3) > num11) && (m_db.get_odu_freqx(num3) == 0)))
-                {
-                    num9 = 1;
-                }
-                else
-                {
-                    num9 = 0;
-                }
-                config5.Available = num9 != 0;
-                num22 = m_db.get_odu_align_freq(num3);
-                config5.Frequency = num22;
-                config5.Bandwidth = m_db.get_odu_align_bandwidth(num3);
-                num3++;
-            } while (num3 < ptr5.Length);
+            DB_DEV_Config config = satcr[i];
+            config.Range = range;
+            config.Group = m_db.get_odu_ubx_group(i);
+            // A SatCR band is available when its align frequency is above 300 and it has no
+            // fixed frequency entry, which keeps it apart from alignment bands that do have
+            // one.
+            config.Available = m_db.get_odu_align_freq(i) > 300 && m_db.get_odu_freqx(i) == 0;
+            config.Frequency = m_db.get_odu_align_freq(i);
+            config.Bandwidth = m_db.get_odu_align_bandwidth(i);
         }
     }
     
