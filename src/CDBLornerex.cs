@@ -296,9 +296,8 @@ public class CDBLornerex : CDevice.IDatabase
 
             if (dev.PowerThreshold != null)
             {
-                int num = m_db.power_threshold;
-                dev.PowerThreshold.set(num);
-                dev.PowerThreshold.Enabled = ((num != 0) ? 1 : 0) != 0;
+                dev.PowerThreshold.set(m_db.power_threshold);
+                dev.PowerThreshold.Enabled = m_db.power_threshold != 0;
             }
  
             configure(dev.Range, dev.Channel);
@@ -330,58 +329,50 @@ public class CDBLornerex : CDevice.IDatabase
             // In a static-only build, dynamic mode is turned into fixed mode.
             if (Module1.STATIC_ONLY)
             {
-                CDevConfig config2 = dev.Config;
-                if (config2.Mode == CDevChannel.MODE.DYNAMIC)
+                if (dev.Config.Mode == CDevChannel.MODE.DYNAMIC)
                 {
-                    config2.Mode = CDevChannel.MODE.FIXED;
+                    dev.Config.Mode = CDevChannel.MODE.FIXED;
                     config = dev.Channel.Fixed;
                 }
             }
 
-            int num4 = (config.map == 0) ? 0 : 1;
-
-
-            dev.Config.Remap = num4 != 0;
+            dev.Config.Remap = config.map != 0;
             dev.Config.Dlnb = m_db.dlnb_db_up_allowed;
             dev.Config.DlnbStatus.VersionID = m_db.dlnb_versionid;
             dev.Config.DlnbStatus.UpdatedOnce = m_db.dlnb_updated_once;
             dev.Config.DlnbStatus.HWID = m_db.dlnb_hwid;
 
-            bool flag2;
-            bool flag = false;
+            bool independent = false;
             bool legacy = m_db.odu_boot_legacy_mode;
             int outputs = m_db.odu_boot_output_mask;
 
             int count = 0;
-            for (uint num11 = (uint)outputs; num11 != 0; num11 = num11 >> 1)
+            for (uint bits = (uint)outputs; bits != 0; bits >>= 1)
             {
-                count += (int)(num11 & 1);
+                count += (int)(bits & 1);
             }
 
             // Outputs count as independent when there is more than one output and some band has a
             // nonzero group that differs from the whole output mask.
             if (count > 1)
             {
-                DB_DEV_Config[] ptr = config.cfg;
-                for (int num2 = 0; num2 < ptr.Length; num2++)
+                foreach (DB_DEV_Config band in config.cfg)
                 {
-                    int num6 = ptr[num2].Group;
-                    if (((num6 != 0) && (num6 != outputs)))
+                    if (band.Group != 0 && band.Group != outputs)
                     {
-                        flag = true;
+                        independent = true;
                     }
                 }
             }
 
-            CDevConfig ptr2 = dev.Config;
-            if (ptr2.Mode == CDevChannel.MODE.DYNAMIC)
+            if (dev.Config.Mode == CDevChannel.MODE.DYNAMIC)
             {
-                ptr2.SupportLegacy = true;
+                dev.Config.SupportLegacy = true;
                 dev.Config.Legacy = legacy;
                 dev.Config.EnableRemap = true;
                 dev.Config.Chained = true;
                 dev.Config.EnableDlnb = false;
-                if (flag)
+                if (independent)
                 {
                     dev.Config.Output = CDevConfig.OUTPUT.INDEPENDENT;
                 }
@@ -392,11 +383,10 @@ public class CDBLornerex : CDevice.IDatabase
             }
             else
             {
-                ptr2.Output = ((!flag && !legacy) ? CDevConfig.OUTPUT.SHARED : CDevConfig.OUTPUT.INDEPENDENT);
-                dev.Config.SupportLegacy = (dev.supportLegacyAtStartup());
+                dev.Config.Output = !independent && !legacy ? CDevConfig.OUTPUT.SHARED : CDevConfig.OUTPUT.INDEPENDENT;
+                dev.Config.SupportLegacy = dev.supportLegacyAtStartup();
                 // Outside dynamic mode, legacy mode applies only with more than one output.
-                flag2 = legacy && count > 1;
-                dev.Config.Legacy = flag2;
+                dev.Config.Legacy = legacy && count > 1;
                 dev.Config.EnableRemap = false;
                 dev.Config.Chained = false;
                 dev.Config.EnableDlnb = true;
@@ -799,27 +789,17 @@ public class CDBLornerex : CDevice.IDatabase
     /// </summary>
     private void prepare(CDevice dev)
     {
-        int id = 300;
-        CDevChannel ptr = dev.Channel;
+        CDevChannel channel = dev.Channel;
         m_db.odu_ver = dev.RuntimeCfg;
         m_db.odu_boot_legacy_mode = dev.Config.Legacy;
         m_db.odu_boot_diseqc_mask = dev.DiseqcMask;
         m_db.odu_boot_output_mask = dev.OutputMask;
         m_db.odu_stblo = dev.Range.Lo;
-        CDevChannel.Config ptr2 = dev.CurrentChannelConfig;
+        CDevChannel.Config current = dev.CurrentChannelConfig;
 
-        byte flag;
-        // With no current channel config this stays 0, so the 494/607 commands are not ignored;
-        // only a non-dynamic mode sets the ignore flag.
-        if (((ptr2 != null) && (ptr2.mode != CDevChannel.MODE.DYNAMIC)))
-        {
-            flag = 1;
-        }
-        else
-        {
-            flag = 0;
-        }
-        m_db.odu_boot_ignore_494_607 = flag != 0;
+        // With no current channel config this stays false, so the 494/607 commands are not
+        // ignored; only a non-dynamic mode sets the ignore flag.
+        m_db.odu_boot_ignore_494_607 = current != null && current.mode != CDevChannel.MODE.DYNAMIC;
         // The channel map is cleared here and written back only when remap is enabled and a
         // current config exists.
         m_db.odu_css_mask = 0;
@@ -829,33 +809,12 @@ public class CDBLornerex : CDevice.IDatabase
         m_db.dlnb_updated_once = dev.Config.DlnbStatus.UpdatedOnce;
         m_db.dlnb_hwid = dev.Config.DlnbStatus.HWID;
 
+        m_db.odu_boot_dac_atten = dev.DacAttenuation != null ? dev.DacAttenuation.get() : 0;
+        m_db.power_threshold = dev.PowerThreshold != null ? dev.PowerThreshold.get() : 0;
 
-        int num;
-        if (dev.DacAttenuation != null)
+        if (dev.Config.Remap && current != null)
         {
-            num = dev.DacAttenuation.get();
-        }
-        else
-        {
-            num = 0;
-        }
-        m_db.odu_boot_dac_atten = num;
-
-        if (dev.PowerThreshold != null)
-        {
-            num = dev.PowerThreshold.get();
-        }
-        else
-        {
-            num = 0;
-        }
-
-        m_db.power_threshold = num;
-
-
-        if ((dev.Config.Remap && (ptr2 != null)))
-        {
-            m_db.odu_css_mask = (int)ptr2.map;
+            m_db.odu_css_mask = (int)current.map;
         }
         if (dev.Config.Input != CDevConfig.INPUT.UNKNOWN)
         {
@@ -869,76 +828,47 @@ public class CDBLornerex : CDevice.IDatabase
 
         // The align, ubx and freqx entries are cleared for as many slots as each channel table
         // holds, and these loops must run before the refill loops below.
-        int index = 0;
-        if (0 < ptr.Align.cfg.Length)
+        for (int i = 0; i < channel.Align.cfg.Length; i++)
         {
-            do
-            {
-                m_db.set_odu_align(index, 0);
-                index++;
-            } while (index < ptr.Align.cfg.Length);
+            m_db.set_odu_align(i, 0);
+        }
+        for (int i = 0; i < channel.Dynamic.cfg.Length; i++)
+        {
+            m_db.set_odu_ubx(i, 0);
+        }
+        for (int i = 0; i < channel.Fixed.cfg.Length; i++)
+        {
+            m_db.set_odu_freqx(i, 0);
         }
 
-        int num6 = 0;
-        if (0 < ptr.Dynamic.cfg.Length)
+        bool anyAlign = false;
+        DB_DEV_Config[] align = channel.Align.cfg;
+        for (int i = 0; i < align.Length; i++)
         {
-            do
+            DB_DEV_Config config = align[i];
+            if (config.Available)
             {
-                m_db.set_odu_ubx(num6, 0);
-                num6++;
-            } while (num6 < ptr.Dynamic.cfg.Length);
-        }
+                anyAlign = true;
+                // In alignment mode the default bit follows the persistent flag, so alignment
+                // bands are kept as defaults only when persistent stacking is on.
+                m_db.set_odu_css_default(i, m_db.odu_boot_persistent_css);
+                m_db.set_odu_align_freq(i, config.Frequency);
 
-        int num7 = 0;
-        if (0 < ptr.Fixed.cfg.Length)
-        {
-            do
-            {
-                m_db.set_odu_freqx(num7, 0);
-                num7++;
-            } while (num7 < ptr.Fixed.cfg.Length);
-        }
-        bool flag2 = false;
-        int num2 = 0;
-        DB_DEV_Config[] cfg = ptr.Align.cfg;
-        if (0 < cfg.Length)
-        {
-            DB_DEV_Config config;
-            decimal num8;
-            BAND range;
-            decimal num10;
-            do
-            {
-                config = cfg[num2];
-                if (config.Available)
+                // The fixed gain is written only when the AGC is not marked valid, with the
+                // variable bit cleared; otherwise the align AGC fields keep whatever earlier
+                // code left there.
+                if (!config.AgcValid())
                 {
-                    flag2 = true;
-                    // In alignment mode the default bit follows the persistent flag, so alignment
-                    // bands are kept as defaults only when persistent stacking is on.
-                    m_db.set_odu_css_default(num2, m_db.odu_boot_persistent_css);
-                    decimal frequency = config.Frequency;
-                    m_db.set_odu_align_freq(num2, frequency);
-
-                    // The fixed gain is written only when the AGC is not marked valid, with the
-                    // variable bit cleared; otherwise the align AGC fields keep whatever earlier
-                    // code left there.
-                    if (!config.AgcValid())
-                    {
-                        m_db.set_odu_align_agc_gain(num2, config.rawAGC());
-                        m_db.set_odu_align_agc_variable(num2, false);
-                    }
-
-                    m_db.set_odu_align_bandwidth(num2, config.Bandwidth);
-                    num8 = config.Transponder;
-                    // The transponder value is truncated to an int to select the band from the
-                    // device range before the position, polarity and band are stored together.
-                    range = dev.Range[decimal.ToInt32(num8)];
-                    num10 = config.Transponder;
-                    m_db.set_odu_freqx(num2, config.Position, config.Polarization, range, num10);
-
+                    m_db.set_odu_align_agc_gain(i, config.rawAGC());
+                    m_db.set_odu_align_agc_variable(i, false);
                 }
-                num2++;
-            } while (num2 < cfg.Length);
+
+                m_db.set_odu_align_bandwidth(i, config.Bandwidth);
+                // The transponder value is truncated to an int to select the band from the
+                // device range before the position, polarity and band are stored together.
+                BAND band = dev.Range[decimal.ToInt32(config.Transponder)];
+                m_db.set_odu_freqx(i, config.Position, config.Polarization, band, config.Transponder);
+            }
         }
 
         // SatCR frequencies share the same align frequency and bandwidth slots as the alignment
@@ -946,106 +876,74 @@ public class CDBLornerex : CDevice.IDatabase
         // alignment values.
         if (dev.Config.SupportSky)
         {
-            int num3 = 0;
-            DB_DEV_Config[] ptr4 = ptr.SatCR.cfg;
-            if (0 < ptr4.Length)
+            DB_DEV_Config[] satcr = channel.SatCR.cfg;
+            for (int i = 0; i < satcr.Length; i++)
             {
-                decimal num11;
-                do
+                if (satcr[i].Available)
                 {
-                    DB_DEV_Config config3 = ptr4[num3];
-                    if (config3.Available)
-                    {
-                        num11 = config3.Frequency;
-                        m_db.set_odu_align_freq(num3, num11);
-                        m_db.set_odu_align_bandwidth(num3, config3.Bandwidth);
-                    }
-                    num3++;
-                } while (num3 < ptr4.Length);
+                    m_db.set_odu_align_freq(i, satcr[i].Frequency);
+                    m_db.set_odu_align_bandwidth(i, satcr[i].Bandwidth);
+                }
             }
         }
 
-        int num4 = 0;
-        DB_DEV_Config[] ptr5 = ptr.Dynamic.cfg;
-        if (0 < ptr5.Length)
+        DB_DEV_Config[] dynamic = channel.Dynamic.cfg;
+        for (int i = 0; i < dynamic.Length; i++)
         {
-            DB_DEV_Config config4;
-            do
+            DB_DEV_Config config = dynamic[i];
+            // Dynamic bands are stored only in dynamic mode. Bit 1 of the standard value sets
+            // the 50494 mask and bit 0 sets the 50607 mask; for example 3 sets both.
+            if (config.Available && dev.Config.Mode == CDevChannel.MODE.DYNAMIC)
             {
-                
-                config4 = ptr5[num4];
-                // Dynamic bands are stored only in dynamic mode. Bit 1 of the standard value sets
-                // the 50494 mask and bit 0 sets the 50607 mask; for example 3 sets both.
-                if ((config4.Available && dev.Config.Mode == CDevChannel.MODE.DYNAMIC))
-                {
-                    bool flag5 = ((((byte)config4._Standard & 2) >> 1) != 0);
-                    m_db.set_odu_css_50494(num4, flag5);
-                    bool flag3 = (((byte)config4._Standard & 1) != 0);
-                    m_db.set_odu_css_50607(num4, flag3);
-                    decimal num13 = config4.Frequency;
-                    m_db.set_odu_ubx_freq(num4, num13);
-                    m_db.set_odu_ubx_group(num4, config4.Group);
-                    m_db.set_odu_ubx_bandwidth(num4, config4.Bandwidth);
-                    m_db.set_odu_ubx_pin(num4, config4.Pin);
+                m_db.set_odu_css_50494(i, ((byte)config._Standard & 2) != 0);
+                m_db.set_odu_css_50607(i, ((byte)config._Standard & 1) != 0);
+                m_db.set_odu_ubx_freq(i, config.Frequency);
+                m_db.set_odu_ubx_group(i, config.Group);
+                m_db.set_odu_ubx_bandwidth(i, config.Bandwidth);
+                m_db.set_odu_ubx_pin(i, config.Pin);
 
-                    if (config4.AgcValid())
-                    {
-                        m_db.set_odu_align_agc_value(num4, config4.rawAGC());
-                        // The AGC variable bit is kept only when bit 20 is set and the align
-                        // frequency of that slot is not 300.
-                        bool variable = config4.AgcBit20() && m_db.get_odu_align_freq(num4) != (decimal)id;
-                        m_db.set_odu_align_agc_variable(num4, variable);
-                    }
+                if (config.AgcValid())
+                {
+                    m_db.set_odu_align_agc_value(i, config.rawAGC());
+                    // The AGC variable bit is kept only when bit 20 is set and the align
+                    // frequency of that slot is not 300.
+                    bool variable = config.AgcBit20() && m_db.get_odu_align_freq(i) != 300;
+                    m_db.set_odu_align_agc_variable(i, variable);
                 }
-                num4++;
-            } while (num4 < ptr5.Length);
+            }
         }
-        bool flag4 = false;
-        int num5 = 0;
-        DB_DEV_Config[] ptr6 = ptr.Fixed.cfg;
-        if (0 < ptr6.Length)
+
+        bool anyFixed = false;
+        DB_DEV_Config[] fixedBands = channel.Fixed.cfg;
+        for (int i = 0; i < fixedBands.Length; i++)
         {
-            DB_DEV_Config config5;
-            decimal num14;
-            decimal num16;
-            BAND range3;
-            decimal num18;
-            do
+            DB_DEV_Config config = fixedBands[i];
+            if (config.Available)
             {
-                config5 = ptr6[num5];
-                if (config5.Available)
+                anyFixed = true;
+                m_db.set_odu_css_default(i, true);
+                m_db.set_odu_ubx_freq(i, config.Frequency);
+                m_db.set_odu_ubx_group(i, config.Group);
+                m_db.set_odu_ubx_bandwidth(i, config.Bandwidth);
+                // The PIN is always stored as 0 for fixed bands.
+                m_db.set_odu_ubx_pin(i, 0);
+
+                // Fixed-band AGC is skipped in dynamic mode so it cannot overwrite the AGC
+                // that the dynamic loop above stored for the same slot.
+                if (config.AgcValid() && dev.Config.Mode != CDevChannel.MODE.DYNAMIC)
                 {
-
-                    flag4 = true;
-                    m_db.set_odu_css_default(num5, true);
-                    num16 = config5.Frequency;
-                    m_db.set_odu_ubx_freq(num5, num16);
-                    m_db.set_odu_ubx_group(num5, config5.Group);
-                    m_db.set_odu_ubx_bandwidth(num5, config5.Bandwidth);
-                    // The PIN is always stored as 0 for fixed bands.
-                    m_db.set_odu_ubx_pin(num5, 0);
-
-                    // Fixed-band AGC is skipped in dynamic mode so it cannot overwrite the AGC
-                    // that the dynamic loop above stored for the same slot.
-                    if (((config5.AgcValid())
-                        && (dev.Config.Mode != CDevChannel.MODE.DYNAMIC)))
-                    {
-                        m_db.set_odu_align_agc_value(num5, config5.rawAGC());
-                        bool variable = config5.AgcBit20() && m_db.get_odu_align_freq(num5) != (decimal)id;
-                        m_db.set_odu_align_agc_variable(num5, variable);
-                    }
-
-                    num14 = config5.Transponder;
-                    range3 = dev.Range[decimal.ToInt32(num14)];
-                    num18 = config5.Transponder;
-                    m_db.set_odu_freqx(num5, config5.Position, config5.Polarization, range3, num18);
+                    m_db.set_odu_align_agc_value(i, config.rawAGC());
+                    bool variable = config.AgcBit20() && m_db.get_odu_align_freq(i) != 300;
+                    m_db.set_odu_align_agc_variable(i, variable);
                 }
-                num5++;
-            } while (num5 < ptr6.Length);
+
+                BAND band = dev.Range[decimal.ToInt32(config.Transponder)];
+                m_db.set_odu_freqx(i, config.Position, config.Polarization, band, config.Transponder);
+            }
         }
         // Fixed-stacking boot is set only when some fixed band is available and no alignment band
         // is; any available alignment band forces alignment-mode boot even if fixed bands exist.
-        m_db.odu_boot_fixed_css = flag4 && !flag2;
+        m_db.odu_boot_fixed_css = anyFixed && !anyAlign;
     }
 
 }
