@@ -442,14 +442,12 @@ public class CDBLornerex : CDevice.IDatabase
         }
 
 
-        int num = m_db.odu_agc;
         // The AGC is printed as at least 5 hex digits.
-        writer.WriteLine("agc_input=0x{0,-12        }    ; AGC used when using frozen AGC - 16 MSB significant bits only", num.ToString("X5"));
+        writer.WriteLine("agc_input=0x{0,-12        }    ; AGC used when using frozen AGC - 16 MSB significant bits only", m_db.odu_agc.ToString("X5"));
 
         if (device.Os == OS.BROADCOM || m_db.power_threshold != 0)
         {
-            num = m_db.power_threshold;
-            writer.WriteLine("power_threshold=0x{0,-5  }     ; output gain amplification, 0x6A7D6 - +1.5dB, 0x8E01A - +4.0dB, 0xB2C69 - +6.0dB",  num.ToString("X5"));
+            writer.WriteLine("power_threshold=0x{0,-5  }     ; output gain amplification, 0x6A7D6 - +1.5dB, 0x8E01A - +4.0dB, 0xB2C69 - +6.0dB",  m_db.power_threshold.ToString("X5"));
         }
 
 
@@ -482,13 +480,11 @@ public class CDBLornerex : CDevice.IDatabase
         {
             // The shift by 13 places the 19 reserved bits at the top of a 32-bit word to match the
             // text of the comment; for example 1 prints as 0x00002000.
-            num = m_db.reserved0 << 13;
-            writer.WriteLine("reserved0=0x{0,-12}    ; reserved0 (19 bits from left) for future use", num.ToString("X8"));
+            writer.WriteLine("reserved0=0x{0,-12}    ; reserved0 (19 bits from left) for future use", (m_db.reserved0 << 13).ToString("X8"));
         }
         if (m_db.reserved1 != 0)
         {
-            num = m_db.reserved1;
-            writer.WriteLine("reserved1=0x{0,-12}    ; 32-bits reserved1 for future use", num.ToString("X8"));
+            writer.WriteLine("reserved1=0x{0,-12}    ; 32-bits reserved1 for future use", m_db.reserved1.ToString("X8"));
         }
         writer.WriteLine();    
 
@@ -652,33 +648,23 @@ public class CDBLornerex : CDevice.IDatabase
     /// </summary>
     public CDevConfig.INPUT getInput()
     {
-        int i;
-        Dictionary<int, int> dictionary;
-        Dictionary<int, int> dictionary2;
         int[] odu_ports = m_db.odu_ports;
-        bool flag = true;
-        dictionary = new Dictionary<int, int>();
-        dictionary2 = new Dictionary<int, int>();
-        if ((odu_ports != null)
-            && (odu_ports.Length == 8))
+        bool samePorts = true;
+        Dictionary<int, int> dictionary = new Dictionary<int, int>();
+        Dictionary<int, int> dictionary2 = new Dictionary<int, int>();
+        if (odu_ports != null && odu_ports.Length == 8)
         {
-            int index;
-            for (i = 0; i < 4; i = index + 1)
+            for (int i = 0; i < 4; i++)
             {
-                int num4;
-                int num3 = odu_ports[i];
-                if (num3 < 15)
+                if (odu_ports[i] < 15)
                 {
-                    dictionary[num3] = 1;
+                    dictionary[odu_ports[i]] = 1;
                 }
-
-                num4 = odu_ports[i + 4];
-                if (num4 < 15)
+                if (odu_ports[i + 4] < 15)
                 {
-                    dictionary2[num4] = 1;
+                    dictionary2[odu_ports[i + 4]] = 1;
                 }
-                flag = (odu_ports[i] == odu_ports[i + 4]) ? flag : false;
-                index = i;
+                samePorts = samePorts && odu_ports[i] == odu_ports[i + 4];
             }
 
             // The order of these checks matters: 4+4 must be tested before a single 4, and 2+2
@@ -720,7 +706,7 @@ public class CDBLornerex : CDevice.IDatabase
             if (((dictionary.Count == dictionary2.Count)
                 && (dictionary.Count == 2)))
             {
-                if (flag)
+                if (samePorts)
                 {
                     return CDevConfig.INPUT.WIDEBAND_ABCD;
                 }
