@@ -330,11 +330,11 @@ public class CDevice
 	{
 		get
 		{
-			return m_maskContest;
+			return m_maskDiseqc;
 		}
 		set
 		{
-			m_maskContest = value;
+			m_maskDiseqc = value;
 		}
 	}
 
@@ -363,23 +363,14 @@ public class CDevice
 		{
 			// Counts the set bits of the DiSEqC mask; for example 0b0101 gives 2. Only whether the
 			// count is zero is used.
-			int maskContest = this.m_maskContest;
-			uint num = (uint)maskContest;
-			int num2 = 0;
-			if (num != 0U)
+			int bits = 0;
+			for (uint mask = (uint)m_maskDiseqc; mask != 0U; mask >>= 1)
 			{
-				do
-				{
-					num2 += (int)(num & 1U);
-					num >>= 1;
-				}
-				while (num != 0U);
+				bits += (int)(mask & 1U);
 			}
-			int maskOutput = this.m_maskOutput;
-			if (maskContest != maskOutput && num2 > 0)
+			if (m_maskDiseqc != m_maskOutput && bits > 0)
 			{
-				int num3 = maskOutput;
-				switch (num3)
+				switch (m_maskOutput)
 				{
 					case 1:
 					case 2:
@@ -388,22 +379,19 @@ public class CDevice
 						{
 							if (this.CurrentChannelConfig != null)
 							{
-								int maskContest2 = this.m_maskContest;
-								int itemsCount = this.CurrentChannelConfig.getItemsCount((uint)maskContest2);
-								if (itemsCount == 0)
+								if (this.CurrentChannelConfig.getItemsCount((uint)m_maskDiseqc) == 0)
 								{
-									int num4 = this.m_maskOutput;
-									if (this.CurrentChannelConfig.getItemsCount((uint)num4) > 0)
+									if (this.CurrentChannelConfig.getItemsCount((uint)m_maskOutput) > 0)
 									{
-										return this.m_maskOutput;
+										return m_maskOutput;
 									}
 								}
 							}
-							return this.m_maskContest;
+							return m_maskDiseqc;
 						}
 				}
 			}
-			return maskOutput;
+			return m_maskOutput;
 		}
 	}
 
@@ -570,11 +558,9 @@ public class CDevice
 			{
 				return true;
 			}
-			DB_DEV_Config[] cfg = currentChannelConfig.cfg;
-			for (int num = 0; num < cfg.Length; num++)
+			foreach (DB_DEV_Config config in currentChannelConfig.cfg)
 			{
-				DB_DEV_Config db_DEV_Config = cfg[num];
-				if (db_DEV_Config.Available && db_DEV_Config.Errors != null)
+				if (config.Available && config.Errors != null)
 				{
 					return true;
 				}
@@ -594,11 +580,9 @@ public class CDevice
 			{
 				return true;
 			}
-			DB_DEV_Config[] cfg = currentChannelConfig.cfg;
-			for (int num = 0; num < cfg.Length; num++)
+			foreach (DB_DEV_Config config in currentChannelConfig.cfg)
 			{
-				DB_DEV_Config db_DEV_Config = cfg[num];
-				if (db_DEV_Config.Available && db_DEV_Config.Warnings != null)
+				if (config.Available && config.Warnings != null)
 				{
 					return true;
 				}
@@ -686,7 +670,7 @@ public class CDevice
 		if (input != newInput)
 		{
 			int[] inputMap = this.Config.InputMap;
-			for (int num = 0; num < inputMap.Length; num++)
+			for (int entry = 0; entry < inputMap.Length; entry++)
 			{
 				// Assumes an 8-entry map, since the copies use a fixed offset of 4.
 				int half = inputMap.Length / 2;
@@ -698,16 +682,16 @@ public class CDevice
 					case CDevConfig.INPUT.WIDEBAND_C:
 						// A/C inputs keep the lower half, fill unset entries (15) from the upper
 						// half, and then clear the upper half to 15.
-						if (num < half)
+						if (entry < half)
 						{
-							if (inputMap[num] == 15)
+							if (inputMap[entry] == 15)
 							{
-								inputMap[num] = inputMap[num + 4];
+								inputMap[entry] = inputMap[entry + 4];
 							}
 						}
 						else
 						{
-							inputMap[num] = 15;
+							inputMap[entry] = 15;
 						}
 						break;
 					case CDevConfig.INPUT.QUATTRO_B:
@@ -716,25 +700,25 @@ public class CDevice
 					case CDevConfig.INPUT.WIDEBAND_D:
 						// B/D inputs fill unset upper entries from the lower half, and then clear
 						// the lower half.
-						if (num >= half)
+						if (entry >= half)
 						{
-							if (inputMap[num] == 15)
+							if (inputMap[entry] == 15)
 							{
-								inputMap[num] = inputMap[num - 4];
+								inputMap[entry] = inputMap[entry - 4];
 							}
-							inputMap[num - 4] = 15;
+							inputMap[entry - 4] = 15;
 						}
 						break;
 					default:
 						// Other inputs fill unset entries from the opposite half and clear
 						// nothing.
-						if (num < half && inputMap[num] == 15)
+						if (entry < half && inputMap[entry] == 15)
 						{
-							inputMap[num] = inputMap[num + 4];
+							inputMap[entry] = inputMap[entry + 4];
 						}
-						if (num >= half && inputMap[num] == 15)
+						if (entry >= half && inputMap[entry] == 15)
 						{
-							inputMap[num] = inputMap[num - 4];
+							inputMap[entry] = inputMap[entry - 4];
 						}
 						break;
 				}
@@ -754,21 +738,13 @@ public class CDevice
 		if (mode == CDevChannel.MODE.FIXED)
 		{
 			// FIXED is changed to ALIGN whenever any align channel is available.
-			int num = 0;
-			DB_DEV_Config[] cfg = this.Channel.Align.cfg;
-			int num2 = cfg.Length;
-			if (0 < num2)
+			foreach (DB_DEV_Config config in this.Channel.Align.cfg)
 			{
-				do
+				if (config.Available)
 				{
-					if (cfg[num].Available)
-					{
-						mode = CDevChannel.MODE.ALIGN;
-						break;
-					}
-					num++;
+					mode = CDevChannel.MODE.ALIGN;
+					break;
 				}
-				while (num < num2);
 			}
 		}
 		this.Config.Mode = mode;
@@ -785,60 +761,39 @@ public class CDevice
 		if (output == CDevConfig.OUTPUT.INDEPENDENT_ALL)
 		{
 			groupMask = 0;
-			int num3 = 0;
-			DevOutput[] port = this.Port;
-			int num4 = port.Length;
-			if (0 < num4)
+			foreach (DevOutput port in this.Port)
 			{
-				do
-				{
-					groupMask |= port[num3].Mask;
-					num3++;
-				}
-				while (num3 < num4);
+				groupMask |= port.Mask;
 			}
 		}
 		else
 		{
 			groupMask = this.GroupMask;
 		}
-		DB_DEV_Config[] cfg2 = this.CurrentChannelConfig.cfg;
-		int num5 = 0;
-		if (0 < cfg2.Length)
+		foreach (DB_DEV_Config config in this.CurrentChannelConfig.cfg)
 		{
-			do
+			if (output == CDevConfig.OUTPUT.INDEPENDENT_ALL)
 			{
-				if (output == CDevConfig.OUTPUT.INDEPENDENT_ALL)
+				int group = config.Group;
+				foreach (DevOutput port in this.Port)
 				{
-					DevOutput[] port2 = this.Port;
-					if (0 < port2.Length)
+					// Each channel is moved onto the first port whose mask overlaps its
+					// current group.
+					if ((port.Mask & group) != 0)
 					{
-						DB_DEV_Config db_DEV_Config = cfg2[num5];
-						int group = db_DEV_Config.Group;
-						for (int num6 = 0; num6 < port2.Length; num6++)
-						{
-							// Each channel is moved onto the first port whose mask overlaps its
-							// current group.
-							if ((port2[num6].Mask & group) != 0)
-							{
-								db_DEV_Config.Group = port2[num6].Mask;
-								break;
-							}
-						}
+						config.Group = port.Mask;
+						break;
 					}
 				}
-				else if (output == CDevConfig.OUTPUT.SHARED)
-				{
-					DB_DEV_Config db_DEV_Config2 = cfg2[num5];
-					// A group of zero marks a channel with no group, and it is left unchanged.
-					if (db_DEV_Config2.Group != 0)
-					{
-						db_DEV_Config2.Group = groupMask;
-					}
-				}
-				num5++;
 			}
-			while (num5 < cfg2.Length);
+			else if (output == CDevConfig.OUTPUT.SHARED)
+			{
+				// A group of zero marks a channel with no group, and it is left unchanged.
+				if (config.Group != 0)
+				{
+					config.Group = groupMask;
+				}
+			}
 		}
 		// Must run last, because legacy support depends on the new mode and groups.
 		this.checkLegacyFlags();
@@ -861,26 +816,24 @@ public class CDevice
 	
 	public void setDlnb()
 	{
-		CDevConfig expr_05 = this.Config;
-		expr_05.Dlnb = !expr_05.Dlnb;
+		this.Config.Dlnb = !this.Config.Dlnb;
 	}
 
 	
 	public float signalLevel()
 	{
-		decimal d = default(decimal);
-		decimal num = d;
+		decimal level = 0m;
 		if (this.m_dacAttenuation != null)
 		{
-			num += this.m_dacAttenuation.Data;
+			level += this.m_dacAttenuation.Data;
 		}
 		if (this.m_pThreshold != null)
 		{
-			num += this.m_pThreshold.Data;
+			level += this.m_pThreshold.Data;
 		}
-		if (num != d)
+		if (level != 0m)
 		{
-			return (float)num;
+			return (float)level;
 		}
 		// Returns -26 when there are no data values, or when they add up to exactly zero.
 		return -26f;
@@ -906,43 +859,35 @@ public class CDevice
 	/// </summary>
 	protected virtual void checkConfig(DB_DEV_Config[] cfg, int index)
 	{
-		int num = 0;
+		int en50494 = 0;
 		for (int i = 0; i < index; i++)
 		{
-			DB_DEV_Config db_DEV_Config = cfg[i];
-			DB_DEV_Config db_DEV_Config2 = cfg[index];
-			if ((db_DEV_Config2.Group & db_DEV_Config.Group) != 0)
+			if ((cfg[index].Group & cfg[i].Group) != 0)
 			{
 				// Standard bit 2 marks EN50494 bands. A new EN50494 band gets an error when 8 or
 				// more earlier ones share its group.
-				if (((int)db_DEV_Config._Standard & 2) != 0)
+				if (((int)cfg[i]._Standard & 2) != 0)
 				{
-					num++;
-					if (((int)db_DEV_Config2._Standard & 2) != 0 && num >= 8)
+					en50494++;
+					if (((int)cfg[index]._Standard & 2) != 0 && en50494 >= 8)
 					{
 						cfg[index].Errors = "Too many User Band configured in EN50494";
 						return;
 					}
 				}
-				double num2 = decimal.ToDouble(cfg[index].Frequency - db_DEV_Config.Frequency);
-				if (num2 < 0.0)
-				{
-					num2 = -num2;
-				}
+				double gap = Math.Abs(decimal.ToDouble(cfg[index].Frequency - cfg[i].Frequency));
 				// The edge gap is the centre distance minus half of each bandwidth. For example,
 				// centres 1210 and 1280 with bandwidths 40 and 40 give 70 - 40 = 30, so there is
 				// no overlap.
-				num2 -= (cfg[i].Bandwidth + cfg[index].Bandwidth) * 0.5;
-				if (num2 < 0.0)
+				gap -= (cfg[i].Bandwidth + cfg[index].Bandwidth) * 0.5;
+				if (gap < 0.0)
 				{
-					int num3 = i + 1;
-					cfg[index].Errors = "Overlap with Channel " + num3.ToString();
+					cfg[index].Errors = "Overlap with Channel " + (i + 1);
 					return;
 				}
-				if (num2 < (double)this.UbGapMin)
+				if (gap < this.UbGapMin)
 				{
-					int num4 = i + 1;
-					cfg[index].Warnings = "Overlap with Channel " + num4.ToString();
+					cfg[index].Warnings = "Overlap with Channel " + (i + 1);
 					return;
 				}
 			}
@@ -956,33 +901,18 @@ public class CDevice
 		if (currentChannelConfig != null)
 		{
 			DB_DEV_Config[] cfg = currentChannelConfig.cfg;
-			int num;
-			if (config != null)
+			// A null config gives mask -1, which matches every group, so all available
+			// channels are checked again.
+			int group = config != null ? config.Group : -1;
+			for (int i = 0; i < cfg.Length; i++)
 			{
-				num = config.Group;
-			}
-			else
-			{
-				// A null config gives mask -1, which matches every group, so all available
-				// channels are checked again.
-				num = -1;
-			}
-			int num2 = 0;
-			if (0 < cfg.Length)
-			{
-				do
+				if (cfg[i].Available && (cfg[i].Group & group) != 0)
 				{
-					DB_DEV_Config db_DEV_Config = cfg[num2];
-					if (db_DEV_Config.Available && (db_DEV_Config.Group & num) != 0)
-					{
-						// Clears earlier results first, because checkConfig only ever sets them.
-						db_DEV_Config.Warnings = null;
-						cfg[num2].Errors = null;
-						this.checkConfig(cfg, num2);
-					}
-					num2++;
+					// Clears earlier results first, because checkConfig only ever sets them.
+					cfg[i].Warnings = null;
+					cfg[i].Errors = null;
+					this.checkConfig(cfg, i);
 				}
-				while (num2 < cfg.Length);
 			}
 			this.checkLegacyFlags();
 		}
@@ -1010,8 +940,7 @@ public class CDevice
 	{
 		// Compares everything above the low byte; a difference means the running configuration is
 		// only partly supported.
-		uint num = this.RuntimeCfg >> 8;
-		return this.m_cfg >> 8 != num;
+		return this.m_cfg >> 8 != this.RuntimeCfg >> 8;
 	}
 
 	
@@ -1085,27 +1014,26 @@ public class CDevice
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public bool supportLegacyAtStartup(int outputIndex)
 	{
-		int num = this.m_legacyMask;
-		if (num > 0)
+		if (this.m_legacyMask > 0)
 		{
 			DevOutput[] port = this.Port;
 			if (outputIndex < port.Length)
 			{
-				uint num2 = (uint)(port[outputIndex].Mask & num);
-				if (num2 != 0U)
+				uint legacyBits = (uint)(port[outputIndex].Mask & this.m_legacyMask);
+				if (legacyBits != 0U)
 				{
 					CDevChannel channel = this.Channel;
 					if (channel != null)
 					{
 						CDevChannel.Config align = channel.Align;
-						if (align != null && align.getItemsCount(num2) > 0)
+						if (align != null && align.getItemsCount(legacyBits) > 0)
 						{
 							// Legacy at startup is allowed only when the port's legacy bits have
 							// no align or fixed items.
 							return false;
 						}
 						CDevChannel.Config @fixed = this.Channel.Fixed;
-						if (@fixed != null && @fixed.getItemsCount(num2) > 0)
+						if (@fixed != null && @fixed.getItemsCount(legacyBits) > 0)
 						{
 							return false;
 						}
@@ -1202,7 +1130,7 @@ public class CDevice
 	private uint m_runtimeCfg;
 
 	
-	private int m_maskContest;
+	private int m_maskDiseqc;
 
 	
 	private int m_maskOutput;
