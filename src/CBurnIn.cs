@@ -165,30 +165,23 @@ public class CBurnIn
         /// </summary>
         public bool add(byte[] data)
         {
-            int rebootBitfield = m_size;
-            // num is the byte total after the copy; CByteArray.Copy is taken to return the number
+            // size is the byte total after the copy; CByteArray.Copy is taken to return the number
             // of bytes copied.
-            int num = CByteArray.Copy(data, m_data, m_size) + rebootBitfield;
-            int num2 = rebootBitfield >> 1;
-            int num3 = num >> 1;
-            if (num2 < num3)
+            int size = CByteArray.Copy(data, m_data, m_size) + m_size;
+            for (int sample = m_size >> 1; sample < size >> 1; sample++)
             {
-                do
+                if (Module1.peek_word(m_data, sample) == 0xFFFF)
                 {
-                    if (Module1.peek_word(m_data, num2) == 65535)
-                    {
-                        // BAD sample - end copy here
-                        m_size = num2 << 1;
-                        return false;
-                    }
-                    sbyte b = (sbyte)m_data[num2 << 1];
-                    if (b > m_Tmax) m_Tmax = b;
-                    if (b < m_Tmin) m_Tmin = b;
-                    num2++;
-                } while (num2 < num3);
+                    // BAD sample - end copy here
+                    m_size = sample << 1;
+                    return false;
+                }
+                sbyte b = (sbyte)m_data[sample << 1];
+                if (b > m_Tmax) m_Tmax = b;
+                if (b < m_Tmin) m_Tmin = b;
             }
 
-            m_size = num;
+            m_size = size;
             return true;
         }
 
@@ -208,20 +201,15 @@ public class CBurnIn
             {
                 // The result is 8 minus the set bits of the second byte; for example 0xFB (7 bits
                 // set) gives 1.
-                uint num = m_data[(index * 2) + 1];
-                int num2 = 0;
-                if (num != 0u)
+                int set = 0;
+                for (uint bits = m_data[(index * 2) + 1]; bits != 0u; bits >>= 1)
                 {
-                    do
-                    {
-                        num2 += (int)(num & 0x01);
-                        num >>= 1;
-                    } while (num != 0u);
+                    set += (int)(bits & 0x01);
                 }
 
                 const int nbOfInverters = 8;
 
-                return (byte)(nbOfInverters - num2);
+                return (byte)(nbOfInverters - set);
             }
         }
     }

@@ -35,18 +35,17 @@ public class CLongTermLog
     /// </summary>
     public bool setFullDB(byte[] db)
     {
-        int num = db.Length;
-        if (num < 12)
+        if (db.Length < 12)
         {
             return false;
         }
         // Everything after the 8-byte header is treated as sample data; a trailing odd byte is
         // kept but never read as a sample.
-        int num2 = num - 8;
+        int length = db.Length - 8;
         m_header = new Header(db);
-        m_samples = new Samples(num2);
-        byte[] array = new byte[num2];
-        Array.ConstrainedCopy(db, 8, array, 0, num2);
+        m_samples = new Samples(length);
+        byte[] array = new byte[length];
+        Array.ConstrainedCopy(db, 8, array, 0, length);
         m_samples.add(array);
         return true;
     }
@@ -129,30 +128,23 @@ public class CLongTermLog
 
         public bool add(byte[] data)
         {
-            int rebootBitfield = m_size;
-            int num = CByteArray.Copy(data, m_data, m_size) + rebootBitfield;
-            int num2 = rebootBitfield >> 1;
-            int num3 = num >> 1;
-            if (num2 < num3)
+            int size = CByteArray.Copy(data, m_data, m_size) + m_size;
+            for (int sample = m_size >> 1; sample < size >> 1; sample++)
             {
-                do
+                // A 0xFFFF word marks a bad sample: m_size is cut back to it, false is
+                // returned, and the samples after it are not scanned.
+                if (Module1.peek_word(m_data, sample) == 0xFFFF)
                 {
-                    // A 0xFFFF word marks a bad sample: m_size is cut back to it, false is
-                    // returned, and the samples after it are not scanned.
-                    if (Module1.peek_word(m_data, num2) == 65535)
-                    {
-                        // BAD sample - end copy here
-                        m_size = num2 << 1;
-                        return false;
-                    }
-                    sbyte b = Temperature(num2);
-                    if (b > m_Tmax) m_Tmax = b;
-                    if (b < m_Tmin) m_Tmin = b;
-                    num2++;
-                } while (num2 < num3);
+                    // BAD sample - end copy here
+                    m_size = sample << 1;
+                    return false;
+                }
+                sbyte b = Temperature(sample);
+                if (b > m_Tmax) m_Tmax = b;
+                if (b < m_Tmin) m_Tmin = b;
             }
 
-            m_size = num;
+            m_size = size;
             return true;
         }
 
@@ -169,12 +161,9 @@ public class CLongTermLog
 
         public byte Channelizers(int index)
         {
-            int num = index * 2;
-            byte[] data = m_data;
-
             // Channelizers is 5 bits: the low bit of the first byte above the high nibble of the
             // second byte.
-            return (byte)(((data[num + 1] >> 4) | (data[num] << 4)) & 0x1F);
+            return (byte)(((m_data[index * 2 + 1] >> 4) | (m_data[index * 2] << 4)) & 0x1F);
         }
 
         [IndexerName("Reboot")]
@@ -183,20 +172,15 @@ public class CLongTermLog
             get
             {
                 // Only the low nibble is used: 4 minus the set bits, so 0x0E gives 1.
-                uint num = (uint)(m_data[(index * 2) + 1] & 0x0F);
-                int num2 = 0;
-                if (num != 0u)
+                int set = 0;
+                for (uint bits = (uint)(m_data[(index * 2) + 1] & 0x0F); bits != 0u; bits >>= 1)
                 {
-                    do
-                    {
-                        num2 += (int)(num & 0x01);
-                        num >>= 1;
-                    } while (num != 0u);
+                    set += (int)(bits & 0x01);
                 }
 
                 const int nbOfMonitors = 4;
 
-                return (byte)(nbOfMonitors - num2);
+                return (byte)(nbOfMonitors - set);
             }
         }
     }

@@ -71,9 +71,8 @@ public class CSpectrum
 				// This spreads Start to Stop linearly over Size points. Integer division rounds
 				// down, and a Size of 1 divides by zero. For example Start 950, Stop 2150 and Size
 				// 5 give 950, 1250, 1550 and so on.
-				var num5 = (m_samples.Stop - m_samples.Start) * i / (size - 1);
-				var num2 = m_samples.Start + num5;
-				result = result + $"{num2}\t{m_samples.RawData(i)}\n";
+				var frequency = m_samples.Start + (m_samples.Stop - m_samples.Start) * i / (size - 1);
+				result = result + $"{frequency}\t{m_samples.RawData(i)}\n";
 			}
 			return result;
 		}
@@ -176,32 +175,14 @@ public class CSpectrum
 
         public bool add(byte[] data)
         {
-            int rawDataFirst = m_size;
-            int num2 = CByteArray.Copy(data, m_data, m_size) + rawDataFirst;
-            int num = rawDataFirst;
-            if (num < num2)
+            int size = CByteArray.Copy(data, m_data, m_size) + m_size;
+            for (int i = m_size; i < size; i++)
             {
-                byte[] data2 = m_data;
-                int num4 = m_max;
-                int num5 = m_min;
-                do
-                {
-                    int num3 = data2[num];
-                    if (num3 > num4)
-                    {
-                        num4 = num3;
-                        m_max = num3;
-                    }
-                    if (num3 < num5)
-                    {
-                        num5 = num3;
-                        m_min = num3;
-                    }
-                    num++;
-                } while (num < num2);
+                if (m_data[i] > m_max) m_max = m_data[i];
+                if (m_data[i] < m_min) m_min = m_data[i];
             }
 
-            m_size = num2;
+            m_size = size;
             return true;
         }
 
@@ -216,9 +197,8 @@ public class CSpectrum
                 for (int i = 0; i < m_size; i++)
                 {
                     m_data[i] = (byte)(m_data[i] + data[i]);
-                    int num = m_data[i];
-                    if (num > m_max) m_max = num;
-                    if (num < m_min) m_min = num;
+                    if (m_data[i] > m_max) m_max = m_data[i];
+                    if (m_data[i] < m_min) m_min = m_data[i];
                 }
                 return true;
             }
