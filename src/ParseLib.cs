@@ -6,19 +6,11 @@ public class CSerialize
 {
   public static byte[] serialize (uint @in)
   {
-    byte[] numArray = new byte[4];
-    int index = 0;
-    int num1 = 0;
-    do
-    {
-      // Stores the value least significant byte first, so 0x12345678 becomes 78 56 34 12. The cast
-      // to int keeps the low bits of each shift unchanged.
-      numArray[index] = (byte) ((int) @in >> num1);
-      ++index;
-      num1 += 8;
-    }
-    while (num1 < 32);
-    return numArray;
+    byte[] bytes = new byte[4];
+    // Stores the value least significant byte first, so 0x12345678 becomes 78 56 34 12.
+    for (int index = 0; index < 4; ++index)
+      bytes[index] = (byte) (@in >> (8 * index));
+    return bytes;
   }
 
   /// <summary>
@@ -27,42 +19,25 @@ public class CSerialize
   /// </summary>
   public static byte[] serialize (string @string)
   {
-    int index = 0;
-    byte[] numArray = new byte[@string.Length];
-    if (0 < @string.Length)
-    {
-      do
-      {
-        byte ch = (byte) @string[index];
-        numArray[index] = ch;
-        ++index;
-      }
-      while (index < @string.Length);
-    }
-    return numArray;
+    byte[] bytes = new byte[@string.Length];
+    for (int index = 0; index < @string.Length; ++index)
+      bytes[index] = (byte) @string[index];
+    return bytes;
   }
 
   public static int[] serialize (byte[] @in)
   {
     // Only whole groups of four bytes are used, so trailing bytes beyond a multiple of four are
     // dropped and fewer than four bytes give an empty array.
-    int index1 = (int) @in.Length >> 2;
-    int[] numArray = new int[index1];
-    int index2 = 0;
-    if (0 < index1)
+    int[] words = new int[@in.Length >> 2];
+    for (int index = 0; index < words.Length; ++index)
     {
-      int index3 = 2;
-      do
-      {
-        // index3 points at the third byte of each group, so the word is built little endian from
-        // bytes index3-2 to index3+1. For example, 78 56 34 12 becomes 0x12345678.
-        numArray[index2] = (((int) @in[index3 + 1] << 8 | (int) @in[index3]) << 8 | (int) @in[index3 - 1]) << 8 | (int) @in[index3 - 2];
-        ++index2;
-        index3 += 4;
-      }
-      while (index2 < index1);
+      // Each word is built little endian from its group of four bytes. For example, 78 56 34 12
+      // becomes 0x12345678.
+      int first = 4 * index;
+      words[index] = @in[first + 3] << 24 | @in[first + 2] << 16 | @in[first + 1] << 8 | @in[first];
     }
-    return numArray;
+    return words;
   }
 
   /// <summary>
@@ -71,11 +46,7 @@ public class CSerialize
   /// </summary>
   public static int swap (int @in)
   {
-    byte num1 = (byte) @in;
-    byte num2 = (byte) ((uint) @in >> 8);
-    byte num3 = (byte) ((uint) @in >> 16);
-    byte num4 = (byte) (@in >> 24);
-    return (((int) num1 << 8 | (int) num2) << 8 | (int) num3) << 8 | (int) num4;
+    return (byte) @in << 24 | (byte) (@in >> 8) << 16 | (byte) (@in >> 16) << 8 | (byte) (@in >> 24);
   }
 
   /// <summary>
@@ -84,45 +55,18 @@ public class CSerialize
   /// </summary>
   public unsafe static int[] swap (int* @in, int length)
   {
-    int[] numArray = new int[length];
-    int index1 = 0;
-    if (0 < length)
-    {
-      do
-      {
-        int num1 = @in[index1];
-        byte num2 = (byte) num1;
-        byte num3 = (byte) ((uint) num1 >> 8);
-        byte num4 = (byte) ((uint) num1 >> 16);
-        byte num5 = (byte) (num1 >> 24);
-        numArray[index1] = (((int) num2 << 8 | (int) num3) << 8 | (int) num4) << 8 | (int) num5;
-        ++index1;
-      }
-      while (index1 < length);
-    }
-    return numArray;
+    int[] words = new int[length];
+    for (int index = 0; index < length; ++index)
+      words[index] = swap (@in[index]);
+    return words;
   }
 
   public static int[] swap (int[] @in)
   {
-    int length = @in.Length;
-    int[] numArray = new int[length];
-    int index1 = 0;
-    if (0 < length)
-    {
-      do
-      {
-        int num1 = @in[index1];
-        byte num2 = (byte) num1;
-        byte num3 = (byte) ((uint) num1 >> 8);
-        byte num4 = (byte) ((uint) num1 >> 16);
-        byte num5 = (byte) (num1 >> 24);
-        numArray[index1] = (((int) num2 << 8 | (int) num3) << 8 | (int) num4) << 8 | (int) num5;
-        ++index1;
-      }
-      while (index1 < @in.Length);
-    }
-    return numArray;
+    int[] words = new int[@in.Length];
+    for (int index = 0; index < @in.Length; ++index)
+      words[index] = swap (@in[index]);
+    return words;
   }
 }
 
