@@ -10,14 +10,14 @@ public class CDbMapFile : CTxtFile
 
     public CDbMapFile(string fileName) : base(fileName)
     {
-        bool flag = false;
+        bool done = false;
         try
         {
             // A missing file gives an empty map.
             m_map = new Dictionary<uint, string>();
             if (m_sr == null)
             {
-                flag = true;
+                done = true;
             }
             else
             {
@@ -32,28 +32,22 @@ public class CDbMapFile : CTxtFile
                             break;
                         else
                         {
-                            int index1 = 0;
-                            if (0 < strArray.Length)
+                            for (int index = 0; index < strArray.Length; ++index)
                             {
-                                do
-                                {
-                                    strArray[index1] = strArray[index1].Trim();
-                                    ++index1;
-                                }
-                                while (index1 < strArray.Length);
+                                strArray[index] = strArray[index].Trim();
                             }
                             if (strArray.Length == 2)
                             {
                                 string[] source = strArray[0].Split(',');
-                                uint num1 = 0U;
+                                uint key = 0U;
                                 // The two numbers are the bytes of the 16-bit key.
                                 byte result1;
                                 byte result2;
                                 if (source.Length == 2 && byte.TryParse(source[0], out result1) && byte.TryParse(source[1], out result2))
-                                    num1 = (uint)result1 << 8 | result2;
+                                    key = (uint)result1 << 8 | result2;
                                 // A left side that doesn't parse stores under key 0. A repeated
                                 // key keeps the last line's text, with surrounding quotes removed.
-                                m_map[num1] = strArray[1].Trim('"');
+                                m_map[key] = strArray[1].Trim('"');
                             }
                         }
                     }
@@ -61,12 +55,12 @@ public class CDbMapFile : CTxtFile
                 }
                 // The map is fully loaded here, so the text reader is closed and never reused.
                 m_sr.Close();
-                flag = true;
+                done = true;
             }
         }
         finally
         {
-            if (!flag)
+            if (!done)
                 base.Dispose(true);
         }
     }
