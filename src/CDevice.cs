@@ -802,15 +802,13 @@ public class CDevice
 	
 	public void setLegacy()
 	{
-		CDevConfig expr_05 = this.Config;
-		expr_05.Legacy = !expr_05.Legacy;
+		this.Config.Legacy = !this.Config.Legacy;
 	}
 
 	
 	public void setRemap()
 	{
-		CDevConfig expr_05 = this.Config;
-		expr_05.Remap = !expr_05.Remap;
+		this.Config.Remap = !this.Config.Remap;
 	}
 
 	
@@ -1085,12 +1083,11 @@ public class CDevice
 		if (this.Config != null)
 		{
 			this.Config.SupportLegacy = this.supportLegacyAtStartup();
-			CDevConfig expr_1F = this.Config;
 			// Legacy is cleared whenever it is no longer supported, so the flag can't stay on by
 			// itself.
-			if (!expr_1F.SupportLegacy)
+			if (!this.Config.SupportLegacy)
 			{
-				expr_1F.Legacy = false;
+				this.Config.Legacy = false;
 			}
 		}
 	}

@@ -237,19 +237,18 @@ public class Agc : System.Windows.Forms.Form
 	}
 
 	[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-	protected override void Dispose([System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0 )
+	protected override void Dispose([System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing )
 	{
-		bool flag = A_0;
 		try
 		{
-			if (flag)
+			if (disposing)
 			{
 				this.ReleaseComponents();
 			}
 		}
 		finally
 		{
-			base.Dispose( A_0 );
+			base.Dispose( disposing );
 		}
 	}
 }

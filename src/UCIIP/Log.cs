@@ -113,7 +113,7 @@ namespace UCIIP
    }
   }
   #region Destructor
-  private new void Dispose()
+  private void DisposeComponents()
   {
    Destructor();
    if(components != null)
@@ -145,14 +145,14 @@ namespace UCIIP
   }
 
   [HandleProcessCorruptedStateExceptions]
-  protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+  protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
   {
    // The finally block makes sure the base form is disposed even when the local cleanup throws.
-   if (A_0)
+   if (disposing)
    {
     try
     {
-     Dispose();
+     DisposeComponents();
     }
     finally
     {

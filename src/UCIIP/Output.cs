@@ -57,10 +57,9 @@ namespace UCIIP
   }
   #region Destructor
   /// <summary>
-  /// Hides Form.Dispose(). It is reached only through Dispose(bool), which frees the designer
-  /// components.
+  /// Reached only through Dispose(bool), which frees the designer components.
   /// </summary>
-  private new void Dispose()
+  private void DisposeComponents()
   {
    Destructor();
    if(components != null)
@@ -367,14 +366,14 @@ namespace UCIIP
   }
   #endregion
   [HandleProcessCorruptedStateExceptions]
-  protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+  protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
   {
    // The finally block makes sure the base form is disposed even when the local cleanup throws.
-   if (A_0)
+   if (disposing)
    {
     try
     {
-     Dispose();
+     DisposeComponents();
     }
     finally
     {
