@@ -15,7 +15,7 @@ using System.Runtime.InteropServices;
             {
                 // Frames whose high nibble is 4 are tried as DLNB frames. If none matches, the
                 // checks continue with the other families.
-                if ((int)(byte)((uint)data[0] & 240U) == 64)
+                if ((data[0] & 0xF0) == 0x40)
                 {
                     CFilter cDlnb;
                     if ((cDlnb = CFrameDlnbCfgRequest.fromArray(data)) != null)
@@ -28,7 +28,7 @@ using System.Runtime.InteropServices;
                 byte command = data[0];
                 // A first byte of 127 selects the nonvolatile-memory frames. Within this group the
                 // enter parsers are tried before write, read and confirm.
-                if (command == 127)
+                if (command == 0x7F)
                 {
                     if ((file = CNvramEnterPersoWo.fromArray(data)) != null)
                         return file;
@@ -88,7 +88,7 @@ using System.Runtime.InteropServices;
 					if ((file = CFrameChannelChangeIIPin.fromArray(data)) != null)
 						return file;
 				}
-                if ((int)(byte)((uint)data[0] & 240U) == 160)
+                if ((data[0] & 0xF0) == 0xA0)
                 {
                     if ((file = CNvramCodeRelocate.fromArray(data)) != null)
                         return file;
@@ -113,7 +113,7 @@ using System.Runtime.InteropServices;
                             return file;
                     }
                 }
-                if ((int)(byte)((uint)data[0] & 240U) == 176)
+                if ((data[0] & 0xF0) == 0xB0)
                 {
                     if ((file = CFrameGetSwVersion.fromArray(data)) != null)
                         return file;
@@ -122,7 +122,7 @@ using System.Runtime.InteropServices;
 					if ((file = CFrameDaisyChainConfig.fromArray(data)) != null)
 						return file;
 				}
-                if ((int)(byte)((uint)data[0] & 240U) == 224)
+                if ((data[0] & 0xF0) == 0xE0)
                 {
                     if ((file = CFramePowerOffI.fromArray(data)) != null)
                         return file;
