@@ -177,26 +177,20 @@ public class CTabDevOut
 
 		// Bit 0 drives the standard, EN50494 and EN50607/remap columns; remapCol picks between
 		// EN50607 and remap, so those two are never both visible here.
-		bool isStdVisible = (config.flag & 1) != 0;
-		grid.standard.Visible = isStdVisible;
+		bool standard = ((int)config.flag & CDevChannel.Config.FLAG_STANDARD) != 0;
+		grid.standard.Visible = standard;
+		grid.en50494.Visible = standard;
+		grid.en50607.Visible = standard && !remapCol;
+		grid.remap.Visible = standard && remapCol;
 
-		bool en50494 = (config.flag & 1) != 0;
-		grid.en50494.Visible = en50494;
-
-		bool en50607 = (config.flag & 1) != 0 && !remapCol;
-		grid.en50607.Visible = en50607;
-
-		bool remapVisi = (config.flag & 1) != 0 && remapCol;
-		grid.remap.Visible = remapVisi;
-
-		bool bFreqInfoVis = (config.flag & (1<<1)) != 0;
-		bool bTransInfoVis = (config.flag & (1<<4)) != 0;
-		bool bPosiInfoVis = (config.flag & 32) != 0;
-		bool bPoltInfoVis = (config.flag & (1<<6)) != 0;
-		bool bBwInfoVis = (config.flag & (1<<2)) != 0;
+		bool bFreqInfoVis = ((int)config.flag & CDevChannel.Config.FLAG_FREQ) != 0;
+		bool bTransInfoVis = ((int)config.flag & CDevChannel.Config.FLAG_TRANSPONDER) != 0;
+		bool bPosiInfoVis = ((int)config.flag & CDevChannel.Config.FLAG_POSITION) != 0;
+		bool bPoltInfoVis = ((int)config.flag & CDevChannel.Config.FLAG_POLARIZATION) != 0;
+		bool bBwInfoVis = ((int)config.flag & CDevChannel.Config.FLAG_BW) != 0;
 		bool bPowrInfoVis = ((int)config.flag & CDevChannel.Config.FLAG_POWER) != 0;
-		bool bAgcInfoVis = (config.flag & 256) != 0;
-		bool bPinInfoVis = (config.flag & (1<<3)) != 0;
+		bool bAgcInfoVis = ((int)config.flag & CDevChannel.Config.FLAG_AGC) != 0;
+		bool bPinInfoVis = ((int)config.flag & CDevChannel.Config.FLAG_PIN) != 0;
 		
 
 		grid.frequency.Visible = bFreqInfoVis;
