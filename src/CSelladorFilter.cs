@@ -277,12 +277,7 @@ internal class CNvramCodeRelocate : CCrcFrame
         }
         set
         {
-            byte[] tmp = new byte[4];
-            tmp[0] = (byte)(value >> 24);
-            tmp[1] = (byte)(value >> 16);
-            tmp[2] = (byte)(value >> 8);
-            tmp[3] = (byte)(value >> 0);
-            this.setDataBuffer(tmp);
+            this.setDataBuffer(new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value });
         }
     }
 }
@@ -574,7 +569,7 @@ public class CFrameGetSwVersion : CCrcFrame
 
     protected override int check_answer(byte[] answer)
     {
-        int ret = (int)base.check_answer(answer);
+        int ret = base.check_answer(answer);
         // The version is cleared first so that a failed reply does not leave an earlier version on
         // display.
         m_version = null;
@@ -620,7 +615,7 @@ public class CFrameGetCustSerial1 : CCrcFrame
 
     protected override int check_answer(byte[] answer)
     {
-        int ret = (int)base.check_answer(answer);
+        int ret = base.check_answer(answer);
         byte[] data = null;
         if (ret == 0)
         {
@@ -664,7 +659,7 @@ public class CFrameGetCustSerial2 : CCrcFrame
 
     protected override int check_answer(byte[] answer)
     {
-        int ret = (int)base.check_answer(answer);
+        int ret = base.check_answer(answer);
         byte[] data = null;
         if (ret == 0)
         {
@@ -1043,7 +1038,7 @@ public class CNvramBurnInStatus : CCrcFrame
         setStatus(0x00);
         m_reboot = 0;
         m_time = 0;
-        int ret = (int)base.check_answer(answer);
+        int ret = base.check_answer(answer);
         if (ret == 0)
         {
             this.setStatus(answer[2]);
@@ -1058,14 +1053,9 @@ public class CNvramBurnInStatus : CCrcFrame
     protected void setStatus(byte status)
     {
         // Status bit 0 means set, bit 1 means completed and bit 2 means failed.
-        bool set = ((status & 0x01) != 0x00);
-        m_set = set;
-
-        bool completed = (((byte)(status & 0x02) >> 1) != 0x00);
-        m_completed = completed;
-
-        bool failed = (((byte)(status & 0x04) >> 2) != 0x00);
-        m_failed = failed;
+        m_set = (status & 0x01) != 0;
+        m_completed = (status & 0x02) != 0;
+        m_failed = (status & 0x04) != 0;
     }
 }
 
@@ -1131,7 +1121,7 @@ public class CNvramLtlStatus : CCrcFrame
         // range instead of plausible readings.
         m_Tmin = TEMPERATURE_MAX;
         m_Tmax = TEMPERATURE_MIN;
-        int ret = (int)base.check_answer(answer);
+        int ret = base.check_answer(answer);
         if (ret == 0)
         {
             // The reboot count and hours are 24-bit big-endian values.
@@ -1207,7 +1197,7 @@ public class CFrameFriendlyName : CCrcFrame
 
     protected override int check_answer(byte[] answer)
     {
-        int ret = (int)base.check_answer(answer);
+        int ret = base.check_answer(answer);
         byte[] data = null;
         if (ret == 0)
         {
@@ -1257,7 +1247,7 @@ public class CFrameDaisyChainDiscover : CCrcFrame
 
     protected override int check_answer(byte[] answer)
     {
-        int ret = (int)base.check_answer(answer);
+        int ret = base.check_answer(answer);
         if (ret == 0)
         {
             // The device count is taken from the first payload byte and is updated only on a
