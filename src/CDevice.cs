@@ -18,7 +18,6 @@ public class CDevice
 
 		void ToLnbFile(CDevice device, string filename);
 
-		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		bool compare(CDevice device, int[] refDB);
 
 		CRequest ToDsq(CDevice device, string name);
@@ -550,7 +549,6 @@ public class CDevice
 	
 	public bool Errors
 	{
-		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		get
 		{
 			CDevChannel.Config currentChannelConfig = this.CurrentChannelConfig;
@@ -572,7 +570,6 @@ public class CDevice
 	
 	public bool Warnings
 	{
-		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		get
 		{
 			CDevChannel.Config currentChannelConfig = this.CurrentChannelConfig;
@@ -917,7 +914,6 @@ public class CDevice
 	}
 
 	
-	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public bool dfltConfig()
 	{
 		int[] bdRef = this.RefDB;
@@ -925,7 +921,6 @@ public class CDevice
 	}
 
 	
-	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public bool possibleUpdate()
 	{
 		// An update is possible when the production configuration is newer than the one running.
@@ -933,7 +928,6 @@ public class CDevice
 	}
 
 	
-	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public bool isPartialSupported()
 	{
 		// Compares everything above the low byte; a difference means the running configuration is
@@ -996,7 +990,6 @@ public class CDevice
 	}
 
 	
-	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public virtual bool supportLZ()
 	{
 		return false;
@@ -1009,7 +1002,6 @@ public class CDevice
 	}
 
 	
-	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public bool supportLegacyAtStartup(int outputIndex)
 	{
 		if (this.m_legacyMask > 0)
@@ -1044,7 +1036,6 @@ public class CDevice
 	}
 
 	
-	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	public bool supportLegacyAtStartup()
 	{
 		if (this.m_legacyMask > 0)

@@ -114,7 +114,6 @@ public class CFilter
     /// </summary>
     private Dictionary<OS, UInt32> m_support;           /// A dictionary of the OS recognized and the version of the firmware from whom, a filter is supported. =0 -> no get_version of firmware. >0 -> min_version of firmware
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool probe(byte[] data, int match, uint flag)
     {
         var len = data.Length;
@@ -188,7 +187,6 @@ public class CFilter
     }
 
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public static bool Feature(OS os, byte[] firmware, uint version)
     {
         uint realVersion = 0x00000000;
@@ -210,7 +208,6 @@ public class CFilter
         return realVersion >= version;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public static bool Feature(OS os, byte[] firmware, CFilter filter)
     {
         // An OS without an entry in Support, or a null filter, is reported as unsupported.
@@ -261,14 +258,12 @@ public class CFilter
 
     public CFilter() { }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public virtual unsafe bool getOffset(Int32* offset)
     {
         *offset = 0;
         return false;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool getWriteData(List<byte> data)
     {
         return false;
@@ -320,7 +315,6 @@ public class CFilter
         }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected bool compare(byte[] data, int size)
     {
         if (data != null)
@@ -338,7 +332,6 @@ public class CFilter
         return false;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected bool compare(byte[] data)
     {
         return compare(data, m_frame.send.Length);

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Runtime.InteropServices;
 
 public class CLornerexResetDBExt : CLornerexResetDB
 {
@@ -33,7 +32,6 @@ public class CLornerexResetDBExt : CLornerexResetDB
     [Category("Extra properties")]
     public bool Clone
     {
-        [param: MarshalAs(UnmanagedType.U1)]
         set
         {
             m_frame.send[4] &= 0x7f;
@@ -41,7 +39,6 @@ public class CLornerexResetDBExt : CLornerexResetDB
             m_frame.send[4] |= (byte)((value) ? 0 : 128);
             updateCrc();
         }
-        [return: MarshalAs(UnmanagedType.U1)]
         get
         {
             return (byte)((m_frame.send[4] ^ 0x80) >> 7) != 0;

@@ -37,7 +37,6 @@ public partial class CMicroChip
     return m_api != null;
   }
 
-  [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool init ()
   {
     close ();
@@ -149,7 +148,6 @@ public partial class CMicroChip
   }
 
   /// <summary>Sends a programmer command.</summary>
-  [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool command (params byte[] command)
   {
     byte[] data = packet (command);

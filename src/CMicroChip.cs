@@ -2,7 +2,6 @@ using MpUsbApi;
 using System;
 using System.Diagnostics;
 using System.Threading;
-using System.Runtime.InteropServices;
 
 public partial class CMicroChip : IDisposable
 {
@@ -55,7 +54,6 @@ public partial class CMicroChip : IDisposable
     return programmerInfo;
   }
 
-  [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool isOpen ()
   {
     // The device counts as open only when a write handle exists and at least one device was
@@ -63,7 +61,7 @@ public partial class CMicroChip : IDisposable
     return m_writeHandle != null && m_count > 0U;
   }
 
-  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool disposing)
+  protected virtual void Dispose (bool disposing)
   {
     if (disposing)
     {
@@ -129,13 +127,12 @@ public partial class CPic : IDisposable
   {
   }
 
-  [return: MarshalAs (UnmanagedType.U1)]
   public bool initDriver ()
   {
     return m_driver.init ();
   }
 
-  public void closeDriver ([MarshalAs (UnmanagedType.U1)] bool full)
+  public void closeDriver (bool full)
   {
     m_driver.close ();
     if (!full)
@@ -176,7 +173,6 @@ public partial class CPic : IDisposable
 
   public bool DevicePowered
   {
-    [return: MarshalAs (UnmanagedType.U1)]
     get
     {
       var voltages = read_voltages ();
@@ -196,8 +192,7 @@ public partial class CPic : IDisposable
     }
   }
 
-  [return: MarshalAs (UnmanagedType.U1)]
-  public bool checkLNBPower ([MarshalAs (UnmanagedType.U1)] bool warning)
+  public bool checkLNBPower (bool warning)
   {
     var voltages = read_voltages ();
     // Supply voltage must be at least 10 V before the LNB rail is checked. A short or missing
@@ -301,7 +296,6 @@ public partial class CPic : IDisposable
     frame.timeout = 0U;
   }
 
-  [return: MarshalAs (UnmanagedType.U1)]
   public bool timing_set (int ms, uint gapTimeMs)
   {
     // m_timings holds the values to restore, and a second call replaces them with what is
@@ -425,7 +419,7 @@ public partial class CPic : IDisposable
     m_consoleMonitor.Release ();
   }
 
-  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool disposing)
+  protected virtual void Dispose (bool disposing)
   {
     if (disposing)
     {
@@ -448,7 +442,7 @@ public partial class CPic : IDisposable
     public CPic.BtnFunction btnFunction;
     public int autoStandbyMin;
 
-    public Status (CPic.CFG _voltage, [MarshalAs (UnmanagedType.U1)] bool _22kHz, [MarshalAs (UnmanagedType.U1)] bool _loop)
+    public Status (CPic.CFG _voltage, bool _22kHz, bool _loop)
     {
       btnFunction = CPic.BtnFunction.ON_THE_GO;
       autoStandbyMin = -2;
@@ -463,7 +457,7 @@ public partial class CPic : IDisposable
       voltages = (double[]) null;
     }
 
-    public Status ([MarshalAs (UnmanagedType.U1)] bool _18V, [MarshalAs (UnmanagedType.U1)] bool _22kHz, [MarshalAs (UnmanagedType.U1)] bool _loop, double[] _voltages)
+    public Status (bool _18V, bool _22kHz, bool _loop, double[] _voltages)
     {
       btnFunction = CPic.BtnFunction.ON_THE_GO;
       autoStandbyMin = -2;

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 public partial class CNodeIf : CNodeSequence
 {
@@ -8,7 +7,6 @@ public partial class CNodeIf : CNodeSequence
 
     public override bool Condition
     {
-        [return: MarshalAs(UnmanagedType.U1)]
         get
         {
             // One-shot: true at most once per run(), so the body executes at most once even if

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 
 public partial class CNodeRepeat : CNodeSequence
 {
@@ -10,7 +9,6 @@ public partial class CNodeRepeat : CNodeSequence
 
     public override bool Condition
     {
-        [return: MarshalAs(UnmanagedType.U1)]
         get
         {
             // Post-increment: the body runs exactly m_stop times, e.g. stop 3 gives true for 0, 1,

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 /// <summary>
 /// Base for block commands; the runner repeats or skips m_seq while Condition stays true.
@@ -32,7 +31,6 @@ public abstract class CNodeSequence : CNode
 
     public virtual bool Condition
     {
-        [return: MarshalAs(UnmanagedType.U1)]
         get { return false; }
     }
 
@@ -40,14 +38,12 @@ public abstract class CNodeSequence : CNode
 
     #region Methods
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected bool parse()
     {
         return checkOperation(1);
     }
 
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected bool evaluate()
     {
         // Any non-zero result counts as true.

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 public partial class CNodeWhile : CNodeSequence
 {
@@ -7,7 +6,6 @@ public partial class CNodeWhile : CNodeSequence
 
     public override bool Condition
     {
-        [return: MarshalAs(UnmanagedType.U1)]
         get
         {
             // Re-evaluated on every read, so the body must change a variable for the loop to end.

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 /// <summary>
 /// Commands of the programmer box. Every command travels as one packet C5 5A N command… CHK
@@ -79,7 +78,7 @@ public partial class CPic
   }
 
   /// <summary>Sends a CFG command; 0 on success. With timing, waits the programmer's gap after it.</summary>
-  public int send_cmd (CPic.CFG cfg, [MarshalAs (UnmanagedType.U1)] bool timing)
+  public int send_cmd (CPic.CFG cfg, bool timing)
   {
     if (cfg <= CFG.INVALID || cfg > CFG.CFG_SET_LNB_LOOP_OFF)
       return -1;
@@ -125,7 +124,6 @@ public partial class CPic
     return new uint[] { data[0], data[1], data[2], (uint) (data[3] | data[4] << 8), data[5] };
   }
 
-  [return: MarshalAs (UnmanagedType.U1)]
   public bool send_timings (uint[] timings)
   {
     if (timings == null || timings.Length != 5)
@@ -169,7 +167,6 @@ public partial class CPic
   }
 
   /// <summary>Round trip that returns once the programmer has carried out the commands before it.</summary>
-  [return: MarshalAs (UnmanagedType.U1)]
   public bool ping ()
   {
     return m_driver.query (CMD_PING) != null;
@@ -197,7 +194,6 @@ public partial class CPic
   }
 
   /// <summary>Makes the programmer jump to its bootloader and lets go of it.</summary>
-  [return: MarshalAs (UnmanagedType.U1)]
   public bool enterBootloader ()
   {
     bool sent = m_driver.command (CMD_BOOTLOADER);

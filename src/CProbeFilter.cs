@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 	public class CProbeFilter
 	{
@@ -8,7 +7,7 @@ using System.Runtime.InteropServices;
 		/// family, and within a family the first parser that accepts the data wins, so order
 		/// matters. Null or empty data returns null.
 		/// </summary>
-		public static CFilter find(byte[] data, [MarshalAs(UnmanagedType.U1)] bool withCustomFrame)
+		public static CFilter find(byte[] data, bool withCustomFrame)
         {
             CFilter file;
             if (data != null && data.Length != 0)

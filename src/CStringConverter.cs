@@ -6,7 +6,7 @@ public class CStringConverter {
 	/// <summary>
 	/// version must hold at least one byte; an empty array throws IndexOutOfRangeException.
 	/// </summary>
-	public static string firmware(byte[] version, [MarshalAs(UnmanagedType.U2)] char sep) {
+	public static string firmware(byte[] version, char sep) {
 		if(version == null) return "";
 		
 		// Convert version to string.
@@ -17,7 +17,7 @@ public class CStringConverter {
 		return result;
 	}
 	
-	public static string firmware(uint version, [MarshalAs(UnmanagedType.U2)] char sep) {
+	public static string firmware(uint version, char sep) {
 		// Initialize.
 		byte[] data = new byte[4];
 					
@@ -33,7 +33,7 @@ public class CStringConverter {
 	/// <summary>
 	/// For example, 0x0112 gives "1.18".
 	/// </summary>
-	public static string firmware(ushort version, [MarshalAs(UnmanagedType.U2)] char sep) {
+	public static string firmware(ushort version, char sep) {
 		// Initialize.
 		byte[] data = new byte[2];
 		

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using System.Runtime.InteropServices;
 
 
 public class CWorker
@@ -40,7 +39,6 @@ public class CWorker
         m_pic.stop();
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool Stopped() => m_stopped;
 
     public CIPC IPC => m_ipc;
@@ -686,7 +684,7 @@ public class CWorker
         }
     }
 
-    private void DEVICE_PROBE(CRequest req, [MarshalAs(UnmanagedType.U1)] bool full) => req.Probe = m_version.probe(m_pic, m_progress.Atom, full);
+    private void DEVICE_PROBE(CRequest req, bool full) => req.Probe = m_version.probe(m_pic, m_progress.Atom, full);
 
     private void DEVICE_LOAD(CRequest req) => req.Probe = m_version.load(m_pic, m_progress.Atom);
 

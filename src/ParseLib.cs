@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 
 public class CSerialize
 {
@@ -112,11 +111,11 @@ public class DLNB
   [System.ComponentModel.DisplayName ("Generate TS file")]
   public bool genTSFile
   {
-    [return: MarshalAs (UnmanagedType.U1)] get
+    get
     {
       return this.m_genTSFile;
     }
-    [param: MarshalAs (UnmanagedType.U1)] set
+    set
     {
       this.m_genTSFile = value;
     }
@@ -128,11 +127,11 @@ public class DLNB
   [System.ComponentModel.DisplayName ("Generate Raw file")]
   public bool genDLNFile
   {
-    [return: MarshalAs (UnmanagedType.U1)] get
+    get
     {
       return this.m_genDLNFile;
     }
-    [param: MarshalAs (UnmanagedType.U1)] set
+    set
     {
       this.m_genDLNFile = value;
     }
@@ -226,7 +225,6 @@ internal partial class ParseLib
     progressDelegate = new ProgressDelegate (onProgress);
   }
 
-  [return: MarshalAs (UnmanagedType.U1)]
   public unsafe bool openBootloader ()
   {
     // The handle from bootloaderHandle is passed straight to the bootloader calls, so all three methods act on
@@ -324,7 +322,7 @@ public class CLoader : IDisposable
   /// The temporary file is deleted only on an explicit Dispose. There is no finalizer, so an
   /// undisposed loader leaves the file behind.
   /// </summary>
-  protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool disposing)
+  protected virtual void Dispose (bool disposing)
   {
     if (disposing)
     {

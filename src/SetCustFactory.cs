@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.InteropServices;
 
 public class CFrameSetCustFactory1 : CCrcFrame
 {
@@ -16,7 +15,7 @@ public class CFrameSetCustFactory1 : CCrcFrame
     /// <summary>
     /// The flag argument only selects the version-2 command code; its value is never read.
     /// </summary>
-    public CFrameSetCustFactory1([MarshalAs(UnmanagedType.U1)] bool v2)
+    public CFrameSetCustFactory1(bool v2)
         : base("Set Customer Factory Version-2", 152, 16, 1)
     {
         Support[OS.LTE] = 11;

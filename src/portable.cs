@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 
 /**
  * Vereinfacht die Anzeige des Fortschritts mit Prozentwert und Balken
@@ -1038,7 +1037,7 @@ public class DB_DEV_Config
 
     public int rawAGC() { return this._AGC; }
 
-    public void setRawAgc(int a, [MarshalAs(UnmanagedType.U1)] bool bit20, [MarshalAs(UnmanagedType.U1)] bool thres)
+    public void setRawAgc(int a, bool bit20, bool thres)
     {
         this.m_AgcBit20 = bit20;
 
@@ -1056,10 +1055,8 @@ public class DB_DEV_Config
         this.m_AgcValid = false;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool AgcValid() { return this.m_AgcValid; }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool AgcBit20() { return this.m_AgcBit20; }
 }
 /*

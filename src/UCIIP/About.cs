@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 
 namespace UCIIP
@@ -45,7 +44,7 @@ namespace UCIIP
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool fDisposing)
+        protected override void Dispose(bool fDisposing)
         {
             // On the finalizer path only the base class is released; the managed components must
             // not be touched there.

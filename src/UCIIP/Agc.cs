@@ -237,7 +237,7 @@ public class Agc : System.Windows.Forms.Form
 	}
 
 	[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-	protected override void Dispose([System.Runtime.InteropServices.MarshalAs( System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing )
+	protected override void Dispose(bool disposing )
 	{
 		try
 		{

@@ -2,7 +2,6 @@ using System;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Drawing;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace UCIIP
@@ -76,7 +75,6 @@ namespace UCIIP
 			}
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public static bool ShowModalDialog(DLNB dlnb)
 		{
 			using (DLNBDlg dlnbDlg = new DLNBDlg())

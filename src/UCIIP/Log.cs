@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 using COMMON;
 
 namespace UCIIP
@@ -145,7 +144,7 @@ namespace UCIIP
   }
 
   [HandleProcessCorruptedStateExceptions]
-  protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+  protected override void Dispose(bool disposing)
   {
    // The finally block makes sure the base form is disposed even when the local cleanup throws.
    if (disposing)

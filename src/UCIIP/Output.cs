@@ -366,7 +366,7 @@ namespace UCIIP
   }
   #endregion
   [HandleProcessCorruptedStateExceptions]
-  protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+  protected override void Dispose(bool disposing)
   {
    // The finally block makes sure the base form is disposed even when the local cleanup throws.
    if (disposing)

@@ -187,7 +187,7 @@ namespace UCIIP
     /// <summary>
     /// Picks one of three layouts from mode; any mode not matched below hides the whole control.
     /// </summary>
-    public void setInputMode(byte mode, [MarshalAs(UnmanagedType.U1)] bool lnb)
+    public void setInputMode(byte mode, bool lnb)
     {
         if (lnb)
         {
@@ -248,7 +248,7 @@ namespace UCIIP
     #region Cleanup functions
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
