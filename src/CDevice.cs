@@ -1040,18 +1040,12 @@ public class CDevice
 	{
 		if (this.m_legacyMask > 0)
 		{
-			int outputIndex = 0;
-			if (0 < this.Port.Length)
+			for (int outputIndex = 0; outputIndex < this.Port.Length; outputIndex++)
 			{
-				do
+				if (this.supportLegacyAtStartup(outputIndex))
 				{
-					if (this.supportLegacyAtStartup(outputIndex))
-					{
-						return true;
-					}
-					outputIndex++;
+					return true;
 				}
-				while (outputIndex < this.Port.Length);
 			}
 		}
 		return false;
@@ -1093,18 +1087,12 @@ public class CDevice
 		this.Channel.Fixed.cfg = new DB_DEV_Config[count];
 		this.Channel.Dynamic.cfg = new DB_DEV_Config[count];
 		this.Channel.SatCR.cfg = new DB_DEV_Config[count];
-		int i = 0;
-		if (0 < count)
+		for (int i = 0; i < count; i++)
 		{
-			do
-			{
-				this.Channel.Align.cfg[i] = new DB_DEV_Config(i);
-				this.Channel.Fixed.cfg[i] = new DB_DEV_Config(i);
-				this.Channel.Dynamic.cfg[i] = new DB_DEV_Config(i);
-				this.Channel.SatCR.cfg[i] = new DB_DEV_Config(i);
-				i++;
-			}
-			while (i < count);
+			this.Channel.Align.cfg[i] = new DB_DEV_Config(i);
+			this.Channel.Fixed.cfg[i] = new DB_DEV_Config(i);
+			this.Channel.Dynamic.cfg[i] = new DB_DEV_Config(i);
+			this.Channel.SatCR.cfg[i] = new DB_DEV_Config(i);
 		}
 	}
 

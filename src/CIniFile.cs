@@ -21,17 +21,17 @@ public class CIniFile : CTxtFile
 
     public CIniFile(string fileName) : base(fileName)
     {
-        bool flag = false;
+        bool loaded = false;
         try
         {
             this.m_section = new Dictionary<string, Dictionary<string, string>>();
             FileStream fs = m_fs;
             if (fs != null)
                 m_sr = new StreamReader(fs);
-            string index1 = null;
+            string section = null;
             if (this.m_sr == null || this.m_sr.EndOfStream)
             {
-                flag = true;
+                loaded = true;
             }
             else
             {
@@ -42,49 +42,43 @@ public class CIniFile : CTxtFile
                     string[] strArray = CStringConverter.splitAssign(this.m_sr.ReadLine());
                     if (strArray == null)
                     {
-                        flag = true;
+                        loaded = true;
                         break;
                     }
                     else
                     {
-                        int index2 = 0;
-                        if (0 < strArray.Length)
+                        for (int index = 0; index < strArray.Length; ++index)
                         {
-                            do
-                            {
-                                strArray[index2] = strArray[index2].Trim();
-                                ++index2;
-                            }
-                            while (index2 < strArray.Length);
+                            strArray[index] = strArray[index].Trim();
                         }
                         // Only one token wrapped in brackets starts a section. An empty token
                         // would throw on [0].
                         if (strArray.Length == 1 && strArray[0][0] == '[' && strArray[0][strArray[0].Length - 1] == ']')
                         {
-                            index1 = strArray[0];
+                            section = strArray[0];
                             // Repeating a section header discards the keys collected under it so
                             // far.
-                            this.m_section[index1] = new Dictionary<string, string>();
+                            this.m_section[section] = new Dictionary<string, string>();
                         }
                         if (strArray.Length == 2)
                         {
-                            if (index1 == null)
+                            if (section == null)
                             {
-                                index1 = "[]";
-                                this.m_section[index1] = new Dictionary<string, string>();
+                                section = "[]";
+                                this.m_section[section] = new Dictionary<string, string>();
                             }
                             // A repeated key within a section keeps the last value.
-                            this.m_section[index1][strArray[0]] = strArray[1];
+                            this.m_section[section][strArray[0]] = strArray[1];
                         }
                     }
                 }
                 while (!this.m_sr.EndOfStream);
-                flag = true;
+                loaded = true;
             }
         }
         finally
         {
-            if (!flag)
+            if (!loaded)
                 base.Dispose(true);
         }
     }

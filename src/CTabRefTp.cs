@@ -121,7 +121,15 @@ public class CTabRefTp
 
         // Setting SelectedIndex to 0 raises onSelectedIndexChanged while the source is still
         // CONFIG, so updateInfo loads the first channel without writing it back.
-        m_data.channelizer.Items.Clear(); for (int i = 0; i < m_cfg.Length; ++i) { m_data.channelizer.Items.Add("Channelizer " + m_cfg[i].Channelizer); } if (0 < m_cfg.Length) { m_data.channelizer.SelectedIndex = 0; }
+        m_data.channelizer.Items.Clear();
+        for (int i = 0; i < m_cfg.Length; ++i)
+        {
+            m_data.channelizer.Items.Add("Channelizer " + m_cfg[i].Channelizer);
+        }
+        if (0 < m_cfg.Length)
+        {
+            m_data.channelizer.SelectedIndex = 0;
+        }
         m_tpEditor.setConfig(mode, config, gap);
         m_tpEditor.autoscaleX();
 

@@ -79,22 +79,13 @@ public class CWorker
             layout = CMemory.get_Layout(os)[Block.TYPE.BURNIN];
             CDeviceReader.Params args = new CDeviceReader.Params();
             args.BurnIn = req.BurnIn;
-            int index = 0;
-            if (0 < layout.Length)
+            for (int index = 0; index < layout.Length; ++index)
             {
-                int pos;
-                int len;
-                do
-                {
-                    // The length computed here is End - Begin + 1, an inclusive range. For
-                    // example, Begin 0x100 and End 0x1FF give 0x100, capped at 0xfa8 per block.
-                    pos = 1 - (int)layout[index].Begin;
-                    len = (int)layout[index].End + pos;
-                    len = Math.Min(len, 0xfa8);
-                    args.Progress = Module1.progressSlice(m_progress.Atom, index, layout.Length);
-                    CDeviceReader.BurnIn(m_pic, (int)layout[index].Begin, len, args);
-                    ++index;
-                } while (index < layout.Length);
+                // The length computed here is End - Begin + 1, an inclusive range. For
+                // example, Begin 0x100 and End 0x1FF give 0x100, capped at 0xfa8 per block.
+                int len = Math.Min((int)layout[index].End - (int)layout[index].Begin + 1, 0xfa8);
+                args.Progress = Module1.progressSlice(m_progress.Atom, index, layout.Length);
+                CDeviceReader.BurnIn(m_pic, (int)layout[index].Begin, len, args);
             }
         }
     }
@@ -117,32 +108,21 @@ public class CWorker
             // The device stays in programming mode for all blocks and leaves it once they are
             // done.
             m_pic.enterProgMode(4u);
-            args.Index = 0;
-            if (0 < layout.Length)
+            for (args.Index = 0; args.Index < layout.Length; args.Index++)
             {
-                int idx2;
-                int pos;
-                int len;
-                do
+                args.LTL[args.Index] = new CLongTermLog();
+                // Same inclusive length as burn-in (End - Begin + 1), but capped at 0x1000.
+                int len = Math.Min((int)layout[args.Index].End - (int)layout[args.Index].Begin + 1, 0x1000);
+                args.Progress = Module1.progressSlice(m_progress.Atom, args.Index, layout.Length);
+                // Whether LZ reads are used depends only on the first probed device.
+                if (probe.Devices[0].supportLZ())
                 {
-                    args.LTL[args.Index] = new CLongTermLog();
-                    // Same inclusive length as burn-in (End - Begin + 1), but capped at 0x1000.
-                    pos = 1 - (int)layout[args.Index].Begin;
-                    len = (int)layout[args.Index].End + pos;
-                    len = len <= 0x1000 ? len : 0x1000;
-                    args.Progress = Module1.progressSlice(m_progress.Atom, args.Index, layout.Length);
-                    // Whether LZ reads are used depends only on the first probed device.
-                    if (probe.Devices[0].supportLZ())
-                    {
-                        CDeviceReader.LongTermLogLZ(m_pic, (int)layout[args.Index].Begin, len, args);
-                    }
-                    else
-                    {
-                        CDeviceReader.LongTermLog(m_pic, (int)layout[args.Index].Begin, len, args);
-                    }
-                    idx2 = args.Index + 1;
-                    args.Index = idx2;
-                } while (idx2 < layout.Length);
+                    CDeviceReader.LongTermLogLZ(m_pic, (int)layout[args.Index].Begin, len, args);
+                }
+                else
+                {
+                    CDeviceReader.LongTermLog(m_pic, (int)layout[args.Index].Begin, len, args);
+                }
             }
             m_pic.leaveProgMode();
         }
